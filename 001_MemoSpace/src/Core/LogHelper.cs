@@ -1,0 +1,97 @@
+using Newtonsoft.Json;
+using Recreation.CommonLibrary;
+using Recreation.CommonLibrary.EnumFile;
+using Recreation.CommonLibrary.Infrastructure;
+using Recreation.CommonLibrary.Model;
+using Recreation.CommonLibrary.SDK;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Management;
+using System.Net.NetworkInformation;
+using MemoSpace.Model;
+
+namespace MemoSpace.Core
+{
+	public class LogHelper
+	{
+		public static async Task<string> BuildFeedbackLogAsync(QuestionModel question)
+		{
+			bool flag = question == null;
+			string result;
+			if (flag)
+			{
+				result = string.Empty;
+			}
+			else
+			{
+				Dictionary<string, object> data = new Dictionary<string, object>();
+				string diagnoseTag = "";
+				try
+				{
+					diagnoseTag = await LogHelper.UploadHDCLog();
+				}
+				catch (Exception)
+				{
+					SystemLogHelper.WriteErrorInfo("upload hdc log failed.", new string[0]);
+				}
+				data["SelectDate"] = question.OccurTime;
+				data["current_sub_uuid"] = "000000001";
+				data["diagnoseTag"] = diagnoseTag;
+				data["DetailInfo"] = "--";
+				data["isSharedLog"] = (question.IsShareLog ? "1" : "0");
+				data["currentLv2Type"] = "1";
+				data["Lv1IssuType"] = "1";
+				data["UserId"] = "memo-pc";
+				data["currentFrequency"] = question.Frequency;
+				data["ContactEmail"] = question.Contact;
+				data["FeedbackContent"] = question.Content;
+				result = JsonConvert.SerializeObject(data);
+			}
+			return result;
+		}
+
+		private static async Task<string> UploadHDCLog()
+		{
+			string diagnoseTag = Guid.NewGuid().ToString("N").Substring(0, 15);
+			GetDeviceInfo deviceInfo = await HttpHelper.HttpGetRequestAsync<GetDeviceInfo>("cfg/system/device_info", RequestDataType.LocalConnectUrlAuth);
+			bool flag = deviceInfo == null;
+			if (!flag)
+			{
+				SystemLogHelper.WriteLogInfo("start upload hdc log with quesNo : " + diagnoseTag, new string[0]);
+				string hdcDevId = CommonContext.Current.HDCConnectInfo.HDCDevId;
+				HdcUploadLogInfo hdcUploadLogInfo = new HdcUploadLogInfo
+				{
+					faultNumber = diagnoseTag,
+					faultType = "",
+					diagnoseTag = diagnoseTag,
+					diagnoseMac = LogHelper.FormatMacAddress(deviceInfo.DeviceInfoBody.MacAddress),
+					crashAction = "BetaClubFeedBack",
+					deviceId = hdcDevId
+				};
+				DllHilinkSvcImportCore.TriggerHdcUploadLog(ref hdcUploadLogInfo);
+			}
+			return diagnoseTag;
+		}
+
+		private static string FormatMacAddress(string macAddress)
+		{
+			string result = macAddress.ToUpper();
+			for (int i = result.Length - 2; i > 0; i--)
+			{
+				bool flag = i % 2 == 0;
+				if (flag)
+				{
+					result = result.Insert(i, ":");
+				}
+			}
+			return result;
+		}
+
+		private const int SPAN = 2;
+
+		private const int ZERO = 0;
+
+		private const int DIAGNOSE_TAG_LEN = 15;
+	}
+}

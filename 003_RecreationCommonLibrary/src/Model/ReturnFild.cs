@@ -1,0 +1,7 @@
+namespace Recreation.CommonLibrary.Model
+{
+    public class ReturnFild
+    {
+        public long Id { get; set; }
+    }
+}

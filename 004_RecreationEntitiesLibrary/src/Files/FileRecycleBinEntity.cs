@@ -1,0 +1,9 @@
+namespace Recreation.EntitiesLibrary.Files
+{
+	public class FileRecycleBinEntity
+	{
+		public string Name { get; set; }
+
+		public long Rid { get; set; }
+	}
+}
