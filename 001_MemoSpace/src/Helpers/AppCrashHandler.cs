@@ -5,7 +5,6 @@ using MemoSpace.Properties;
 using Recreation.CommonLibrary;
 using Recreation.CommonLibrary.CommonContext;
 using Recreation.CommonLibrary.EnumList;
-using Recreation.CommonLibrary.Extent;
 using Recreation.CommonLibrary.Infrastructure;
 using Recreation.CommonLibrary.Logger;
 using Recreation.CommonLibrary.SDK;

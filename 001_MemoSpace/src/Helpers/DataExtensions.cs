@@ -1,5 +1,4 @@
 using Recreation.CommonLibrary;
-using Recreation.CommonLibrary.Extent;
 using Recreation.CommonLibrary.Extend;
 using Recreation.CommonLibrary.HttpProvider;
 using Recreation.CommonLibrary.Model;

@@ -2,7 +2,6 @@ using Newtonsoft.Json.Linq;
 using Recreation.CommonLibrary;
 using Recreation.CommonLibrary.CommonContext;
 using Recreation.CommonLibrary.EnumList;
-using Recreation.CommonLibrary.Extent;
 using Recreation.CommonLibrary.Infrastructure;
 using Recreation.CommonLibrary.Logger;
 using Recreation.CommonLibrary.SDK;

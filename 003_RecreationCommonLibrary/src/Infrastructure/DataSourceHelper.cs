@@ -1,4 +1,3 @@
-using Recreation.CommonLibrary.Extent;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

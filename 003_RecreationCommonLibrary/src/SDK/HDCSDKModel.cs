@@ -1,5 +1,3 @@
-using Recreation.CommonLibrary.Model.Common;
-using Recreation.CommonLibrary.Model.Net;
 using System;
 using System.Runtime.InteropServices;
 

@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Recreation.CommonLibrary;
 using Recreation.CommonLibrary.EnumFile;
-using Recreation.CommonLibrary.Extent;
 using Recreation.CommonLibrary.Infrastructure;
 
 using System;

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Recreation.CommonLibrary.EnumFile;
-using Recreation.CommonLibrary.Extent;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Recreation.CommonLibrary.Extent;
 using Recreation.CommonLibrary.Infrastructure;
 
 namespace Recreation.CommonLibrary.SDK

@@ -20,7 +20,7 @@ namespace Recreation.CommonLibrary.SDK
                 fileStream = new FileStream(zipFile, FileMode.Create);
                 zipArchive = new ZipArchive(fileStream, ZipArchiveMode.Create, true);
                 Compress(zipArchive, path, "");
-                fileStream.FlushAsync();
+                fileStream.Flush();
             }
             catch (Exception)
             {
@@ -109,7 +109,7 @@ namespace Recreation.CommonLibrary.SDK
                     }
 
                     zipArchive.Dispose();
-                    fs.FlushAsync();
+                    fs.Flush();
                     fs.Close();
                 }
             }

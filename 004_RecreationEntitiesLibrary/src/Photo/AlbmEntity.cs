@@ -1,4 +1,3 @@
-using Recreation.EntitiesLibrary.Users;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 

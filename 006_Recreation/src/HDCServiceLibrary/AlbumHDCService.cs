@@ -11,7 +11,6 @@
 using Newtonsoft.Json;
 using Recreation.CommonLibrary;
 using Recreation.CommonLibrary.EnumFile;
-using Recreation.CommonLibrary.Extent;
 using Recreation.CommonLibrary.Infrastructure;
 using Recreation.CommonLibrary.Model;
 using Recreation.EntitiesLibrary.App;

@@ -1,0 +1,75 @@
+using MemoSpace.Helpers;
+using Recreation.CommonLibrary;
+using Recreation.CommonLibrary.Extend;
+using Recreation.CommonLibrary.SDK;
+using Recreation.EntitiesLibrary.Transmit;
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using Xunit;
+
+namespace Recreation.Tests
+{
+    public class CommonLibraryTests
+    {
+        [Fact]
+        public void FeedbackPackageHoldsTheLogsWithPrivateValuesMaskedAndTheQuestion()
+        {
+            SystemLogHelper.WriteLogInfo("hdc info completed, MatchId:match-1234567", "match-1234567");
+            string zipFile = Path.Combine(TestEnvironment.Root, "feedback.zip");
+
+            Assert.True(ZIPHelper.CompressDirectory(CommonContext.CommonPathItem.LogRootPath, zipFile));
+            Assert.True(ZIPHelper.CompressEntry(zipFile, "Question.log", Encoding.UTF8.GetBytes("question text")));
+
+            using (ZipArchive archive = ZipFile.OpenRead(zipFile))
+            {
+                ZipArchiveEntry log = archive.Entries.Single(entry => entry.FullName.StartsWith("App/Info"));
+                string text = new StreamReader(log.Open()).ReadToEnd();
+                Assert.Contains("MatchId:ma****67", text);
+                Assert.DoesNotContain("match-1234567", text);
+                Assert.Equal("question text", new StreamReader(archive.GetEntry("Question.log").Open()).ReadToEnd());
+            }
+        }
+
+        [Fact]
+        public void ConnectInfoHandedOverAsHexJsonIsReadBack()
+        {
+            string json = "{\"code\":0,\"matchId\":\"m1\",\"encrypted\":{\"http_url\":\"http://127.0.0.1:8080/\",\"httpUrlData\":\"http://127.0.0.1:8081/\",\"session\":\"s\",\"token_data\":\"t\",\"safeMode\":1,\"user\":\"用户\"}}";
+
+            PushHdcConnectInfo info = StringHelper.UnHex(json.ToStringHex()).ToObject<PushHdcConnectInfo>();
+
+            Assert.Equal("m1", info.MatchId);
+            Assert.Equal("http://127.0.0.1:8080/", info.Encrypted.HttpUrl);
+            Assert.Equal("http://127.0.0.1:8081/", info.Encrypted.DataHttpUrl);
+            Assert.Equal("t", info.Encrypted.DataToken);
+            Assert.Equal(1, info.Encrypted.SafeMode);
+            Assert.Equal("用户", info.Encrypted.User);
+        }
+
+        [Theory]
+        [InlineData("11.1.9.303", "11.1.10.1", true)]
+        [InlineData("11.1.9.303", "11.1.9.303", false)]
+        [InlineData("11.1.9.303", "9.9.9.999", false)]
+        [InlineData("11.1.9.303", "", false)]
+        public void UpdateIsOfferedOnlyForAHigherVersion(string current, string offered, bool expected)
+        {
+            Assert.Equal(expected, SystemHelper.CompareVersion(current, offered));
+        }
+
+        [Fact]
+        public void TransferListShowsSizesAndCompletionDates()
+        {
+            DateTime day = new DateTime(2026, 3, 4, 12, 0, 0, DateTimeKind.Local);
+            TranDownEntify download = new TranDownEntify { Size = 1536, MTime = day.ConvertDateTimeToInt() };
+            TranSynEntify synced = new TranSynEntify { Size = 5L * 1024 * 1024, CompletedTime = new DateTimeOffset(day).ToUnixTimeSeconds() };
+
+            Assert.Equal("1.50KB", download.SizeStr);
+            Assert.Equal("2026/03/04 - ", download.CompleteTime);
+            Assert.Equal("5.00MB", synced.SizeStr);
+            Assert.Equal("2026/03/04 - ", synced.CompleteTimeStr);
+            Assert.Equal("512B", SizeConversionHelper.ByteConversionGBMBKB(512));
+        }
+    }
+}
