@@ -1,8 +1,5 @@
 using Recreation.CommonLibrary;
-using Recreation.CommonLibrary.Caches;
 using Recreation.CommonLibrary.Infrastructure;
-using Recreation.CommonLibrary.MD5;
-using Recreation.ServiceClientLibrary.Interface;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

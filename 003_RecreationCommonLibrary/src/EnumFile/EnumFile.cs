@@ -70,11 +70,11 @@ namespace Recreation.CommonLibrary.EnumFile
     public enum MenuType
     {
         NoSelectedMenu = 0,
-        LanviRia = 1,
-        TransmissionHomepage = 2,
-        UCMenuBottomHelp = 3,
-        ModuleSet = 4,
-        Setting = 5,
+        LanviRia = 1001,
+        TransmissionHomepage = 1002,
+        UCMenuBottomHelp = 1003,
+        ModuleSet = 1004,
+        Setting = 1005,
         NORMAL = -1,
         DOWNLOAD = -2,
         SHARED = -4,
@@ -206,5 +206,34 @@ namespace Recreation.CommonLibrary.EnumFile
     /// </summary>
     public enum UploadState
     {
+    }
+
+    /// <summary>
+    /// 分页数据是否取完；缺省为已取完
+    /// </summary>
+    public enum Finish
+    {
+        Success = 0,
+        Unfinished = 1,
+    }
+
+    /// <summary>
+    /// 增量照片的变更类型
+    /// </summary>
+    public enum Operation
+    {
+        Added = 1,
+        Modified = 2,
+        Deleted = 3,
+    }
+
+    /// <summary>
+    /// 相册列表的查询类型
+    /// </summary>
+    public static class Albumtypes
+    {
+        public const int MyAlbum = 1;
+
+        public const int SharedAlbum = 2;
     }
 }

@@ -411,7 +411,11 @@ namespace Recreation.CommonLibrary.Infrastructure
                     {
                         if (info.PropertyType == typeof(Int64) || info.PropertyType == typeof(Int32))
                         {
-                            info.SetValue(t, Convert.ChangeType(StringHelper.ToInt32(item[key]), info.PropertyType));
+                            info.SetValue(t, Convert.ChangeType(StringHelper.ToInt64(item[key]), info.PropertyType));
+                        }
+                        else if (info.PropertyType.IsEnum)
+                        {
+                            info.SetValue(t, Enum.ToObject(info.PropertyType, StringHelper.ToInt64(item[key])));
                         }
                         else if (info.PropertyType == typeof(string))
                         {

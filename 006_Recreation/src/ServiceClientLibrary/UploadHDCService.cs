@@ -12,6 +12,7 @@ using Recreation.CommonLibrary;
 using Recreation.CommonLibrary.Infrastructure;
 using Recreation.EntitiesLibrary.Transmit;
 using Recreation.EntitiesLibrary.Transmit.Upload;
+using EnumFile = Recreation.CommonLibrary.EnumFile;
 using System;
 using System.Collections.Generic;
 using System.Text;
