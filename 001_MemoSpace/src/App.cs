@@ -9,7 +9,6 @@
  * tray menu clicks only publish events.
  */
 using Recreation.CommonLibrary;
-using Recreation.CommonLibrary.Enum;
 using Recreation.CommonLibrary.EnumFile;
 using Recreation.CommonLibrary.Infrastructure;
 using Recreation.CommonLibrary.SDK;

@@ -1,10 +1,8 @@
 using Prism.Ioc;
 using Prism.Unity;
 using Recreation.CommonLibrary;
-using Recreation.CommonLibrary.CommonHelper;
 using Recreation.CommonLibrary.EnumFile;
 using Recreation.EntitiesLibrary;
-using MemoSpace.Extends;
 using MemoSpace.Helpers;
 using MemoSpace.Views;
 using System.Windows;

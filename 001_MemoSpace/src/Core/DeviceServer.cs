@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Prism.Mvvm;
 using Recreation.CommonLibrary;
 using Recreation.EntitiesLibrary.Device;
-using Recreation.EntitiesLibrary.PC;
 using Recreation.ServiceClientLibrary;
 namespace MemoSpace.Core
 {

@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;                                                   
 using Recreation.CommonLibrary;
-using Recreation.CommonLibrary.CommonContext;
+using static Recreation.CommonLibrary.CommonContext;
 using Recreation.CustomControlLibrary.Core;
 using System;
 using System.IO;

@@ -1,4 +1,3 @@
-using Recreation.CommonLibrary.Plugin;
 using Recreation.EntitiesLibrary.Files;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,9 +1,7 @@
 using Recreation.CommonLibrary;
 using Recreation.CommonLibrary.Extend;
-using Recreation.CommonLibrary.HttpProvider;
 using Recreation.CommonLibrary.Model;
 using Recreation.EntitiesLibrary.Photo;
-using Recreation.ServiceClientLibrary.Http;
 using MemoSpace.Helpers;
 using MemoSpace.Model;
 using System;

@@ -1,9 +1,8 @@
 using Newtonsoft.Json.Linq;
 using Recreation.CommonLibrary;
-using Recreation.CommonLibrary.CommonContext;
+using static Recreation.CommonLibrary.CommonContext;
 using Recreation.CommonLibrary.EnumList;
 using Recreation.CommonLibrary.Infrastructure;
-using Recreation.CommonLibrary.Logger;
 using Recreation.CommonLibrary.SDK;
 using Recreation.CustomControlLibrary.Control;
 using System;

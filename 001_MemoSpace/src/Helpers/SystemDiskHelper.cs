@@ -4,7 +4,6 @@
  * such as "C:". CreateDefaultDownPath strips the colon before GetHardDiskFreeSpace adds ":\" back
  * to match DriveInfo.Name.
  */
-using MemoSpace.EntityModel;
 using Newtonsoft.Json;
 using Recreation.CommonLibrary;
 using Recreation.CommonLibrary.Infrastructure;

@@ -2,7 +2,6 @@ using Prism.Commands;
 using Prism.Events;
 using Prism.Regions;
 using Recreation.CommonLibrary;
-using Recreation.CommonLibrary.Constant;
 using Recreation.CommonLibrary.SDK;
 using Recreation.CustomControlLibrary.Control;
 using Recreation.EntitiesLibrary.Device;
@@ -27,7 +26,7 @@ using Recreation.CommonLibrary.Model;
 using Recreation.CommonLibrary.EnumFile;
 using Recreation.CustomControlLibrary.Info;
 using Recreation.CommonLibrary.Infrastructure;
-using Recreation.CommonLibrary.CommonContext;
+using static Recreation.CommonLibrary.CommonContext;
 using System.Threading.Tasks;
 
 namespace MemoSpace.ViewModels

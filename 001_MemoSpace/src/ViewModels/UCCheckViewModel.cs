@@ -21,7 +21,6 @@ using Recreation.CommonLibrary;
 using Recreation.CommonLibrary.EnumFile;
 using Recreation.CommonLibrary.Infrastructure;
 using Recreation.CommonLibrary.SDK;
-using Recreation.EntitiesLibrary.Menu;
 using Recreation.EntitiesLibrary.Setting;
 using Recreation.IService;
 using Recreation.Service;

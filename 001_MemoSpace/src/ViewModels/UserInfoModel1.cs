@@ -2,7 +2,6 @@
  * Bindable holder for an account's name, user name, image, id and token; each setter goes through
  * SetProperty, which raises PropertyChanged only when the value actually changes.
  */
-using MemoSpace.Services;
 using Prism.Mvvm;
 
 namespace MemoSpace.ViewModels

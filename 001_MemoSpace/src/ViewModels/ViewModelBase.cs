@@ -3,18 +3,12 @@
  * message overlay, legal page links, the download API address and fixed lists of supported picture
  * and video types.
  */
-using log4net;
 using Microsoft.Win32;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using Prism.Events;
 using Prism.Mvvm;
 using Recreation.CommonLibrary;
 using Recreation.CommonLibrary.EnumFile;
 using Recreation.CommonLibrary.Infrastructure;
-using Recreation.EntitiesLibrary.DBModel;
-using Recreation.EntitiesLibrary.Folder;
-using Recreation.EntitiesLibrary.InterfaceModels;
-using Recreation.EntitiesLibrary.Present;
 using Recreation.IService;
 using System.Windows;
 using static System.Net.Mime.MediaTypeNames;

@@ -61,7 +61,10 @@ namespace Recreation.CommonLibrary.P2PCommunication
         Connecting,
         Connected,
     }
+}
 
+namespace Recreation.CommonLibrary
+{
     /// <summary>
     /// 通道错误
     /// </summary>

@@ -43,6 +43,7 @@ namespace Recreation.CommonLibrary.SDK
     {
         None = 0,        // 未知
         Owner,           // 机主
+        Admin = Owner,
         Family,          // 成员
     };
     /// <summary>
@@ -68,6 +69,7 @@ namespace Recreation.CommonLibrary.SDK
     public enum DiskEventType
     {
         NORMAL = 0, // 服务启动默认
+        ModeDiskEventTypeNoChange = NORMAL,
         DISK_EXCEPTION = 1, // 硬盘异常
         DISK_OUT = 2, // 硬盘移除
         DISK_IN_NEW = 3, // 硬盘新设备插入

@@ -2,33 +2,24 @@ using MemoSpace.Events;
 using MemoSpace.Helpers;
 using MemoSpace.Model;
 using MemoSpace.Views.Files;
-using MemoSpace.Views.OtherView;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Regions;
 using Prism.Services.Dialogs;
-using Recreation.App.Client;
-using Recreation.App.Services.Models;
 using Recreation.CommonLibrary;
 using Recreation.CommonLibrary.EnumFile;
-using Recreation.CommonLibrary.SyncPipeCmduct;
 using Recreation.CustomControlLibrary;
 using Recreation.CustomControlLibrary.Control;
 using Recreation.EntitiesLibrary;
 using Recreation.EntitiesLibrary.App;
 using Recreation.EntitiesLibrary.App.dto;
-using Recreation.EntitiesLibrary.Class;
-using Recreation.EntitiesLibrary.LockScreen;
-using Recreation.EntitiesLibrary.User;
-using Recreation.ServiceClientLibrary.WebApi;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Threading;
 using MemoSpace.Views.CommonUC;
-using MemoSpace.Model.Paramter;
 
 namespace MemoSpace.ViewModels.CommonUC
 {

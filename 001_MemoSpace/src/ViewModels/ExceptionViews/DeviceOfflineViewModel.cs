@@ -1,7 +1,5 @@
 using MemoSpace.Events;
 using MemoSpace.Views.Files;
-using MemoSpace.Views.NavigationWindow;
-using MemoSpace.Views.OtherView;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Regions;

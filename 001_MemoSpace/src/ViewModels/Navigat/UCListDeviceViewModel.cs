@@ -6,7 +6,6 @@ using Prism.Events;
 using Prism.Ioc;
 using Prism.Regions;
 using Recreation.CommonLibrary;
-using Recreation.CommonLibrary.Collections;
 using Recreation.CommonLibrary.EnumFile;
 using Recreation.CommonLibrary.Infrastructure;
 using Recreation.CustomControlLibrary.Control;

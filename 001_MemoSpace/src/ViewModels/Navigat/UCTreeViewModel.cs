@@ -6,7 +6,6 @@ using Prism.Events;
 using Prism.Regions;
 using Recreation.CommonLibrary;
 using Recreation.CommonLibrary.EnumFile;
-using Recreation.CommonLibrary.Extensions;
 using Recreation.CommonLibrary.Model;
 using Recreation.CustomControlLibrary.Control;
 using Recreation.CustomControlLibrary.Helper;

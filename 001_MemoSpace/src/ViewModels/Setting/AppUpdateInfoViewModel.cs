@@ -6,7 +6,6 @@ using Prism.Regions;
 using Recreation.CommonLibrary;
 using Recreation.CommonLibrary.SDK;
 using Recreation.CustomControlLibrary.Control;
-using Recreation.EntitiesLibrary.User;
 using System;
 using System.ComponentModel;
 using System.IO;

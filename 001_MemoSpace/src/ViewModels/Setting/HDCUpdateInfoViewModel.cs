@@ -12,7 +12,6 @@ using Recreation.ServiceClientLibrary;
 using Recreation.CustomControlLibrary.Control;
 using Recreation.IService;
 using System.Windows.Controls;
-using MemoSpace.Controls;
 
 namespace MemoSpace.ViewModels.Setting
 {

@@ -1,0 +1,18 @@
+namespace MemoSpace.Events
+{
+    public enum ExceptionCode
+    {
+    }
+
+    public class ExceptionMessage
+    {
+    }
+
+    public class TransferCountModel
+    {
+    }
+
+    public class TransferSizeModel
+    {
+    }
+}
