@@ -399,11 +399,11 @@ namespace MemoSpace.ViewModels.Files
                         }
                         progressCount             = taskRP.Result.ProSuccess + taskRP.Result.ProFailure;
                     }
-                    fileIds                       = fileIds.Skip(MAX_RESTORE_COUNT).ToArray();
-                    if (fileIds.Length == 0)
-                    {
-                        break;
-                    }
+                }
+                fileIds                           = fileIds.Skip(MAX_RESTORE_COUNT).ToArray();
+                if (fileIds.Length == 0)
+                {
+                    break;
                 }
             } while (doneNumber < argus.Length);
             worker.ReportProgress(PERCENT, Tuple.Create(result, argus));

@@ -187,12 +187,12 @@ namespace MemoSpace.ViewModels.Files
 
                         id = progressTask.Result.ProSuccess + progressTask.Result.ProFailure;
                     }
+                }
 
-                    temp = temp.Skip(MAX_RESTORE_COUNT).ToArray();
-                    if(temp.Length == 0)
-                    {
-                        break;
-                    }
+                temp = temp.Skip(MAX_RESTORE_COUNT).ToArray();
+                if(temp.Length == 0)
+                {
+                    break;
                 }
             }
             while (successCount < cids.Length);

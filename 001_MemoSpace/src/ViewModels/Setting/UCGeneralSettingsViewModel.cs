@@ -248,7 +248,7 @@ namespace MemoSpace.ViewModels.Setting
                         path = string.Empty;
                         return;
                     }
-                    SyncShowDialog(dirName);
+                    SyncShowDialog(dirName, path);
                 }
                 return;
             }
@@ -285,7 +285,7 @@ namespace MemoSpace.ViewModels.Setting
             return messageBox;
         }
 
-        private void SyncShowDialog(string dirName)
+        private void SyncShowDialog(string dirName, string path)
         {
             WpfMessageBox messageBox = new WpfMessageBox(string.Format(Application.Current.Resources["ChangeSyncMessage"].ToString(), dirName),
                                                          Application.Current.Resources["ChangeSyncMessageTips"].ToString(),
@@ -299,7 +299,7 @@ namespace MemoSpace.ViewModels.Setting
             messageBox.ShowDialog();
             if (messageBox.WpfMessageBoxResult == WpfMessageBoxResult.Ok)
             {
-                MainContext.Current.EventAggregator.GetEvent<UpdateSyncCacheDataEvent>().Publish(string.Empty);
+                MainContext.Current.EventAggregator.GetEvent<UpdateSyncCacheDataEvent>().Publish(path);
             }
         }
         #endregion
