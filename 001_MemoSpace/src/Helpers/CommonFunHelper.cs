@@ -724,7 +724,7 @@ namespace MemoSpace.Helpers
                 {
                     return item;
                 }
-                element = (UIElement)VisualTreeHelper.GetParent(element);
+                element = (UIElement)System.Windows.Media.VisualTreeHelper.GetParent(element);
             }
             return null;
         }
