@@ -12,6 +12,7 @@ using MemoSpace.Views.Files;
 using MemoSpace.Views.Transmission;
 using MemoSpace.Views.Setting;
 using MemoSpace.Views.ExceptionViews;
+using MemoSpace.Views.Wizard;
 
 namespace MemoSpace
 {
@@ -38,6 +39,22 @@ namespace MemoSpace
             var containerExtension = new UnityContainerExtension();
             MainContext.Current.Container = Container;
             return containerExtension;
+        }
+
+        /// <summary>
+        ///  注册服务和导航视图；菜单按 "UC" + MenuType 导航
+        /// </summary>
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            RegisterServices(containerRegistry);
+            RegisterFilesNavigationView(containerRegistry);
+            RegisterTransmissionNavigationView(containerRegistry);
+            RegisterUpdateNavigationView(containerRegistry);
+            containerRegistry.RegisterForNavigation<UCCheckView>();
+            containerRegistry.RegisterForNavigation<StartSyncDiskSuccessful>();
+            containerRegistry.RegisterForNavigation<UCTransferList>("UC" + MenuType.TransmissionHomepage);
+            containerRegistry.RegisterForNavigation<UCUseGuide>("UC" + MenuType.LanviRia);
+            containerRegistry.RegisterForNavigation<UCSetting>("UC" + MenuType.ModuleSet);
         }
 
         protected override void OnInitialized()

@@ -25,7 +25,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using HdcDeviceInfo = MemoSpace.Model.HdcDeviceInfo;
 
 namespace MemoSpace.Helpers
 {

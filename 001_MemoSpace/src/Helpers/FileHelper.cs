@@ -15,8 +15,6 @@ using Recreation.CommonLibrary.EnumFile;
 using Recreation.CommonLibrary.Extend;
 using Recreation.CommonLibrary.Infrastructure;
 using Recreation.CustomControlLibrary.Converter;
-using Recreation.CustomControlLibrary.Factory;
-using Recreation.CustomControlLibrary.Window;
 using Recreation.EntitiesLibrary.Transmit;
 using System;
 using System.Linq;

@@ -76,11 +76,18 @@ namespace MemoSpace.Model
     {
     }
 
-    public enum LoadStatus
+    public class Device
     {
     }
 
-    public enum CheckStatus
+    /// <summary>
+    /// 启动窗口的状态
+    /// </summary>
+    public enum LoadStatus
     {
+        Loading = 0,
+        Failed,
+        FailedRetry,
+        DeviceList,
     }
 }

@@ -24,7 +24,6 @@ using MemoSpace.Events;
 using MemoSpace.Helpers;
 using Recreation.CommonLibrary.Model;
 using Recreation.CommonLibrary.EnumFile;
-using Recreation.CustomControlLibrary.Info;
 using Recreation.CommonLibrary.Infrastructure;
 using static Recreation.CommonLibrary.CommonContext;
 using System.Threading.Tasks;

@@ -74,7 +74,7 @@ namespace Recreation.CommonLibrary.EnumFile
         TransmissionHomepage = 1002,
         UCMenuBottomHelp = 1003,
         ModuleSet = 1004,
-        Setting = 1005,
+        Setting = ModuleSet,
         NORMAL = -1,
         DOWNLOAD = -2,
         SHARED = -4,
@@ -86,6 +86,7 @@ namespace Recreation.CommonLibrary.EnumFile
         MyShareAlbums = -110,
         SHARED_ALBUM = -111,
         SHARED_ALIAS_ALBUM = -112,
+        TransferList = -301,
     }
 
     /// <summary>

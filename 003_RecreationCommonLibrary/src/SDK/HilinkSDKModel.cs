@@ -303,5 +303,10 @@ namespace Recreation.CommonLibrary.SDK
 
         [JsonProperty("homeType")]
         public string HomeType { get; set; }
+
+        /// <summary>
+        /// 是否为当前使用的设备
+        /// </summary>
+        public bool IsStart { get; set; }
     }
 }

@@ -10,7 +10,6 @@ using Prism.Regions;
 using Prism.Services.Dialogs;
 using Recreation.CommonLibrary;
 using Recreation.CommonLibrary.EnumFile;
-using Recreation.CustomControlLibrary;
 using Recreation.CustomControlLibrary.Control;
 using Recreation.EntitiesLibrary;
 using Recreation.EntitiesLibrary.App;

@@ -7,7 +7,6 @@ using Prism.Mvvm;
 using Prism.Regions;
 using Recreation.CommonLibrary;
 using Recreation.CustomControlLibrary.Control;
-using Recreation.CustomControlLibrary.Interface;
 using System.Windows;
 
 namespace MemoSpace.ViewModels.Setting

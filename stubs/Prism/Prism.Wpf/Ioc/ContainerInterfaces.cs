@@ -33,6 +33,11 @@ namespace Prism.Ioc
         /// Makes TView a navigation target under its type name.
         /// </summary>
         IContainerRegistry RegisterForNavigation<TView>();
+
+        /// <summary>
+        /// Registers a view for navigation under the given name.
+        /// </summary>
+        IContainerRegistry RegisterForNavigation<TView>(string name);
     }
 
     /// <summary>

@@ -51,9 +51,14 @@ namespace Prism.Unity
         /// <inheritdoc/>
         public IContainerRegistry RegisterForNavigation<TView>()
         {
+            return RegisterForNavigation<TView>(typeof(TView).Name);
+        }
+
+        public IContainerRegistry RegisterForNavigation<TView>(string name)
+        {
             lock (namedViews)
             {
-                namedViews[typeof(TView).Name] = typeof(TView);
+                namedViews[name] = typeof(TView);
             }
 
             return this;

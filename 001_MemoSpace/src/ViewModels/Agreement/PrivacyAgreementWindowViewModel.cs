@@ -1,0 +1,9 @@
+namespace MemoSpace.ViewModels.Agreement
+{
+    public class PrivacyAgreementWindowViewModel
+    {
+        public PrivacyAgreementWindowViewModel(bool isAppAgreement)
+        {
+        }
+    }
+}
