@@ -59,8 +59,7 @@ namespace Recreation.CommonLibrary.Infrastructure
             string baseUrl = IsDataChannel(dataType)
                 ? (safe ? GetDataHttpsAddress() : GetDataHttpAddress())
                 : (safe ? GetHttpsAddress() : GetHttpAddress());
-            baseUrl = baseUrl ?? string.Empty;
-            return baseUrl.EndsWith("/") ? baseUrl + path : baseUrl + "/" + path;
+            return (baseUrl ?? string.Empty).TrimEnd('/') + "/" + path.TrimStart('/');
         }
 
         public static string UrlEncode(string value)

@@ -60,8 +60,7 @@ namespace Recreation.HDCServiceLibrary
         /// <returns></returns>
         public async Task<HDCResponseMessageEntity<List<AllAssetEntity>>> GetFullPhotosInfoTable(long startFileId)
         {
-            string param = $@"?clientType={ClientSetting.ClientType}
-                &startFileId={startFileId}";
+            string param = $"?clientType={ClientSetting.ClientType}&startFileId={startFileId}";
             // Only this method and GetIncPhotosInfoTable pass RequestDataType.Http explicitly,
             // while the other GET calls use HttpHelper's default. Nothing is caught here, so a
             // failed request throws to the caller instead of returning null.

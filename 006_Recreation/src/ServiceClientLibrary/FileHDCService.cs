@@ -400,7 +400,7 @@ namespace Recreation.ServiceClientLibrary
             try
             {
                 string uri = "filesvc/recycleDelFiles";
-                if (diskSpace == EnumFile.DiskSpaceType.PrimaryPublic)
+                if (diskSpace == EnumFile.DiskSpaceType.PrimaryPublic || diskSpace == EnumFile.DiskSpaceType.Public)
                 {
                     uri = string.Format("{0}?{1}", uri, publicSpace);
                 }
