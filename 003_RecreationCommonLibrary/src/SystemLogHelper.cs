@@ -1,6 +1,7 @@
 /*
- * Appends timestamped messages to per-day text files in CommonPathItem.LogAppPath: Info, Error,
- * Kcp (tunnel traffic) and Fatal files. Values passed after the message are private (ids, tokens)
+ * Appends timestamped messages to text files in a folder per day (yyyy-MM-dd) under
+ * CommonPathItem.LogAppPath, which the app prunes at start: Info, Error, Kcp (tunnel traffic) and
+ * Fatal files. Values passed after the message are private (ids, tokens)
  * and are masked wherever they appear in it. Writing never throws.
  */
 using System;
@@ -72,8 +73,8 @@ namespace Recreation.CommonLibrary
                     }
                 }
 
-                string logPath = CommonContext.CommonPathItem.LogAppPath;
-                string fileName = level + DateTime.Now.ToString("yyyy-MM-dd") + ".txt";
+                string logPath = Path.Combine(CommonContext.CommonPathItem.LogAppPath, DateTime.Now.ToString("yyyy-MM-dd"));
+                string fileName = level + ".txt";
                 lock (logLock)
                 {
                     Directory.CreateDirectory(logPath);

@@ -25,7 +25,7 @@ namespace Recreation.Tests
 
             using (ZipArchive archive = ZipFile.OpenRead(zipFile))
             {
-                ZipArchiveEntry log = archive.Entries.Single(entry => entry.FullName.StartsWith("App/Info"));
+                ZipArchiveEntry log = archive.Entries.Single(entry => entry.FullName == "App/" + DateTime.Now.ToString("yyyy-MM-dd") + "/Info.txt");
                 string text = new StreamReader(log.Open()).ReadToEnd();
                 Assert.Contains("MatchId:ma****67", text);
                 Assert.DoesNotContain("match-1234567", text);

@@ -556,7 +556,7 @@ public class HeartBeatServer
     private bool GetDeviceInfo()
     {
         RequestCode requestCode = default;
-        List<HdcDeviceInfo>? deviceList = HilinkSDK.Instance.GetLoginAccountHdcsWithCallback(ref requestCode);
+        List<HdcDeviceInfo>? deviceList = HilinkSDK.Instance.GetLoginAccountHdcsWithCallback(out requestCode);
 
         if (deviceList == null || deviceList.Count == 0)
         {
@@ -579,7 +579,7 @@ public class HeartBeatServer
         }
 
         RequestCode requestCode2 = default;
-        PushHdcConnectInfo? pushHdcConnectInfo = HilinkSDK.Instance.GetHdcConnectInfo(currentDeviceInfo.Deviceid, ref requestCode2);
+        PushHdcConnectInfo? pushHdcConnectInfo = HilinkSDK.Instance.GetHdcConnectInfo(currentDeviceInfo.Deviceid, out requestCode2);
 
         if (!HDCExceptionHandler.CheckDevicePower(pushHdcConnectInfo)) //监测设备是否关机
         {

@@ -227,9 +227,9 @@ namespace MemoSpace.Helpers
                     OccurTime = nowTime.ToString("yyyy-MM-dd HH:mm")
                 };
                 File.Create(zipFile).Dispose();
-                ZIPHelper.CompressEntry(file: zipFile
-                    , pathInZipfile: string.Format("pc_windows_FeedbackUILOG.log")
-                    , entryBytes: Encoding.UTF8.GetBytes(await LogHelper.BuildFeedbackLogAsync(questionModel)));
+                ZIPHelper.CompressEntry(zipFile: zipFile
+                    , entryName: string.Format("pc_windows_FeedbackUILOG.log")
+                    , entryBuffer: Encoding.UTF8.GetBytes(await LogHelper.BuildFeedbackLogAsync(questionModel)));
                 ZIPHelper.CompressEntry(zipFile, "read_usn_journal_err.log", File.ReadAllBytes(evtFile));
                 await LogUploader.Instance().StartUploadAsync(zipFile);
                 File.Delete(evtFile);

@@ -96,7 +96,7 @@ namespace MemoSpace.ViewModels
         ISettingService settingService;
         public LoadWindowViewModel(IRegionManager _regionManager, IContainerProvider _container, ISettingService _settingService)
         {
-            hdcService = new HDCService();
+            hdcService = new Recreation.Service.HDCService();
             thisSettingService = new ThisSettingService();
             container = _container;
             regionManager = _regionManager;

@@ -237,4 +237,21 @@ namespace Recreation.CommonLibrary.EnumFile
 
         public const int SharedAlbum = 2;
     }
+
+    /// <summary>
+    /// 相册列表的显示类别
+    /// </summary>
+    public enum AlbumDisplayType
+    {
+        NORMAL = Albumtypes.MyAlbum,
+        SHARED = Albumtypes.SharedAlbum,
+    }
+
+    /// <summary>
+    /// 下载请求类型，小写后作为 type 参数
+    /// </summary>
+    public enum DownType
+    {
+        Download = 0,
+    }
 }

@@ -1,6 +1,6 @@
 /*
  * Unix timestamps as the device and the sync program send them (milliseconds, or seconds for the
- * short form) to local time and back, and the states of the sync program's tasks.
+ * short form) to local time and back.
  */
 using System;
 
@@ -42,28 +42,5 @@ namespace Recreation.CommonLibrary.Extend
         {
             return ConvertStringToDateTime(timeStamp);
         }
-    }
-
-    /// <summary>
-    /// 同步任务状态
-    /// </summary>
-    public enum SyncStatus
-    {
-        同步中 = 1,
-    }
-
-    /// <summary>
-    /// 同步操作类型
-    /// </summary>
-    public enum SyncOpType
-    {
-    }
-
-    /// <summary>
-    /// 目录项类型
-    /// </summary>
-    public enum DentryType
-    {
-        UNKNOWN = 0,
     }
 }

@@ -51,7 +51,10 @@ namespace Recreation.CommonLibrary.P2PCommunication
     {
         SUCCESSED = 1,
     }
+}
 
+namespace Recreation.CommonLibrary
+{
     /// <summary>
     /// 通道状态
     /// </summary>
@@ -61,10 +64,7 @@ namespace Recreation.CommonLibrary.P2PCommunication
         Connecting,
         Connected,
     }
-}
 
-namespace Recreation.CommonLibrary
-{
     /// <summary>
     /// 通道错误
     /// </summary>
