@@ -486,6 +486,7 @@ namespace MemoSpace
                     string mest = System.Windows.Application.Current.Resources["login_Error"].ToString();
                     MessageBoxShow(mest);
                     SystemHelper.KillPro(string.Empty, "on login status changed:Max Count," + mest);
+                    return;
                 }
                 HilinkSDK.Instance.Login();//登录
                 return;

@@ -626,7 +626,7 @@ namespace MemoSpace.Helpers
             {
                 if (process.Id != current.Id &&
                 Assembly.GetExecutingAssembly().Location.Replace("/", "\\") ==
-                    current.MainModule.FileName)
+                    process.MainModule.FileName)
                 {
                       return process;
                 }

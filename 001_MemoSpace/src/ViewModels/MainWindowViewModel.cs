@@ -417,7 +417,7 @@ namespace MemoSpace.ViewModels
                     }
                     else
                     {
-                        if (Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == current.MainModule.FileName)
+                        if (Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == item.MainModule.FileName)
                             instance = item;
                     }
                 }

@@ -157,9 +157,9 @@ namespace MemoSpace.ViewModels
             base.OnNavigatedTo(navigationContext);
             // Each visit relocks navigation until a new wait completes.
             canOut = false;
-            // The wait starts only when the caller passes an isLoaded parameter; without it the
-            // screen just keeps its current Status.
-            if (navigationContext.Parameters.ContainsKey("isLoaded"))
+            // The wait starts only when the caller passes an isLoaded or changeDevice parameter; without
+            // either the screen just keeps its current Status.
+            if (navigationContext.Parameters.ContainsKey("isLoaded") || navigationContext.Parameters.ContainsKey("changeDevice"))
             {
                 Status = CheckStatus.UpdatingData;
                 initWorker.RunWorkerAsync();
@@ -487,7 +487,7 @@ namespace MemoSpace.ViewModels
         /// </summary>
         private void StopCheckUpdate()
         {
-            updateThread.Abort();
+            updateThread?.Abort();
         }
         /// <summary>
         /// Restarts the daily countdown from now; the timer runs afterwards even if it was stopped

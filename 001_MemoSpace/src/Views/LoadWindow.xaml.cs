@@ -49,9 +49,9 @@ namespace MemoSpace.Views
 		/// <param name="eArgs">EventArgs</param>
 		protected override void OnClosed(EventArgs eArgs)
 		{
+			base.OnClosed(eArgs);
 			if (App.Current.ShutdownMode == ShutdownMode.OnLastWindowClose)
 			{
-				base.OnClosed(eArgs);
 
 				// 结束心跳功能
 				HeartBeatServer.Instance.Stop();
