@@ -847,10 +847,13 @@ namespace MemoSpace
             {
                 Current.Dispatcher.Invoke(() =>
                 {
+                    // The dialog is the first window: closing it must not end the application.
+                    Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
                     PrivacyAgreementWindow agreementWindow = new PrivacyAgreementWindow();
                     PrivacyAgreementWindowViewModel viewModel = new PrivacyAgreementWindowViewModel(true);
                     agreementWindow.DataContext = viewModel;
                     agreementWindow.ShowDialog();
+                    Current.ShutdownMode = ShutdownMode.OnLastWindowClose;
                 });
             }
         }

@@ -217,8 +217,8 @@ namespace MemoSpace.ViewModels.Transmission
             this.pausedDescp = Application.Current.FindResource("SyncPause").ToString();
             this.SyncProgressDescription = Application.Current.FindResource("TranNoSyncTask").ToString();
 
-            this.startTrayContextMenu = Application.Current.TryFindResource("StartSyncing_TrayContextMenu") as ContextMenu;
-            this.pauseTrayContextMenu = Application.Current.TryFindResource("PauseSyncing_TrayContextMenu") as ContextMenu;
+            this.startTrayContextMenu = Application.Current.TryFindResource("TrayMenuPaused") as ContextMenu;
+            this.pauseTrayContextMenu = Application.Current.TryFindResource("TrayMenuSyncing") as ContextMenu;
             TrayHelper.Current.ChangedTrayContextMenu(this.startTrayContextMenu);
             this.syncPauseTimer = new System.Timers.Timer(THIRTY_MINUTES);
             this.syncPauseTimer.Elapsed += new ElapsedEventHandler(this.SyncPauseTimer_Elapsed);
