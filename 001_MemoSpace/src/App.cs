@@ -486,6 +486,7 @@ namespace MemoSpace
                     string mest = System.Windows.Application.Current.Resources["login_Error"].ToString();
                     MessageBoxShow(mest);
                     SystemHelper.KillPro(string.Empty, "on login status changed:Max Count," + mest);
+                    return;
                 }
                 HilinkSDK.Instance.Login();//登录
                 return;
@@ -846,10 +847,13 @@ namespace MemoSpace
             {
                 Current.Dispatcher.Invoke(() =>
                 {
+                    // The dialog is the first window: closing it must not end the application.
+                    Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
                     PrivacyAgreementWindow agreementWindow = new PrivacyAgreementWindow();
                     PrivacyAgreementWindowViewModel viewModel = new PrivacyAgreementWindowViewModel(true);
                     agreementWindow.DataContext = viewModel;
                     agreementWindow.ShowDialog();
+                    Current.ShutdownMode = ShutdownMode.OnLastWindowClose;
                 });
             }
         }

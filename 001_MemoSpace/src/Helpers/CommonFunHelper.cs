@@ -25,7 +25,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using HdcDeviceInfo = MemoSpace.Model.HdcDeviceInfo;
 
 namespace MemoSpace.Helpers
 {
@@ -627,7 +626,7 @@ namespace MemoSpace.Helpers
             {
                 if (process.Id != current.Id &&
                 Assembly.GetExecutingAssembly().Location.Replace("/", "\\") ==
-                    current.MainModule.FileName)
+                    process.MainModule.FileName)
                 {
                       return process;
                 }

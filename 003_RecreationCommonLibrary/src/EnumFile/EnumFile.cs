@@ -74,7 +74,7 @@ namespace Recreation.CommonLibrary.EnumFile
         TransmissionHomepage = 1002,
         UCMenuBottomHelp = 1003,
         ModuleSet = 1004,
-        Setting = 1005,
+        Setting = ModuleSet,
         NORMAL = -1,
         DOWNLOAD = -2,
         SHARED = -4,
@@ -86,6 +86,7 @@ namespace Recreation.CommonLibrary.EnumFile
         MyShareAlbums = -110,
         SHARED_ALBUM = -111,
         SHARED_ALIAS_ALBUM = -112,
+        TransferList = -301,
     }
 
     /// <summary>
@@ -235,5 +236,22 @@ namespace Recreation.CommonLibrary.EnumFile
         public const int MyAlbum = 1;
 
         public const int SharedAlbum = 2;
+    }
+
+    /// <summary>
+    /// 相册列表的显示类别
+    /// </summary>
+    public enum AlbumDisplayType
+    {
+        NORMAL = Albumtypes.MyAlbum,
+        SHARED = Albumtypes.SharedAlbum,
+    }
+
+    /// <summary>
+    /// 下载请求类型，小写后作为 type 参数
+    /// </summary>
+    public enum DownType
+    {
+        Download = 0,
     }
 }

@@ -1,19 +1,24 @@
+/*
+ * View model of the privacy consent dialog. For the app's own agreement (isClientAgreement) the
+ * consent is recorded in t_ClientAgreement; for the device connection's agreement it is signed
+ * with the privacy service. Agreeing closes the dialog; disagreeing ends the program, which
+ * cannot be used without consent.
+ */
 using Prism.Commands;
 using Recreation.CommonLibrary;
 using Recreation.CommonLibrary.Extend;
 using Recreation.CommonLibrary.Infrastructure;
 using Recreation.CommonLibrary.Model;
 using Recreation.EntitiesLibrary.Setting;
+using Recreation.Service;
 using Recreation.ServiceClientLibrary;
+using Recreation.CustomControlLibrary.Helper;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 
 namespace MemoSpace.ViewModels.Agreement
 {
-    /// <summary>
-    /// 隐私协议签署：同意后记录签署并关闭窗口，不同意则退出应用
-    /// </summary>
     public class PrivacyAgreementWindowViewModel : ViewModelBase
     {
         /// <summary>
@@ -26,75 +31,60 @@ namespace MemoSpace.ViewModels.Agreement
         /// </summary>
         private const long PrivacyStatementType = 10429L;
 
-        /// <summary>
-        /// true：启动时的客户端协议，记录在本机；false：登录后的协议，向云端签署
-        /// </summary>
-        private readonly bool isClient;
+        private readonly bool isClientAgreement;
 
         public DelegateCommand<Window> AgreeCommand { get; private set; }
 
-        public DelegateCommand DisagreeCommand { get; private set; }
+        public DelegateCommand<Window> DisagreeCommand { get; private set; }
 
-        public PrivacyAgreementWindowViewModel(bool _isClient)
+        /// <param name="isClientAgreement">true：应用的协议；false：设备连接的协议</param>
+        public PrivacyAgreementWindowViewModel(bool isClientAgreement)
         {
-            isClient = _isClient;
-            UserAgreementUrl = string.Format("{0}?code={1}&language={2}&branchid={3}", HttpHelper.ReturnUserAgreementUrl(), "CN", "zh_cn", 0);
-            PrivacyStatementUrl = string.Format("{0}?code={1}&language={2}&branchid={3}", HttpHelper.ReturnPrivacyAgreementUrl(), "CN", "zh_cn", 0);
+            this.isClientAgreement = isClientAgreement;
+            UserAgreementUrl = HttpHelper.ReturnUserAgreementUrl();
+            PrivacyStatementUrl = HttpHelper.ReturnPrivacyAgreementUrl();
             AgreeCommand = new DelegateCommand<Window>(Agree);
-            DisagreeCommand = new DelegateCommand(Disagree);
+            DisagreeCommand = new DelegateCommand<Window>(Disagree);
         }
 
-        private void Agree(Window win)
+        private void Agree(Window window)
         {
-            if (isClient)
+            long signTime = DateTime.Now.ConvertDateTimeToInt();
+            if (isClientAgreement)
             {
-                App.ClientAgreementService.UpdateInfo(new ClientAgreementEntity()
+                new ClientAgreementService().UpdateInfo(new ClientAgreementEntity
                 {
                     UserAgreementUrl = UserAgreementUrl,
                     PrivacyAgreementUrl = PrivacyStatementUrl,
-                    ClientSignTime = DateTime.Now.ConvertDateTimeToInt(),
-                    IsAgree = true
+                    ClientSignTime = signTime,
+                    IsAgree = true,
                 });
             }
             else
             {
-                SignAgreement();
-            }
-            win?.Close();
-        }
-
-        private void Disagree()
-        {
-            SystemHelper.KillPro(string.Empty, "privacy agreement window:disagree");
-        }
-
-        /// <summary>
-        /// 向云端签署用户协议和隐私声明
-        /// </summary>
-        internal static void SignAgreement()
-        {
-            long signTime = DateTime.Now.ConvertDateTimeToInt();
-            SignAgreementRequest request = new SignAgreementRequest()
-            {
-                SignInfo = new List<SignatureInfo>()
+                SignAgreementResponse response = PrivacyService.Instance.PostSignAgreement(new SignAgreementRequest
                 {
-                    new SignatureInfo() { AgrType = UserAgreementType, Country = "CN", Language = "zh_cn", IsAgree = true, ClientSignTime = signTime },
-                    new SignatureInfo() { AgrType = PrivacyStatementType, Country = "CN", Language = "zh_cn", IsAgree = true, ClientSignTime = signTime }
-                },
-                ClientVersion = App.VersionNumber
-            };
-            try
-            {
-                var response = PrivacyService.Instance.PostSignAgreement(request);
+                    SignInfo = new List<SignatureInfo>
+                    {
+                        new SignatureInfo { AgrType = UserAgreementType, Country = "CN", IsAgree = true, ClientSignTime = signTime },
+                        new SignatureInfo { AgrType = PrivacyStatementType, Country = "CN", IsAgree = true, ClientSignTime = signTime },
+                    },
+                    ClientVersion = App.VersionNumber,
+                });
                 if (response == null || response.ErrorCode != 0)
                 {
-                    SystemLogHelper.WriteErrorInfo("sign agreement failed:" + response?.ErrorMessage);
+                    MessageBoxHelper.Show(Application.Current.TryFindResource("TryLater")?.ToString());
+                    return;
                 }
             }
-            catch (Exception ex)
-            {
-                SystemLogHelper.WriteErrorInfo("sign agreement exception:", ex);
-            }
+
+            window?.Close();
+        }
+
+        private void Disagree(Window window)
+        {
+            window?.Close();
+            SystemHelper.KillPro(string.Empty, "privacy agreement:disagree");
         }
     }
 }
