@@ -1,3 +1,4 @@
+using MemoSpace.ViewModels.Agreement;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Navigation;
@@ -12,6 +13,8 @@ namespace MemoSpace.Views.Agreement
         public AgreementChangeWindow()
         {
             InitializeComponent();
+            // 变更后的协议同样向隐私服务签署
+            DataContext = new PrivacyAgreementWindowViewModel(false);
         }
 
         /// <summary>
