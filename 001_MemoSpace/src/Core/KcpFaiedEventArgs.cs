@@ -1,4 +1,5 @@
 using Recreation.CommonLibrary;
+using Recreation.CommonLibrary.P2PCommunication;
 using System;
 namespace MemoSpace.Core
 {

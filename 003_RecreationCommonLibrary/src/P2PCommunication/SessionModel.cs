@@ -56,4 +56,27 @@ namespace Recreation.CommonLibrary.P2PCommunication
     /// <param name="expireTime">倒计时，单位秒</param>
     [UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
     public delegate void SessionExpired(IntPtr session, uint expireTime);
+
+    /// <summary>
+    /// session关闭回调
+    /// </summary>
+    /// <param name="session">已关闭的session</param>
+    [UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    public delegate void SessionClosed(IntPtr session);
+
+    /// <summary>
+    /// 收到对端数据帧的回调
+    /// </summary>
+    /// <param name="session">收到数据的session</param>
+    /// <param name="data">数据帧</param>
+    /// <param name="length">数据帧长度</param>
+    [UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    public delegate void StreamAccepted(IntPtr session, IntPtr data, uint length);
+
+    /// <summary>
+    /// 建立通道的结果回调
+    /// </summary>
+    /// <param name="code">0为成功，否则为错误码(TunnelCreateErrorCode)</param>
+    [UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    public delegate void TunnelCreateResult(int code);
 }

@@ -317,6 +317,7 @@ namespace Recreation.CommonLibrary.SDK
                 catch (Exception ex)
                 {
                     SystemLogHelper.WriteErrorInfo("hlink sdk get hdc info exception:", ex);
+                    count++;
                 }
             } while (count < TRY_COUNT);
 
