@@ -13,14 +13,14 @@
 
 #define STANDIN_LINE 16384
 
-static FILE *standin_open(void)
+static inline FILE *standin_open(void)
 {
     const char *path = getenv("MEMOSPACE_STANDINS");
     return path && path[0] ? fopen(path, "r") : NULL;
 }
 
 /* 1 when the configuration file can be read */
-static int standin_config_exists(void)
+static inline int standin_config_exists(void)
 {
     FILE *f = standin_open();
     if (!f)
@@ -30,7 +30,7 @@ static int standin_config_exists(void)
 }
 
 /* copies the value of key into value ("" when missing); 1 when the key is there */
-static int standin_get(const char *key, char *value, size_t size)
+static inline int standin_get(const char *key, char *value, size_t size)
 {
     char line[STANDIN_LINE];
     size_t n = strlen(key);
@@ -42,10 +42,12 @@ static int standin_get(const char *key, char *value, size_t size)
     while (!found && fgets(line, sizeof line, f)) {
         if (strncmp(line, key, n) != 0 || line[n] != '=')
             continue;
-        char *v = line + n + 1;
-        v[strcspn(v, "\r\n")] = '\0';
-        strncpy(value, v, size - 1);
-        value[size - 1] = '\0';
+        const char *v = line + n + 1;
+        size_t len = strcspn(v, "\r\n");
+        if (len >= size)
+            len = size - 1;
+        memcpy(value, v, len);
+        value[len] = '\0';
         found = 1;
     }
     fclose(f);

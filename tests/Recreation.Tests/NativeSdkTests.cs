@@ -1,9 +1,13 @@
+using DeviceStandIn;
+using MemoSpace.Core;
 using Newtonsoft.Json;
 using Recreation.CommonLibrary;
 using Recreation.CommonLibrary.EnumFile;
 using Recreation.CommonLibrary.Infrastructure;
+using Recreation.CommonLibrary.P2PCommunication;
 using Recreation.CommonLibrary.SDK;
 using Recreation.EntitiesLibrary.Transmit;
+using Recreation.ServiceClientLibrary;
 using SyncStandIn;
 using System;
 using System.Buffers.Binary;
@@ -12,9 +16,12 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -22,9 +29,10 @@ namespace Recreation.Tests
 {
     /// <summary>
     /// The jobs that run on the maker's native SDKs and the sync program, through the 003 wrappers
-    /// as the app calls them, against the stand-ins in stubs/native and stubs/sync.
+    /// as the app calls them, against the stand-ins in stubs/native, stubs/sync and stubs/device
+    /// (in the collection of the other tests that set CommonContext).
     /// </summary>
-    [Collection("Native")]
+    [Collection("Database")]
     public class NativeSdkTests
     {
         private const string SyncPipe = @"\\.\pipe\MemoSpaceSyncPipe";
@@ -46,6 +54,20 @@ namespace Recreation.Tests
         {
             Directory.CreateDirectory(TestEnvironment.Root);
             File.WriteAllLines(ConfigFile, lines);
+        }
+
+        /// <summary>
+        /// Starts the device stand-in on a free port over a new folder.
+        /// </summary>
+        private static DeviceServer StartDevice(out string folder)
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            folder = Path.Combine(TestEnvironment.Root, "device-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return new DeviceServer(folder, port).Start();
         }
 
         [Fact]
@@ -114,6 +136,61 @@ namespace Recreation.Tests
             info = HilinkSDK.Instance.GetHdcConnectInfo("dev-2", out requestCode);
             Assert.True(string.IsNullOrEmpty(info.MatchId));
             Assert.NotEqual(RequestCode.Success, requestCode);
+        }
+
+        [Fact]
+        public void RequestsThroughTheP2PTunnelReachTheDeviceAndComeBack()
+        {
+            using (DeviceServer device = StartDevice(out string folder))
+            {
+                string page = "<html>" + new string('x', 20000) + "</html>";
+                Directory.CreateDirectory(Path.Combine(folder, "html"));
+                File.WriteAllText(Path.Combine(folder, "html", "copyright.html"), page);
+                CommonContext.Current.HDCConnectInfo = new HDCConnectInfoModel { HDCDevId = "dev-1", HttpUrl = device.Url, DataHttpUrl = device.Url, Session = device.Session, Token = device.Token, DataSession = device.DataSession, DataToken = device.DataToken };
+
+                KcpServer.Instance.Start(ReqMode.BY_HDC);
+                for (int i = 0; i < 100 && KcpServer.Instance.Status != KcpStatus.Connected; i++)
+                {
+                    Thread.Sleep(100);
+                }
+
+                CommonContext.Current.CommunicationType = CommunicationType.RemoteInternet;
+                try
+                {
+                    Assert.Equal(KcpStatus.Connected, KcpServer.Instance.Status);
+                    Assert.NotEqual(device.Url, CommonContext.Current.LocalHttpUrl);
+                    bool expired = false;
+                    Assert.True(HDCService.HeartBeat(device.Token, device.Session, new List<string>(), ref expired));
+                    using (StreamReader reader = new StreamReader(DownHDCService.Instance.HDCDownLoadAgreement().Data.GetResponseStream()))
+                    {
+                        Assert.Equal(page, reader.ReadToEnd());
+                    }
+
+                    Assert.True(KcpServer.Instance.CheckSessionAccess());
+                }
+                finally
+                {
+                    CommonContext.Current.CommunicationType = CommunicationType.LocalNetwork;
+                    KcpServer.Instance.Stop();
+                }
+            }
+        }
+
+        [Fact]
+        public void AppUpdateIsOfferedForAnOlderVersionOnly()
+        {
+            using (DeviceServer device = StartDevice(out string folder))
+            {
+                File.WriteAllText(Path.Combine(folder, "versions.json"), "{\"GetAppUpdateVersion\":{\"updateVersion\":\"11.2.0.100\",\"updateSize\":2048,\"updateDetails\":\"修复问题\",\"updatePath\":\"" + device.Url + "update/MemoSpaceSetup.exe\"}}");
+                WriteConfig("update.url=" + device.Url, "update.version=11.1.9.303");
+
+                Assert.True(UpGradeSDK.Instance.GetUpGrade());
+                UpdateAppInfo offer = UpGradeSDK.Instance.NewAppInfo;
+                Assert.Equal(("11.2.0.100", 2048L, "修复问题", device.Url + "update/MemoSpaceSetup.exe"), (offer.VersionName, offer.Size, offer.NewFeatures, offer.DownUrl));
+
+                WriteConfig("update.url=" + device.Url, "update.version=11.2.0.100");
+                Assert.False(UpGradeSDK.Instance.GetUpGrade());
+            }
         }
 
         [Fact]
