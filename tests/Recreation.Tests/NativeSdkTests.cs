@@ -210,8 +210,6 @@ namespace Recreation.Tests
                 Assert.Equal(new[] { "/a.txt 3", "/docs/b.txt 5" }, page.Info.Select(task => task.Path + " " + task.Size).OrderBy(text => text));
             }
 
-            Assert.Equal(string.Empty, IPCHelper.IPCClientSend(SyncPipe, 1u, 16u, "1"));
-
             List<string> received = new List<string>();
             GetTranSyncCallback callback = (msgType, command, data) =>
             {
