@@ -32,8 +32,8 @@ namespace Recreation.CommonLibrary
     /// </summary>
     public enum OpCode
     {
-        ConfigChanged = 13,
-        NetworkOfflineFromUiToSyncDisk = 14,
+        NetworkOfflineFromUiToSyncDisk = 13,
+        ConfigChanged = 15,
     }
 
     public class CommandHelper
@@ -44,7 +44,7 @@ namespace Recreation.CommonLibrary
         public enum CommonCmd
         {
             NotifyNetworkOffline = OpCode.NetworkOfflineFromUiToSyncDisk,
-            NotifyNetworkOnlineSync = 15,
+            NotifyNetworkOnlineSync = 14,
         }
     }
 

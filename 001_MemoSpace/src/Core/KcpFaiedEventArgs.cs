@@ -1,5 +1,4 @@
 using Recreation.CommonLibrary;
-using Recreation.CommonLibrary.P2PCommunication;
 using System;
 namespace MemoSpace.Core
 {
