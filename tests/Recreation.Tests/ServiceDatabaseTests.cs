@@ -180,6 +180,48 @@ namespace Recreation.Tests
         }
 
         [Fact]
+        public void NamedParametersBindByNameWhateverTheirCaseOrPrefix()
+        {
+            NewBusinessDb();
+
+            Assert.Equal(1, SQLiteDBHelper.ExecuteSql("insert into t_HDCData(IsStart,DevId,Status,DeviceSN) values (@IsStart,@devid,'@x',@DEVID)",
+                new SQLiteParameter("isstart", true), new SQLiteParameter("@DevId", "d1")));
+
+            Dictionary<string, string> row = Assert.Single(SQLiteDBHelper.QueryList("select * from t_HDCData"));
+            Assert.Equal("1", row["IsStart"]);
+            Assert.Equal("d1", row["DevId"]);
+            Assert.Equal("@x", row["Status"]);
+            Assert.Equal("d1", row["DeviceSN"]);
+        }
+
+        [Fact]
+        public void RequestsGoToTheControlOrDataAddressOfTheLinkInUse()
+        {
+            HDCConnectInfoModel saved = CommonContext.Current.HDCConnectInfo;
+            CommonContext.Current.HDCConnectInfo = new HDCConnectInfoModel { HttpUrl = "http://device.test", HttpsUrl = "https://device.test/", DataHttpUrl = "http://device.test:81/", DataHttpsUrl = "https://device.test:444/" };
+            CommonContext.Current.LocalHttpUrl = "http://localhost:7001/";
+            CommonContext.Current.LocalDataUrl = "http://localhost:7002/";
+            try
+            {
+                CommonContext.Current.CommunicationType = CommunicationType.LocalNetwork;
+                Assert.Equal("http://device.test/filesvc/files", HttpHelper.GetApiUrl("filesvc/files"));
+                Assert.Equal("http://device.test:81/download", HttpHelper.GetApiUrl("download", RequestDataType.File));
+                CommonContext.Current.HDCConnectInfo.SafeMode = (int)SafeMode.Safe;
+                Assert.Equal("https://device.test/access/heartBeat", HttpHelper.GetApiUrl("/access/heartBeat", RequestDataType.JSON));
+                Assert.Equal("https://device.test:444/download", HttpHelper.GetApiUrl("download", RequestDataType.StreamData));
+
+                CommonContext.Current.CommunicationType = CommunicationType.RemoteInternet;
+                Assert.Equal("http://localhost:7001/filesvc/files", HttpHelper.GetApiUrl("filesvc/files"));
+                Assert.Equal("http://localhost:7002/download", HttpHelper.GetApiUrl("download", RequestDataType.ImagePath));
+            }
+            finally
+            {
+                CommonContext.Current.CommunicationType = CommunicationType.LocalNetwork;
+                CommonContext.Current.HDCConnectInfo = saved;
+            }
+        }
+
+        [Fact]
         public void TheEncryptedDatabaseOpensAgainWithItsStoredKeyOnly()
         {
             string folder = NewBusinessDb();

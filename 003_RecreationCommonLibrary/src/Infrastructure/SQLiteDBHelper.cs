@@ -3,8 +3,9 @@
  * database of the current account and device (in SystemSetting.FileDefaultPath), SQLiteDbHelperThis
  * for MemoManage.db in DBAppSettingPath. A database is opened on first use and again when its path
  * changes or the pool was released. Parameters are bound by position as text: "@name" parameters
- * in the order of their first appearance in the SQL (names match without regard to case or to the
- * leading @), "?" parameters in the order given.
+ * in the order SQLite numbers them (first appearance of each spelling), each given the value of the
+ * parameter of that name without regard to case or to the leading @; "?" parameters in the order
+ * given.
  */
 using System;
 using System.Collections;
@@ -237,7 +238,7 @@ namespace Recreation.CommonLibrary.Infrastructure
                     }
 
                     string name = sql.Substring(start, i - start);
-                    if (!names.Contains(name, StringComparer.OrdinalIgnoreCase))
+                    if (!names.Contains(name))
                     {
                         names.Add(name);
                     }
