@@ -12,8 +12,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -26,7 +24,7 @@ namespace Recreation.Tests
     [Collection("Database")]
     public class DeviceTests : IDisposable
     {
-        private readonly string folder = Path.Combine(TestEnvironment.Root, "device-" + Guid.NewGuid().ToString("N"));
+        private readonly string folder;
 
         private readonly DeviceServer device;
 
@@ -34,11 +32,7 @@ namespace Recreation.Tests
 
         public DeviceTests()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            device = new DeviceServer(folder, port).Start();
+            device = TestEnvironment.StartDevice(out folder);
             CommonContext.Current.CommunicationType = CommunicationType.LocalNetwork;
             CommonContext.Current.HDCConnectInfo = new HDCConnectInfoModel { HttpUrl = device.Url, DataHttpUrl = device.Url, Session = device.Session, Token = device.Token, DataSession = device.DataSession, DataToken = device.DataToken };
             Directory.CreateDirectory(CommonContext.CommonPathItem.DBAppSettingPath);

@@ -16,8 +16,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
@@ -54,20 +52,6 @@ namespace Recreation.Tests
         {
             Directory.CreateDirectory(TestEnvironment.Root);
             File.WriteAllLines(ConfigFile, lines);
-        }
-
-        /// <summary>
-        /// Starts the device stand-in on a free port over a new folder.
-        /// </summary>
-        private static DeviceServer StartDevice(out string folder)
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            folder = Path.Combine(TestEnvironment.Root, "device-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            return new DeviceServer(folder, port).Start();
         }
 
         [Fact]
@@ -141,7 +125,7 @@ namespace Recreation.Tests
         [Fact]
         public void RequestsThroughTheP2PTunnelReachTheDeviceAndComeBack()
         {
-            using (DeviceServer device = StartDevice(out string folder))
+            using (DeviceServer device = TestEnvironment.StartDevice(out string folder))
             {
                 string page = "<html>" + new string('x', 20000) + "</html>";
                 Directory.CreateDirectory(Path.Combine(folder, "html"));
@@ -179,7 +163,7 @@ namespace Recreation.Tests
         [Fact]
         public void AppUpdateIsOfferedForAnOlderVersionOnly()
         {
-            using (DeviceServer device = StartDevice(out string folder))
+            using (DeviceServer device = TestEnvironment.StartDevice(out string folder))
             {
                 File.WriteAllText(Path.Combine(folder, "versions.json"), "{\"GetAppUpdateVersion\":{\"updateVersion\":\"11.2.0.100\",\"updateSize\":2048,\"updateDetails\":\"修复问题\",\"updatePath\":\"" + device.Url + "update/MemoSpaceSetup.exe\"}}");
                 WriteConfig("update.url=" + device.Url, "update.version=11.1.9.303");

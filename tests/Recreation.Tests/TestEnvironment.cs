@@ -1,12 +1,16 @@
+using DeviceStandIn;
 using Recreation.CommonLibrary;
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 
 namespace Recreation.Tests
 {
     /// <summary>
-    /// Points the program's data folder at a fresh temporary folder before any test runs.
+    /// Points the program's data folder at a fresh temporary folder before any test runs, and
+    /// starts device stand-ins for the tests.
     /// </summary>
     internal static class TestEnvironment
     {
@@ -18,6 +22,20 @@ namespace Recreation.Tests
             Root = Path.Combine(Path.GetTempPath(), "memospace-tests-" + Guid.NewGuid().ToString("N"));
             CommonContext.CommonPathItem.ProgramDataPath = Path.Combine(Root, "ProgramData");
             CommonContext.CommonPathItem.LocalUserPath = Path.Combine(Root, "LocalUser");
+        }
+
+        /// <summary>
+        /// Starts the device stand-in on a free port over a new folder.
+        /// </summary>
+        public static DeviceServer StartDevice(out string folder)
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            folder = Path.Combine(Root, "device-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return new DeviceServer(folder, port).Start();
         }
     }
 }
