@@ -191,14 +191,14 @@ namespace DeviceStandIn
         }
 
         /// <summary>
-        /// 升级信息：versions.json 中的版本高于传入版本时 code 0，否则 1(已是最新)
+        /// 升级信息：versions.json 中的版本高于传入版本(或传入版本无法解析，如设置表默认的 0)时 code 0，否则 1(已是最新)
         /// </summary>
         private object UpdateInfo(string method, string version)
         {
             JsonNode offer = ReadJson("versions.json")?[method];
             Version current;
             Version offered;
-            if (offer != null && Version.TryParse(version, out current) && Version.TryParse((string)offer["updateVersion"], out offered) && offered > current)
+            if (offer != null && Version.TryParse((string)offer["updateVersion"], out offered) && (!Version.TryParse(version, out current) || offered > current))
             {
                 return new { code = 0, des = "update available", data = offer.DeepClone() };
             }

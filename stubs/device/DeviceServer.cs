@@ -14,7 +14,9 @@
  *   privacy.json         {latestVersion, signed:{agrType: version}}
  *   versions.json        {GetAppUpdateVersion|GetHDCUpdateVersion: {updateVersion, updateSize,
  *                        updateDetails, updatePath}}
- * Device paths need the session cookie (ID=) and token of either pair, else 401. Requests must
+ *   update/              the update packages (GET /update/<name>)
+ * Device paths need the session cookie (ID=) and token of either pair, else 401; the cloud paths
+ * (agreements, update versions and packages) need none. Requests must
  * name 127.0.0.1 or localhost (any port) as their Host, so a tunnel may forward them unchanged.
  */
 using System;
@@ -174,6 +176,11 @@ namespace DeviceStandIn
                 case "/update/GetAppUpdateVersion":
                 case "/update/GetHDCUpdateVersion":
                     return UpdateInfo(path.Substring("/update/".Length), query["version"]);
+            }
+
+            if (path.StartsWith("/update/"))
+            {
+                return SendFile(request, response, Path.Combine(folder, path.TrimStart('/')));
             }
 
             if (!Authorized(request))
@@ -566,7 +573,7 @@ namespace DeviceStandIn
         #region device
 
         /// <summary>
-        /// 用量：空间内文件加上其回收站中的项
+        /// 用量：空间内文件加上其回收站中的项；总容量为所在磁盘的大小
         /// </summary>
         private object Usage()
         {
@@ -577,6 +584,7 @@ namespace DeviceStandIn
                 userUsage = Size(Path.Combine(folder, "personal")) + bin.Where(item => item.Space == "personal").Sum(item => item.Size),
                 membersUsage = Size(Path.Combine(folder, "members")),
                 publicUsage = Size(Path.Combine(folder, "public")) + bin.Where(item => item.Space == "public").Sum(item => item.Size),
+                totalSize = new DriveInfo(folder).TotalSize,
             };
         }
 

@@ -17,6 +17,11 @@ namespace Recreation.EntitiesLibrary.Device
         /// 已用总量
         /// </summary>
         public long UsedSize { get; set; }
+
+        /// <summary>
+        /// 设备总容量
+        /// </summary>
+        public long TotalSize { get; set; }
     }
 
     /// <summary>
