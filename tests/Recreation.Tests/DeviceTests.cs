@@ -206,6 +206,32 @@ namespace Recreation.Tests
             Assert.All(privacy.PostQueryAgreement(query).SignInfo, item => Assert.True(item.NeedSign));
         }
 
+        /// <summary>
+        /// A UI thread's context: what is posted to it waits while the thread is blocked in a call.
+        /// </summary>
+        private sealed class BlockedUiContext : System.Threading.SynchronizationContext
+        {
+            public override void Post(System.Threading.SendOrPostCallback d, object state)
+            {
+            }
+        }
+
+        [Fact]
+        public void PrivacyPostCalledOnTheUiThreadCompletes()
+        {
+            QueryAgreementRequest query = new QueryAgreementRequest { AgrInfo = new List<ConsumerAgreementQueryCondition> { new ConsumerAgreementQueryCondition { AgrType = 930, Country = "CN" } } };
+            QueryAgreementResponse answer = null;
+            System.Threading.Thread ui = new System.Threading.Thread(() =>
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(new BlockedUiContext());
+                answer = PrivacyService.Instance.PostQueryAgreement(query);
+            }) { IsBackground = true };
+            ui.Start();
+
+            Assert.True(ui.Join(TimeSpan.FromSeconds(20)));
+            Assert.True(answer.SignInfo.Single().NeedSign);
+        }
+
         [Fact]
         public async Task DeviceUpdateIsOfferedForAnOlderVersionOnly()
         {

@@ -119,6 +119,7 @@ namespace Recreation.Tests
 
             info = HilinkSDK.Instance.GetHdcConnectInfo("dev-2", out requestCode);
             Assert.True(string.IsNullOrEmpty(info.MatchId));
+            Assert.NotEqual(0, info.Code);
             Assert.NotEqual(RequestCode.Success, requestCode);
         }
 

@@ -9,7 +9,7 @@ using Recreation.CommonLibrary.EnumFile;
 namespace MemoSpace.Events
 {
     /// <summary>
-    /// 菜单选择方式：Selected 选中并导航，Cache/ClearSelected 只记下选中项
+    /// 菜单选择方式：Selected 选中并导航，Cache/ClearSelected 只记下选中项（按Id报告导航结果时）
     /// </summary>
     public enum SelectedMenuOperate
     {
@@ -44,6 +44,7 @@ namespace MemoSpace.Events
         {
             MenuId = menuId;
             Type = type;
+            Operate = SelectedMenuOperate.Cache;
         }
 
         public MenuType MenuType { get; private set; }

@@ -103,6 +103,7 @@ namespace MemoSpace.Helpers
                 ProductName = info.ProductName,
                 DeviceSN = info.DeviceSN,
                 Deviceid = info.Deviceid,
+                Deviceid_SHA = info.Deviceid_SHA,
                 DeviceName = info.DeviceName,
                 DeviceStatus = info.DeviceStatus,
                 Role = info.Role,

@@ -40,6 +40,13 @@ namespace MemoSpace.ViewModels
         private const int MAX_KCP_RETRY_COUNT = 3;
         private int kcpRetryCount = 0;
 
+        /// <summary>
+        /// 隐私协议查询失败时待重试连接的设备
+        /// </summary>
+        private HdcDeviceInfo retryDevice;
+
+        private PushHdcConnectInfo retryHdcInfo;
+
         private const string InitErroCode = "90001";
         private LoadStatus status;
         /// <summary>
@@ -148,7 +155,10 @@ namespace MemoSpace.ViewModels
             Status = LoadStatus.Loading;
             Task.Run(() =>
             {
-                QuerySignPrivacy();
+                if (QuerySignPrivacy())
+                {
+                    ConnectDevice(retryHdcInfo, retryDevice);
+                }
             });
         }
 
@@ -531,10 +541,21 @@ namespace MemoSpace.ViewModels
             }
 
             //隐私协议状态判断，是否继续往下走
+            retryHdcInfo = hdcInfo;
+            retryDevice = info;
             if (!JudgeClientAgreement(hdcInfo))
             {
                 return;
             }
+
+            ConnectDevice(hdcInfo, info);
+        }
+
+        /// <summary>
+        /// 隐私协议查询成功后继续连接设备（首次查询或重试后）
+        /// </summary>
+        private void ConnectDevice(PushHdcConnectInfo hdcInfo, HdcDeviceInfo info)
+        {
 
             
 

@@ -123,6 +123,7 @@ namespace MemoSpace.ViewModels
             eventAggregator.GetEvent<StopCheckUpdateEvent>().Subscribe(StopCheckUpdate);
             eventAggregator.GetEvent<RefreshCheckUpdateTimeEvent>().Subscribe(RefreshCheckUpdateTime);
             eventAggregator.GetEvent<SyncIsStartEvent>().Subscribe(OnSyncIsStartEvent);
+            eventAggregator.GetEvent<UpdateSyncIsSuccessEvent>().Subscribe(OnUpdateSyncIsSuccess, ThreadOption.UIThread);
             eventAggregator.GetEvent<WizardFinishedEvent>().Subscribe(OnWizardFinished);
         }
 
@@ -393,6 +394,15 @@ namespace MemoSpace.ViewModels
         private void OnSyncIsStartEvent(bool isStartSyncExe)
         {
             this.isStartSyncExe = isStartSyncExe;
+        }
+
+        /// <summary>
+        /// 同步路径迁移结束：恢复同步进程（下次检查时按保存的路径启动）并提示结果
+        /// </summary>
+        private void OnUpdateSyncIsSuccess(Tuple<bool, SettingFunctionType> result)
+        {
+            eventAggregator.GetEvent<SyncIsStartEvent>().Publish(true);
+            Recreation.CustomControlLibrary.Helper.MessageBoxHelper.Show(Application.Current.Resources[result.Item1 ? "FileMoveSuccessTip" : "FileMoveFailTip"].ToString());
         }
 
         /// <summary>

@@ -247,7 +247,7 @@ namespace Recreation.CommonLibrary.Infrastructure
             {
                 byte[] body = Encoding.UTF8.GetBytes(json);
                 request.ContentType = "application/json;charset=UTF-8";
-                using (Stream stream = await request.GetRequestStreamAsync())
+                using (Stream stream = await request.GetRequestStreamAsync().ConfigureAwait(false))
                 {
                     stream.Write(body, 0, body.Length);
                 }
@@ -256,7 +256,7 @@ namespace Recreation.CommonLibrary.Infrastructure
             HttpWebResponse response;
             try
             {
-                response = (HttpWebResponse)await request.GetResponseAsync();
+                response = (HttpWebResponse)await request.GetResponseAsync().ConfigureAwait(false);
             }
             catch (WebException ex) when (ex.Response is HttpWebResponse)
             {

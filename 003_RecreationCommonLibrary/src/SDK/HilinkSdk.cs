@@ -285,14 +285,13 @@ namespace Recreation.CommonLibrary.SDK
         {
             requestCode = RequestCode.Unknown;
 
-            deviceInfoManualEvent.Reset();
-
             var count = 0;
 
             do
             {
                 try
                 {
+                    deviceInfoManualEvent.Reset();
                     hdcDeviceInfo = new PushHdcConnectInfo();
 
                     DllHilinkSvcImportCore.GetHdcConnectInfoByCallback(devId, this.hdcResetEventCallback);

@@ -135,6 +135,18 @@ namespace MemoSpace.ViewModels.Navigat
                 queryString.Add("SelectedItemDevice", SelectedItemInfo);
                 regionManager.RequestNavigate("MainRightContentRegion", "UCCheckView", queryString);
                 eventAggregator.GetEvent<ToggleDeviceChangedEvent>().Publish(SelectedItemInfo);
+                //记为账号绑定的设备，重启后连接该设备
+                ThisSettingService.UpdateInfo(new Recreation.EntitiesLibrary.Setting.ThisSettingServiceEntify
+                {
+                    IsStart = true,
+                    DeviceStatus = SelectedItemInfo.DeviceStatus,
+                    DevId = SelectedItemInfo.Deviceid_SHA,
+                    DeviceSN = SelectedItemInfo.DeviceSN,
+                    FilePath = System.IO.Path.Combine(CommonContext.CommonPathItem.DBServicePath, CommonContext.Current.UserInfo.Account, SelectedItemInfo.DeviceSN),
+                    Name = CommonContext.Current.UserInfo.Account,
+                    SyncDoor = DPAPIHelper.RandomNumberKey()
+                });
+                CommonFunHelper.RestartApp(true);
                 (objs[1] as Views.Navigat.UCListDevice).Close();
             }
             catch (Exception ex)

@@ -26,6 +26,7 @@ namespace MemoSpace.ViewModels.Navigat
         {
             this.regionManager = _regionManager;
             this.eventAggregator = _eventAggregator;
+            MainContext.Current.PropertyChanged += OnMainContextChanged;
             GetUseDiskData();
             ShowDeviceViewCommand = new DelegateCommand(ShowDeviceView);
             SettingCommand = new DelegateCommand(Setting);
@@ -197,6 +198,20 @@ namespace MemoSpace.ViewModels.Navigat
                 this.SelfUsedWidth = newDevice.Capacity_PersonSize / (newDevice.Capacity_Total * size) * width;
                 this.OtherUsedWidth = newDevice.Capacity_OtherSize / (newDevice.Capacity_Total * size) * width;
             }
+        }
+        /// <summary>
+        /// 设备用量更新：显示已用/总容量及自己与其他空间的占比
+        /// </summary>
+        private void OnMainContextChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            var info = MainContext.Current.DeviceInfo;
+            if (e.PropertyName != nameof(MainContext.DeviceInfo) || info == null || info.TotalSize <= 0)
+            {
+                return;
+            }
+            this.UsedSize = MemoSpace.Helpers.SizeConversionHelper.ByteConversionGBMBKB(info.UsedSize);
+            this.TotalSize = MemoSpace.Helpers.SizeConversionHelper.ByteConversionGBMBKB(info.TotalSize);
+            OnCurrentDeviceChanged(new Device { Capacity_Total = info.TotalSize / size, Capacity_PersonSize = info.UserUsage, Capacity_OtherSize = info.UsedSize - info.UserUsage }, null);
         }
         private void GetUseDiskData()
         {

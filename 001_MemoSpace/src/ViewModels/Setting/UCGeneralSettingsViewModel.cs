@@ -29,7 +29,7 @@ namespace MemoSpace.ViewModels.Setting
         private bool hasautoboot = false;
         private bool isDefaultPath;
         private bool isAutoDetectUpdate;
-        private string appName = System.Diagnostics.Process.GetCurrentProcess().MainModule.ModuleName;
+        private string appName = "MemoSpace";
         private ISettingService settingService;
         // 文件存储路径
         public string FileDownloadPath
