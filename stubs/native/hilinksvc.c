@@ -8,16 +8,23 @@
  *                    connect.dataHttpUrl, connect.dataHttpsUrl (the device stand-in on
  *                    127.0.0.1), with connect.session, connect.token, connect.dataSession,
  *                    connect.dataToken, connect.user, connect.safeMode
- * Results come through the callbacks, on the stand-in's own threads. It has no device events to
- * deliver, so RegisterHdcEvtCallback only accepts the registration.
+ *   event.<n>        a device event, n = 1, 2, ...: "<serviceId> <JSON message>"; while the
+ *                    service runs, each distinct event is delivered once, hex-encoded, to the
+ *                    callback registered for serviceId (with its notifyType), when there is one.
+ *                    The app reads {"devId", "services":[{"sid", "data"}]} for fileChange,
+ *                    diskChange, repairModeSwitch, format and restore, and {"devId", "status", ...}
+ *                    for deviceStatus, deviceDeleted and the home device/member removals
+ * Results and events come through the callbacks, on the stand-in's own threads.
  */
 #include <pthread.h>
 #include <stdint.h>
+#include <unistd.h>
 #include "standin.h"
 
 #define OK 0
 #define FAIL (-1)
 #define NO_CONNECT_INFO 1
+#define MAX_REGISTRATIONS 32
 
 typedef int (*hdcs_callback)(const char *json);
 typedef int (*hdc_event_callback)(const char *notifyType, const char *sid, const char *msgr);
@@ -37,7 +44,19 @@ typedef struct {
     char devId[128];
 } Request;
 
+typedef struct {
+    char notifyType[64];
+    char serviceId[64];
+    hdc_event_callback callback;
+} Registration;
+
 static int started;
+static Registration registrations[MAX_REGISTRATIONS];
+static int registrationCount;
+static char **delivered;
+static size_t deliveredCount;
+static int delivering;
+static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 
 static void start(void *(*run)(void *), void *callback, const char *devId)
 {
@@ -117,6 +136,53 @@ static void *connect_info(void *arg)
     return NULL;
 }
 
+/* 1 when the event was delivered before, else records it */
+static int was_delivered(const char *event)
+{
+    for (size_t i = 0; i < deliveredCount; i++)
+        if (strcmp(delivered[i], event) == 0)
+            return 1;
+    delivered = realloc(delivered, (deliveredCount + 1) * sizeof *delivered);
+    delivered[deliveredCount++] = strdup(event);
+    return 0;
+}
+
+/* delivers the configured events to the registered callbacks, as the device pushes them */
+static void *deliver_events(void *arg)
+{
+    char key[32], notifyType[64];
+    char *event = malloc(STANDIN_LINE), *hex = malloc(STANDIN_LINE * 2 + 1);
+    (void)arg;
+    for (;;) {
+        for (int n = 1; started; n++) {
+            hdc_event_callback callback = NULL;
+            snprintf(key, sizeof key, "event.%d", n);
+            if (!standin_get(key, event, STANDIN_LINE))
+                break;
+            size_t idLength = strcspn(event, " ");
+            const char *json = event + idLength + strspn(event + idLength, " ");
+            pthread_mutex_lock(&lock);
+            for (int i = 0; i < registrationCount; i++) {
+                if (strlen(registrations[i].serviceId) == idLength && strncmp(registrations[i].serviceId, event, idLength) == 0) {
+                    callback = registrations[i].callback;
+                    strcpy(notifyType, registrations[i].notifyType);
+                }
+            }
+            if (callback && was_delivered(event))
+                callback = NULL;
+            pthread_mutex_unlock(&lock);
+            if (!callback)
+                continue;
+            for (size_t i = 0; json[i]; i++)
+                sprintf(hex + i * 2, "%02x", (unsigned char)json[i]);
+            event[idLength] = '\0';
+            callback(notifyType, event, hex);
+        }
+        usleep(100000);
+    }
+    return NULL;
+}
+
 int PcHilinkSvcStart(void)
 {
     if (!standin_config_exists())
@@ -149,8 +215,28 @@ int GetHdcConnectInfoByCallback(const char *devId, hdc_event_callback callback)
 
 int RegisterHdcEvtCallback(const char *notifyType, const char *serviceId, hdc_event_callback callback)
 {
-    (void)notifyType;
-    return serviceId && callback ? OK : FAIL;
+    int i;
+    pthread_t thread;
+    if (!notifyType || !serviceId || !callback || strlen(notifyType) >= 64 || strlen(serviceId) >= 64)
+        return FAIL;
+    pthread_mutex_lock(&lock);
+    for (i = 0; i < registrationCount && strcmp(registrations[i].serviceId, serviceId) != 0; i++)
+        ;
+    if (i == MAX_REGISTRATIONS) {
+        pthread_mutex_unlock(&lock);
+        return FAIL;
+    }
+    strcpy(registrations[i].notifyType, notifyType);
+    strcpy(registrations[i].serviceId, serviceId);
+    registrations[i].callback = callback;
+    if (i == registrationCount)
+        registrationCount++;
+    if (!delivering && pthread_create(&thread, NULL, deliver_events, NULL) == 0) {
+        pthread_detach(thread);
+        delivering = 1;
+    }
+    pthread_mutex_unlock(&lock);
+    return OK;
 }
 
 int TriggerHdcUploadLog(HdcUploadLogInfo *info)
