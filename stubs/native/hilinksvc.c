@@ -7,7 +7,8 @@
  *   connect.devId    the device it can connect to, at connect.httpUrl, connect.httpsUrl,
  *                    connect.dataHttpUrl, connect.dataHttpsUrl (the device stand-in on
  *                    127.0.0.1), with connect.session, connect.token, connect.dataSession,
- *                    connect.dataToken, connect.user, connect.safeMode
+ *                    connect.dataToken, connect.user, connect.safeMode; connect.code, when
+ *                    not 0, is the device's refusal instead (8005 powered off, 8011, 8211)
  *   event.<n>        a device event, n = 1, 2, ...: "<serviceId> <JSON message>"; while the
  *                    service runs, each distinct event is delivered once, hex-encoded, to the
  *                    callback registered for serviceId (with its notifyType), when there is one.
@@ -100,11 +101,12 @@ static void *list_devices(void *arg)
 static void *connect_info(void *arg)
 {
     Request *request = arg;
-    char devId[128], safeMode[16], matchId[33] = { 0 };
+    char devId[128], safeMode[16], code[16], matchId[33] = { 0 };
     char json[8192], hex[sizeof json * 2 + 1];
     size_t at;
     standin_get("connect.devId", devId, sizeof devId);
-    if (devId[0] && strcmp(devId, request->devId) == 0) {
+    standin_get("connect.code", code, sizeof code);
+    if (devId[0] && strcmp(devId, request->devId) == 0 && atoi(code) == 0) {
         unsigned char random[16] = { 0 };
         FILE *f = fopen("/dev/urandom", "rb");
         if (f) {
@@ -127,7 +129,7 @@ static void *connect_info(void *arg)
         at = add_string(json, at, sizeof json, "user", "connect.user");
         snprintf(json + at, sizeof json - at, "\"tunlId\":\"\",\"status\":0,\"safeMode\":%d,\"diskCode\":0,\"RepairMode\":0,\"sysCode\":0}}", atoi(safeMode));
     } else {
-        snprintf(json, sizeof json, "{\"code\":%d,\"matchId\":\"\"}", NO_CONNECT_INFO);
+        snprintf(json, sizeof json, "{\"code\":%d,\"matchId\":\"\"}", atoi(code) ? atoi(code) : NO_CONNECT_INFO);
     }
     for (size_t i = 0; json[i]; i++)
         sprintf(hex + i * 2, "%02x", (unsigned char)json[i]);
