@@ -1,7 +1,8 @@
 /*
  * Starts the sync engine stand-in (SyncEngine.cs) as the app starts the sync program, with the sync
  * folder in hex: dotnet run --project stubs/sync -- <folder in hex>
- * It serves the pipe MemoSpaceSyncPipe until the app sends the exit message.
+ * It serves the pipe MemoSpaceSyncPipe, and pushes to the app's pipe MemoSpaceSyncTran, until the
+ * app sends the exit message.
  */
 using System;
 using System.Text;

@@ -26,6 +26,12 @@
  *     -> {"Code":"0"}
  *   msgType 3, client exit: the engine stops.
  * Task types: 0 all, 1 unfinished, 2 failed, 3 downloads (none: it fetches nothing).
+ * It pushes to the app's pipe MemoSpaceSyncTran, as a client with the same framing (msgType 1,
+ * command as CommandStaus, text; the reply is read and dropped), one push after another:
+ *   1 InitSuccess, "": once it runs and after each configuration it takes;
+ *   6 full sync status {"MetaSyncStatus":"Done"} once it has gone through its folder, "Failed"
+ *     when the folder is missing (after the start with a folder and after each configuration);
+ *   2 PauseOrCloseSyncTask, "": on the client exit, before it stops.
  */
 using System;
 using System.Collections.Generic;
@@ -47,6 +53,16 @@ namespace SyncStandIn
     {
         public const string PipeName = "MemoSpaceSyncPipe";
 
+        private const string AppPipeName = "MemoSpaceSyncTran";
+
+        private const uint InitSuccess = 1;
+
+        private const uint PauseOrCloseSyncTask = 2;
+
+        private const uint GetFullSynchronizationStatusCommand = 6;
+
+        private const int PushTimeout = 3000;
+
         private const int Unfinished = 1;
 
         private const int Failed = 2;
@@ -54,6 +70,8 @@ namespace SyncStandIn
         private static readonly JsonSerializerOptions Options = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
 
         private readonly object objLock = new object();
+
+        private readonly object pushLock = new object();
 
         private readonly Dictionary<string, SyncTask> tasks = new Dictionary<string, SyncTask>();
 
@@ -71,6 +89,8 @@ namespace SyncStandIn
 
         private Task serveTask;
 
+        private Task pushTask = Task.CompletedTask;
+
         public SyncEngine(string folder)
         {
             this.folder = folder;
@@ -78,12 +98,19 @@ namespace SyncStandIn
 
         public SyncEngine Start()
         {
+            bool scanned;
             lock (objLock)
             {
-                this.Scan();
+                scanned = this.Scan();
             }
 
             this.serveTask = Task.Run(this.Serve);
+            this.Push(InitSuccess, string.Empty);
+            if (this.folder != null)
+            {
+                this.PushFullStatus(scanned);
+            }
+
             return this;
         }
 
@@ -96,6 +123,7 @@ namespace SyncStandIn
         {
             this.stop.Cancel();
             this.serveTask?.Wait();
+            this.pushTask.Wait();
         }
 
         private async Task Serve()
@@ -138,6 +166,10 @@ namespace SyncStandIn
                     writer.Write(body.Length);
                     writer.Write(body);
                     writer.Flush();
+                    if (msgType == 3)
+                    {
+                        this.Push(PauseOrCloseSyncTask, string.Empty).ContinueWith(done => this.stop.Cancel());
+                    }
                 }
                 catch (IOException ex)
                 {
@@ -151,12 +183,6 @@ namespace SyncStandIn
             if (msgType == 2)
             {
                 return this.Configure(data);
-            }
-
-            if (msgType == 3)
-            {
-                this.stop.Cancel();
-                return string.Empty;
             }
 
             if (msgType != 1)
@@ -244,7 +270,9 @@ namespace SyncStandIn
                 if (!string.IsNullOrEmpty(hex))
                 {
                     this.folder = Encoding.UTF8.GetString(Convert.FromHexString(hex));
-                    this.Scan();
+                    bool scanned = this.Scan();
+                    this.Push(InitSuccess, string.Empty);
+                    this.PushFullStatus(scanned);
                     return new JsonObject { ["Code"] = "0" }.ToJsonString();
                 }
             }
@@ -256,12 +284,15 @@ namespace SyncStandIn
             return new JsonObject { ["Code"] = "1" }.ToJsonString();
         }
 
-        private void Scan()
+        /// <summary>
+        /// 扫描同步目录：目录不存在时为 false
+        /// </summary>
+        private bool Scan()
         {
             if (string.IsNullOrEmpty(this.folder) || !Directory.Exists(this.folder))
             {
                 this.tasks.Clear();
-                return;
+                return false;
             }
 
             HashSet<string> files = new HashSet<string>(Directory.EnumerateFiles(this.folder, "*", SearchOption.AllDirectories));
@@ -279,6 +310,52 @@ namespace SyncStandIn
                 }
 
                 Check(file, task);
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// 推送全量同步状态
+        /// </summary>
+        private void PushFullStatus(bool scanned)
+        {
+            this.Push(GetFullSynchronizationStatusCommand, new JsonObject { ["MetaSyncStatus"] = scanned ? "Done" : "Failed" }.ToJsonString());
+        }
+
+        /// <summary>
+        /// 推送给应用，排在之前的推送之后
+        /// </summary>
+        private Task Push(uint command, string data)
+        {
+            lock (this.pushLock)
+            {
+                return this.pushTask = this.pushTask.ContinueWith(done => this.Send(command, data)).Unwrap();
+            }
+        }
+
+        private async Task Send(uint command, string data)
+        {
+            try
+            {
+                using (NamedPipeClientStream pipe = new NamedPipeClientStream(".", AppPipeName, PipeDirection.InOut, PipeOptions.Asynchronous))
+                {
+                    await pipe.ConnectAsync(PushTimeout, this.stop.Token);
+                    byte[] body = Encoding.UTF8.GetBytes(data);
+                    BinaryWriter writer = new BinaryWriter(pipe);
+                    writer.Write(1u);
+                    writer.Write(command);
+                    writer.Write(body.Length);
+                    writer.Write(body);
+                    writer.Flush();
+                    byte[] length = new byte[4];
+                    await pipe.ReadExactlyAsync(length);
+                    await pipe.ReadExactlyAsync(new byte[BitConverter.ToInt32(length)]);
+                }
+            }
+            catch (Exception ex) when (ex is IOException || ex is TimeoutException || ex is OperationCanceledException)
+            {
+                Console.Error.WriteLine("sync push " + command + ": " + ex.Message);
             }
         }
 

@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 
 namespace Recreation.Tests
 {
@@ -16,12 +17,20 @@ namespace Recreation.Tests
     {
         public static string Root { get; private set; }
 
+        [DllImport("libc", CharSet = CharSet.Ansi)]
+        private static extern int setenv(string name, string value, int overwrite);
+
         [ModuleInitializer]
         internal static void Initialize()
         {
             Root = Path.Combine(Path.GetTempPath(), "memospace-tests-" + Guid.NewGuid().ToString("N"));
             CommonContext.CommonPathItem.ProgramDataPath = Path.Combine(Root, "ProgramData");
             CommonContext.CommonPathItem.LocalUserPath = Path.Combine(Root, "LocalUser");
+            // Pipes are Unix sockets in TMPDIR (for .NET and the native stand-ins): this run's own
+            // folder keeps them apart from other test runs on the machine.
+            Directory.CreateDirectory(Root);
+            Environment.SetEnvironmentVariable("TMPDIR", Root);
+            setenv("TMPDIR", Root, 1);
         }
 
         /// <summary>
