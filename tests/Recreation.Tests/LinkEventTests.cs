@@ -3,7 +3,6 @@ using Recreation.CommonLibrary.SDK;
 using System;
 using System.Collections.Concurrent;
 using System.IO;
-using System.Runtime.InteropServices;
 using Xunit;
 
 namespace Recreation.Tests
@@ -16,15 +15,7 @@ namespace Recreation.Tests
     [Collection("Database")]
     public class LinkEventTests
     {
-        private static readonly string ConfigFile = Path.Combine(TestEnvironment.Root, "standins.conf");
-
-        [DllImport("libc", CharSet = CharSet.Ansi)]
-        private static extern int setenv(string name, string value, int overwrite);
-
-        static LinkEventTests()
-        {
-            setenv("MEMOSPACE_STANDINS", ConfigFile, 1);
-        }
+        private static readonly string ConfigFile = TestEnvironment.StandInConfig;
 
         [Fact]
         public void ADiskChangeOfTheDeviceReachesTheRegisteredActionOnce()

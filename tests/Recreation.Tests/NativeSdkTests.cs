@@ -16,7 +16,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -35,15 +34,7 @@ namespace Recreation.Tests
     {
         private const string SyncPipe = @"\\.\pipe\MemoSpaceSyncPipe";
 
-        private static readonly string ConfigFile = Path.Combine(TestEnvironment.Root, "standins.conf");
-
-        [DllImport("libc", CharSet = CharSet.Ansi)]
-        private static extern int setenv(string name, string value, int overwrite);
-
-        static NativeSdkTests()
-        {
-            setenv("MEMOSPACE_STANDINS", ConfigFile, 1);
-        }
+        private static readonly string ConfigFile = TestEnvironment.StandInConfig;
 
         /// <summary>
         /// Writes the stand-ins' configuration (key=value lines).

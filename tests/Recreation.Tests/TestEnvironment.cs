@@ -17,6 +17,11 @@ namespace Recreation.Tests
     {
         public static string Root { get; private set; }
 
+        /// <summary>
+        /// The native stand-ins' configuration file (MEMOSPACE_STANDINS).
+        /// </summary>
+        public static string StandInConfig { get; private set; }
+
         [DllImport("libc", CharSet = CharSet.Ansi)]
         private static extern int setenv(string name, string value, int overwrite);
 
@@ -31,6 +36,8 @@ namespace Recreation.Tests
             Directory.CreateDirectory(Root);
             Environment.SetEnvironmentVariable("TMPDIR", Root);
             setenv("TMPDIR", Root, 1);
+            StandInConfig = Path.Combine(Root, "standins.conf");
+            setenv("MEMOSPACE_STANDINS", StandInConfig, 1);
         }
 
         /// <summary>
