@@ -5,12 +5,15 @@
  * %ProgramData%\MemoSpace\update, where UpgradeDownLoad keeps it under the file name of its URL
  * (MemoSpaceSetup.crdownload there is an unfinished download; the version is not needed to find
  * it), without arguments as the setup is started by hand, and exits: 0 started, 1 no package,
- * 2 it could not be started.
+ * 2 it could not be started. A zip package (the setup program with the app's files in a folder
+ * MemoSpace beside it, as the setup program expects) is unpacked beside it first and its
+ * MemoSpaceSetup.exe is started.
  */
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 
 namespace SoftUpdataApp
@@ -18,6 +21,8 @@ namespace SoftUpdataApp
     public static class Program
     {
         private const string PartialName = "MemoSpaceSetup.crdownload";
+
+        private const string SetupName = "MemoSpaceSetup.exe";
 
         public static int Main(string[] args)
         {
@@ -28,11 +33,24 @@ namespace SoftUpdataApp
                 return 1;
             }
 
+            string setup = package.FullName;
             try
             {
-                Process.Start(new ProcessStartInfo(package.FullName) { UseShellExecute = true, WorkingDirectory = folder });
+                if (string.Equals(package.Extension, ".zip", StringComparison.OrdinalIgnoreCase))
+                {
+                    string unpacked = Path.Combine(folder, Path.GetFileNameWithoutExtension(package.Name));
+                    if (Directory.Exists(unpacked))
+                    {
+                        Directory.Delete(unpacked, true);
+                    }
+
+                    ZipFile.ExtractToDirectory(package.FullName, unpacked);
+                    setup = Path.Combine(unpacked, SetupName);
+                }
+
+                Process.Start(new ProcessStartInfo(setup) { UseShellExecute = true, WorkingDirectory = Path.GetDirectoryName(setup) });
             }
-            catch (Win32Exception)
+            catch (Exception ex) when (ex is Win32Exception || ex is IOException || ex is InvalidDataException)
             {
                 return 2;
             }
