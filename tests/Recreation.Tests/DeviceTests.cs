@@ -3,6 +3,7 @@ using Recreation.CommonLibrary;
 using Recreation.CommonLibrary.EnumFile;
 using Recreation.CommonLibrary.Infrastructure;
 using Recreation.CommonLibrary.Model;
+using Recreation.CommonLibrary.SDK;
 using Recreation.EntitiesLibrary.Files;
 using Recreation.EntitiesLibrary.Setting;
 using Recreation.HDCServiceLibrary;
@@ -242,6 +243,8 @@ namespace Recreation.Tests
             Assert.Equal("2.1.0", offer.Data.UpdateVersion);
             Assert.Equal(1024, offer.Data.UpdateSize);
             Assert.Equal(1, (await SetHDCService.Instance.GetHDCVersionAsync("2.1.0")).Code);
+            // As HDCUpgradeHandler asks with the settings table's default hdcVersion.
+            Assert.Equal("2.1.0", (await SetHDCService.Instance.GetHDCVersionAsync("0")).Data.UpdateVersion);
 
             device.Dispose();
             Assert.Equal(2, (await SetHDCService.Instance.GetHDCVersionAsync("2.0.5")).Code);
@@ -261,6 +264,27 @@ namespace Recreation.Tests
 
             File.Delete(Path.Combine(folder, "html/copyright.html"));
             Assert.Equal(404, DownHDCService.Instance.HDCDownLoadAgreement().Code);
+        }
+
+        [Fact]
+        public void AppUpdatePackageIsDownloadedWithoutADeviceSession()
+        {
+            Directory.CreateDirectory(Path.Combine(folder, "update"));
+            File.WriteAllBytes(Path.Combine(folder, "update", "MemoSpaceSetup.exe"), new byte[] { 77, 90, 1, 2, 3 });
+            string target = Path.Combine(TestEnvironment.Root, "updata-" + Guid.NewGuid().ToString("N"));
+
+            // As AppUpdateInfoViewModel downloads the offer into its folder.
+            Assert.Equal(0, DllUpdateMemospace.UpgradeDownLoad(device.Url + "update/MemoSpaceSetup.exe", target + "\\", "11.2.0.100"));
+            Assert.Equal(new byte[] { 77, 90, 1, 2, 3 }, File.ReadAllBytes(Path.Combine(target, "MemoSpaceSetup.exe")));
+            Assert.False(File.Exists(Path.Combine(target, "MemoSpaceSetup.crdownload")));
+        }
+
+        [Fact]
+        public async Task DeviceInfoReportsTheCapacity()
+        {
+            // As DeviceServer fills MainContext.Current.DeviceInfo.
+            var info = await DeviceHDCService.Instance.DiskBasicDeviceInfo();
+            Assert.True(info.TotalSize > 0);
         }
     }
 }
