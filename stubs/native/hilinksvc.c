@@ -131,8 +131,7 @@ static void *connect_info(void *arg)
     } else {
         snprintf(json, sizeof json, "{\"code\":%d,\"matchId\":\"\"}", atoi(code) ? atoi(code) : NO_CONNECT_INFO);
     }
-    for (size_t i = 0; json[i]; i++)
-        sprintf(hex + i * 2, "%02x", (unsigned char)json[i]);
+    standin_hex(json, hex);
     ((hdc_event_callback)request->callback)("", "startService", hex);
     free(request);
     return NULL;
@@ -175,8 +174,7 @@ static void *deliver_events(void *arg)
             pthread_mutex_unlock(&lock);
             if (!callback)
                 continue;
-            for (size_t i = 0; json[i]; i++)
-                sprintf(hex + i * 2, "%02x", (unsigned char)json[i]);
+            standin_hex(json, hex);
             event[idLength] = '\0';
             callback(notifyType, event, hex);
         }

@@ -54,4 +54,14 @@ static inline int standin_get(const char *key, char *value, size_t size)
     return found;
 }
 
+/* writes text as lowercase hex into hex (room for 2 * strlen(text) + 1), as the SDKs hand JSON
+ * to their callbacks */
+static inline void standin_hex(const char *text, char *hex)
+{
+    size_t i;
+    for (i = 0; text[i]; i++)
+        sprintf(hex + i * 2, "%02x", (unsigned char)text[i]);
+    hex[i * 2] = '\0';
+}
+
 #endif

@@ -195,8 +195,7 @@ int GetUpgradeInfo(upgrade_callback callback)
         at += (size_t)snprintf(json + at, sizeof json - at, "\"size\":%lld}", atoll(value));
     }
     snprintf(json + at, sizeof json - at, "}");
-    for (size_t i = 0; json[i]; i++)
-        sprintf(hex + i * 2, "%02x", (unsigned char)json[i]);
+    standin_hex(json, hex);
     callback(1, hex);
     return OK;
 }
