@@ -1,6 +1,7 @@
 using MemoSpace.Helpers;
 using Recreation.CommonLibrary;
 using Recreation.CommonLibrary.Extend;
+using Recreation.CommonLibrary.Infrastructure;
 using Recreation.CommonLibrary.SDK;
 using Recreation.EntitiesLibrary.Transmit;
 using System;
@@ -12,6 +13,7 @@ using Xunit;
 
 namespace Recreation.Tests
 {
+    [Collection("Database")]
     public class CommonLibraryTests
     {
         [Fact]
@@ -70,6 +72,23 @@ namespace Recreation.Tests
             Assert.Equal("5.00MB", synced.SizeStr);
             Assert.Equal("2026/03/04 - ", synced.CompleteTimeStr);
             Assert.Equal("512B", SizeConversionHelper.ByteConversionGBMBKB(512));
+        }
+
+        [Fact]
+        public void ABatchWithAFailingStatementReportsFailureAndWritesNothing()
+        {
+            DBHelper db = new DBHelper(Path.Combine(TestEnvironment.Root, Guid.NewGuid().ToString("N"), "batch.db"), "batch");
+            Assert.True(db.Exec("create table t(v text)"));
+
+            Assert.False(db.BatchExec(new[] { "insert into t values('a')", "insert into missing values('b')" }));
+            Assert.False(db.BatchExec(new[] { "insert into t values(?)", "insert into missing values(?)" }, new[] { new[] { "a" }, new[] { "b" } }));
+            Assert.Equal("0", db.QueryObject("select count(0) from t", null));
+
+            Assert.True(db.BatchExec(new[] { "insert into t values(?)", "insert into t values(?)" }, new[] { new[] { "a" }, new[] { "b" } }));
+            Assert.Equal("2", db.QueryObject("select count(0) from t", null));
+            // Every statement of the batches was finalized, so the database closes.
+            DBPool.RemoveDB(db);
+            Assert.True(db.Close());
         }
     }
 }

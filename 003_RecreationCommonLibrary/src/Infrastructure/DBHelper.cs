@@ -23,7 +23,7 @@ namespace Recreation.CommonLibrary.Infrastructure
         private static extern int Sqlite3Close(IntPtr db);
 
         [DllImport("sqlite3.dll", EntryPoint = "sqlite3_prepare_v2", CallingConvention = CallingConvention.Cdecl)]
-        private static extern int Sqlite3PrepareV2(IntPtr db, string sql, int sqlLen, out IntPtr ppStmpt, IntPtr pzTail);
+        private static extern int Sqlite3PrepareV2(IntPtr db, [MarshalAs(UnmanagedType.LPUTF8Str)] string sql, int sqlLen, out IntPtr ppStmpt, IntPtr pzTail);
 
         [DllImport("sqlite3.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl, EntryPoint = "sqlite3_step")]
         private static extern int Sqlite3Step(IntPtr stmHandle);
@@ -35,7 +35,7 @@ namespace Recreation.CommonLibrary.Infrastructure
         private static extern int Sqlite3Finalize(IntPtr stmHandle);
 
         [DllImport("sqlite3.dll", EntryPoint = "sqlite3_exec", CallingConvention = CallingConvention.Cdecl)]
-        private static extern int Sqlite3Exec(IntPtr db, string sql, int funcPtr, IntPtr funcParam, string msg);
+        private static extern int Sqlite3Exec(IntPtr db, [MarshalAs(UnmanagedType.LPUTF8Str)] string sql, int funcPtr, IntPtr funcParam, string msg);
 
         [DllImport("sqlite3.dll", EntryPoint = "sqlite3_bind_int", CallingConvention = CallingConvention.Cdecl)]
         private static extern int Sqlite3BindInt(IntPtr stmHandle, int clmIndex, int value);
@@ -147,7 +147,7 @@ namespace Recreation.CommonLibrary.Infrastructure
                 }
             }
             string cmd = flag ? "commit;" : "rollback;";
-            return Sqlite3Exec(db, cmd, 0, IntPtr.Zero, null) == SQLITE_OK;
+            return Sqlite3Exec(db, cmd, 0, IntPtr.Zero, null) == SQLITE_OK && flag;
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace Recreation.CommonLibrary.Infrastructure
             bool flag = true;
             for (int i = 0; i < sqls.Count; i++)
             {
-                Sqlite3Reset(stmHandle);
+                Sqlite3Finalize(stmHandle);
                 stmHandle = SqlPrepare(sqls[i], argsList[i]);
                 if (stmHandle == IntPtr.Zero)
                 {
@@ -184,7 +184,7 @@ namespace Recreation.CommonLibrary.Infrastructure
             Sqlite3Finalize(stmHandle);
 
             string cmd = flag ? "commit;" : "rollback;";
-            return Sqlite3Exec(db, cmd, 0, IntPtr.Zero, null) == 0;
+            return Sqlite3Exec(db, cmd, 0, IntPtr.Zero, null) == 0 && flag;
         }
         /// <summary>
         /// 执行带返回结果查询的SQL
@@ -368,7 +368,10 @@ namespace Recreation.CommonLibrary.Infrastructure
             {
                 for (int i = 0; i < args.Length; i++)
                 {
-                    state = Sqlite3BindText16(stmHandle, i + 1, args[i] == null ? IntPtr.Zero : Marshal.StringToCoTaskMemUni(args[i]), args[i] == null ? 0 : Encoding.Unicode.GetByteCount(args[i]), IntPtr.Zero);
+                    IntPtr value = args[i] == null ? IntPtr.Zero : Marshal.StringToCoTaskMemUni(args[i]);
+                    //SQLITE_TRANSIENT: sqlite keeps its own copy, so ours is freed at once
+                    state = Sqlite3BindText16(stmHandle, i + 1, value, args[i] == null ? 0 : Encoding.Unicode.GetByteCount(args[i]), new IntPtr(-1));
+                    Marshal.FreeCoTaskMem(value);
                 }
             }
             return stmHandle;
