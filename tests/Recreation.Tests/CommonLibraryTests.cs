@@ -90,5 +90,11 @@ namespace Recreation.Tests
             DBPool.RemoveDB(db);
             Assert.True(db.Close());
         }
+
+        [Fact]
+        public void DataThatCannotBeUnprotectedGivesNoPlainText()
+        {
+            Assert.Null(DPAPIHelper.Decrypt(new byte[] { 1, 2, 3, 4, 5 }, new byte[0], out _));
+        }
     }
 }

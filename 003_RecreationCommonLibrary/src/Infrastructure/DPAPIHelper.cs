@@ -194,8 +194,9 @@ namespace Recreation.CommonLibrary.Infrastructure
                 if (keyType == KeyType.MachineKey)
                     flag |= CRYPTPROTECT_LOCAL_MACHINE;
                 //using dpapi encrypt
-                DPAPIEncrypt(ref _plainTextBlob, description, ref _entropyBlob, IntPtr.Zero, ref _prompt, flag,
-                    ref _cipherTextBlob);
+                if (!DPAPIEncrypt(ref _plainTextBlob, description, ref _entropyBlob, IntPtr.Zero, ref _prompt, flag,
+                    ref _cipherTextBlob))
+                    throw new CryptographicException(Marshal.GetLastWin32Error());
 
                 var _cipherTextBytes = new byte[_cipherTextBlob.cbData];
                 Marshal.Copy(_cipherTextBlob.pbData, _cipherTextBytes, 0, _cipherTextBlob.cbData);
@@ -216,7 +217,7 @@ namespace Recreation.CommonLibrary.Infrastructure
                     Marshal.FreeHGlobal(_entropyBlob.pbData);
             }
 
-            return new byte[0];
+            return null;
         }
 
         public static string Decrypt(string cipherText)
@@ -260,14 +261,15 @@ namespace Recreation.CommonLibrary.Infrastructure
                 //defined flag
                 var flag = CRYPTPROTECT_UI_FORBIDDEN;
                 //using dpapi decrypt data 
-                DPAPIDecrypt(
+                if (!DPAPIDecrypt(
                     ref _cipherTextBlob,
                     ref description,
                     ref _entropyBlob,
                     IntPtr.Zero,
                     ref _prompt,
                     flag,
-                    ref _plainTextBlob);
+                    ref _plainTextBlob))
+                    throw new CryptographicException(Marshal.GetLastWin32Error());
 
                 var _plainTextBytes = new byte[_plainTextBlob.cbData];
                 Marshal.Copy(_plainTextBlob.pbData, _plainTextBytes, 0, _plainTextBlob.cbData);
@@ -288,7 +290,7 @@ namespace Recreation.CommonLibrary.Infrastructure
                     Marshal.FreeHGlobal(_entropyBlob.pbData);
             }
 
-            return new byte[0];
+            return null;
         }
 
         #endregion
