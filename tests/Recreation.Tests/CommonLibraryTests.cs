@@ -2,6 +2,7 @@ using MemoSpace.Helpers;
 using Recreation.CommonLibrary;
 using Recreation.CommonLibrary.Extend;
 using Recreation.CommonLibrary.Infrastructure;
+using Recreation.CommonLibrary.Model.Agreement;
 using Recreation.CommonLibrary.SDK;
 using Recreation.EntitiesLibrary.Transmit;
 using System;
@@ -95,6 +96,16 @@ namespace Recreation.Tests
         public void DataThatCannotBeUnprotectedGivesNoPlainText()
         {
             Assert.Null(DPAPIHelper.Decrypt(new byte[] { 1, 2, 3, 4, 5 }, new byte[0], out _));
+        }
+
+        [Fact]
+        public void AgreementModelsReadTheCountryAndDeveloperNameAsText()
+        {
+            AgreementInformationResponse info = "{\"agrType\":930,\"country\":\"CN\",\"latestBranchId\":1}".ToObject<AgreementInformationResponse>();
+            DeveloperSignatureInfo signature = "{\"agrType\":930,\"contractApplication\":{\"prmId\":7,\"developerName\":\"Example Dev\"}}".ToObject<DeveloperSignatureInfo>();
+
+            Assert.Equal<object>("CN", info.Country);
+            Assert.Equal<object>("Example Dev", signature.ContractApplication.DeveloperName);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Recreation.CommonLibrary.Model.Agreement
         public long AgrType { set; get; }
 
         [JsonProperty("country")]
-        public long Country { set; get; }
+        public string Country { set; get; }
 
         [JsonProperty("latestBranchId")]
         public int LatestBranchId { set; get; }

@@ -33,6 +33,6 @@ namespace Recreation.CommonLibrary.Model.Agreement
         public long PrmId { set; get; }
 
         [JsonProperty("developerName")]
-        public long DeveloperName { set; get; }
+        public string DeveloperName { set; get; }
     }
 }
