@@ -6,6 +6,7 @@ using Recreation.CommonLibrary.Model.Agreement;
 using Recreation.CommonLibrary.SDK;
 using Recreation.EntitiesLibrary.Transmit;
 using System;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -106,6 +107,29 @@ namespace Recreation.Tests
 
             Assert.Equal<object>("CN", info.Country);
             Assert.Equal<object>("Example Dev", signature.ContractApplication.DeveloperName);
+        }
+
+        private class SourceItem
+        {
+            public string Name { get; set; }
+            public long Size { get; set; }
+        }
+
+        private class TargetItem
+        {
+            public long Size { get; set; }
+            public string Path { get; set; }
+            public string Name { get; set; }
+        }
+
+        [Fact]
+        public void CopyToListCopiesEachPropertyByName()
+        {
+            TargetItem copy = Assert.Single(DataSourceHelper.CopyToList<SourceItem, TargetItem>(new ObservableCollection<SourceItem> { new SourceItem { Name = "a.txt", Size = 5 } }));
+
+            Assert.Equal("a.txt", copy.Name);
+            Assert.Equal(5, copy.Size);
+            Assert.Null(copy.Path);
         }
     }
 }

@@ -255,7 +255,9 @@ namespace Recreation.CommonLibrary.Infrastructure
 
                 for (int i = 0; i < targetPropertyInfo.Length; i++)
                 {
-                    targetPropertyInfo[i].SetValue(target, sourcePropertyInfo[i].GetValue(data, null), null);
+                    PropertyInfo sourceProperty = sourcePropertyInfo.FirstOrDefault(p => p.Name == targetPropertyInfo[i].Name);
+                    if (sourceProperty != null && targetPropertyInfo[i].CanWrite && targetPropertyInfo[i].PropertyType.IsAssignableFrom(sourceProperty.PropertyType))
+                        targetPropertyInfo[i].SetValue(target, sourceProperty.GetValue(data, null), null);
                 }
 
                 list.Add(target);
