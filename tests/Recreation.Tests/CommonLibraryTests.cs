@@ -131,5 +131,11 @@ namespace Recreation.Tests
             Assert.Equal(5, copy.Size);
             Assert.Null(copy.Path);
         }
+
+        [Fact]
+        public void CopyingAMissingFolderFails()
+        {
+            Assert.Throws<DirectoryNotFoundException>(() => FileUtils.CopyFolder(Path.Combine(TestEnvironment.Root, "missing"), Path.Combine(TestEnvironment.Root, "copy")));
+        }
     }
 }

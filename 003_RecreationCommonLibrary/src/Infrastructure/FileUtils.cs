@@ -30,6 +30,7 @@ namespace Recreation.CommonLibrary.Infrastructure
             }
             catch
             {
+                throw;
             }
         }
 
