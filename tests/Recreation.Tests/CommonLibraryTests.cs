@@ -10,6 +10,10 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Net.Security;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using Xunit;
 
@@ -136,6 +140,43 @@ namespace Recreation.Tests
         public void CopyingAMissingFolderFails()
         {
             Assert.Throws<DirectoryNotFoundException>(() => FileUtils.CopyFolder(Path.Combine(TestEnvironment.Root, "missing"), Path.Combine(TestEnvironment.Root, "copy")));
+        }
+
+        [Fact]
+        public void ACertificateOfAnotherHostIsRefusedUnlessTheDeviceIssuedIt()
+        {
+            using ECDsa caKey = ECDsa.Create();
+            using ECDsa leafKey = ECDsa.Create();
+            CertificateRequest caRequest = new CertificateRequest("CN=Device CA", caKey, HashAlgorithmName.SHA256);
+            caRequest.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
+            X509Certificate2 ca = caRequest.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(2));
+            X509Certificate2 leaf = new CertificateRequest("CN=device", leafKey, HashAlgorithmName.SHA256).Create(ca, DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1), new byte[] { 1 });
+            using X509Chain chain = new X509Chain();
+            chain.ChainPolicy.ExtraStore.Add(ca);
+            chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+            chain.ChainPolicy.VerificationFlags = X509VerificationFlags.AllowUnknownCertificateAuthority;
+            chain.Build(leaf);
+
+            string appRoot = CommonContext.CommonPathItem.AppRootPath;
+            HDCConnectInfoModel saved = CommonContext.Current.HDCConnectInfo;
+            CommonContext.CommonPathItem.AppRootPath = Path.Combine(TestEnvironment.Root, "app");
+            Directory.CreateDirectory(CommonContext.CommonPathItem.AppRootPath);
+            // The name CAHelper gives: config\cacert.pem under the program folder.
+            File.WriteAllText(Path.Combine(CommonContext.CommonPathItem.AppRootPath, "config\\cacert.pem"), ca.ExportCertificatePem());
+            CommonContext.Current.HDCConnectInfo = new HDCConnectInfoModel { HttpsUrl = "https://192.168.3.10:8443/", CertIssuer = "Device CA" };
+            try
+            {
+                SslPolicyErrors otherName = SslPolicyErrors.RemoteCertificateNameMismatch | SslPolicyErrors.RemoteCertificateChainErrors;
+                Assert.True(CAHelper.CheckValidationResult(WebRequest.Create("https://127.0.0.1:7001/"), leaf, chain, otherName));
+                CommonContext.Current.HDCConnectInfo.CertIssuer = "Another CA";
+                Assert.True(CAHelper.CheckValidationResult(WebRequest.Create("https://cloud.test/"), leaf, chain, SslPolicyErrors.RemoteCertificateChainErrors));
+                Assert.False(CAHelper.CheckValidationResult(WebRequest.Create("https://cloud.test/"), leaf, chain, otherName));
+            }
+            finally
+            {
+                CommonContext.CommonPathItem.AppRootPath = appRoot;
+                CommonContext.Current.HDCConnectInfo = saved;
+            }
         }
     }
 }

@@ -32,9 +32,10 @@ namespace Recreation.CommonLibrary.Infrastructure
 
         public static bool CheckValidationResult(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors)
         {
+            //the device's certificate (known by its issuer) is taken at the LAN or the P2P proxy address; any other must name its host
             if (certificate == null || !CompareCertificateIssuer(certificate.Issuer))
             {
-                if (CompareAddress((sender as HttpWebRequest)?.Address.Host))
+                if (CompareAddress((sender as HttpWebRequest)?.Address.Host) || (errors & SslPolicyErrors.RemoteCertificateNameMismatch) != 0)
                 {
                     return false;
                 }
