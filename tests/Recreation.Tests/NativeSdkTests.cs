@@ -16,6 +16,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -150,6 +152,57 @@ namespace Recreation.Tests
                     KcpServer.Instance.Stop();
                 }
             }
+        }
+
+        [Fact]
+        public async Task TheProxyDeliversALargeReplyWholeAndReportsAClientHangingUpOnEitherChannel()
+        {
+            P2PCommunicationProxy proxy = new P2PCommunicationProxy(IPAddress.Loopback);
+            BlockingCollection<int> requests = new BlockingCollection<int>();
+            BlockingCollection<int> closed = new BlockingCollection<int>();
+            proxy.DataReceived += (socketId, buffer, length, type) =>
+            {
+                requests.Add(socketId);
+                return true;
+            };
+            proxy.SocketClosed += closed.Add;
+            proxy.Start();
+            try
+            {
+                byte[] reply = new byte[8 << 20];
+                new Random(1).NextBytes(reply);
+                foreach (IPEndPoint endPoint in new[] { proxy.CtrlChannelEndPoint, proxy.DataChannelEndPoint })
+                {
+                    int socketId;
+                    using (TcpClient client = new TcpClient())
+                    {
+                        client.Connect(endPoint);
+                        client.ReceiveTimeout = 5000;
+                        client.GetStream().Write(Encoding.ASCII.GetBytes("GET / HTTP/1.1\r\n\r\n"));
+                        Assert.True(requests.TryTake(out socketId, 5000));
+
+                        // The reply is more than the socket buffers hold before the client reads.
+                        Task send = Task.Run(() => proxy.Send(socketId, reply, 0, reply.Length));
+                        await Task.WhenAny(send, Task.Delay(500));
+                        byte[] received = new byte[reply.Length];
+                        client.GetStream().ReadExactly(received);
+                        Assert.Equal(reply, received);
+                        await send.WaitAsync(TimeSpan.FromSeconds(5));
+                        Assert.False(closed.TryTake(out _, 0));
+                    }
+
+                    Assert.True(closed.TryTake(out int closedId, 5000));
+                    Assert.Equal(socketId, closedId);
+                }
+            }
+            finally
+            {
+                proxy.Stop();
+            }
+
+            // Started again after Stop closed its server sockets, it cannot listen.
+            proxy.Start();
+            Assert.False(proxy.IsRunning);
         }
 
         [Fact]

@@ -137,6 +137,7 @@ namespace Recreation.CommonLibrary.P2PCommunication
             }
             catch (Exception ex)
             {
+                IsRunning = false;
                 SystemLogHelper.WriteErrorInfo("proxy start exception", ex);
             }
         }
@@ -203,7 +204,18 @@ namespace Recreation.CommonLibrary.P2PCommunication
                 var socketError = SocketError.Success;
                 try
                 {
-                    socket.Send(buffer, offset, length, SocketFlags.None, out socketError);
+                    var sent = 0;
+                    do
+                    {
+                        if (socketError == SocketError.WouldBlock)
+                        {
+                            socket.Poll(SOCKET_POLL_TIMEOUT, SelectMode.SelectWrite);
+                        }
+
+                        sent += socket.Send(buffer, offset + sent, length - sent, SocketFlags.None, out socketError);
+                    }
+                    while (sent < length && (socketError == SocketError.Success || socketError == SocketError.WouldBlock));
+
                     if (socketError != SocketError.Success)
                     {
                         SystemLogHelper.WriteKcpInfo($"[{(int)state.Type}][{state.Id}]send fail, error = {(int)socketError}");
@@ -336,7 +348,11 @@ namespace Recreation.CommonLibrary.P2PCommunication
                 var exceptIds = ctrlChannelSocketBuffer.Keys.Union(dataChannelSocketBuffer.Keys).ToList();
                 var socketId = GetClientId(MIN_SOCKET_ID, MAX_SOCKET_ID, exceptIds);
                 var client = servers[i].Accept();
-                if (servers[i] == ctrlChannelServer)
+                if (socketId < MIN_SOCKET_ID)
+                {
+                    client.Close();
+                }
+                else if (servers[i] == ctrlChannelServer)
                 {
                     SystemLogHelper.WriteKcpInfo($"[p2p]socket accepted.sid = {socketId}，type = CtrlChannel");
                     var state = new SocketState(socketId, client, P2PChannelType.CtrlChannel);
@@ -529,7 +545,8 @@ namespace Recreation.CommonLibrary.P2PCommunication
                             else
                             {
                                 state.Length = 0;
-                                if (socketError == SocketError.ConnectionAborted
+                                if (socketError == SocketError.Success
+                                    || socketError == SocketError.ConnectionAborted
                                     || socketError == SocketError.ConnectionReset)
                                 {
                                     CloseSocketById(state.Id, true);
@@ -605,7 +622,8 @@ namespace Recreation.CommonLibrary.P2PCommunication
                         else
                         {
                             state.Length = 0;
-                            if (socketError == SocketError.ConnectionAborted
+                            if (socketError == SocketError.Success
+                                || socketError == SocketError.ConnectionAborted
                                 || socketError == SocketError.ConnectionReset)
                             {
                                 CloseSocketById(state.Id, true);
@@ -662,6 +680,7 @@ namespace Recreation.CommonLibrary.P2PCommunication
             if (exceptIds.Count >= 254)
             {
                 SystemLogHelper.WriteLogInfo("proxy do not have free sid to use");
+                return 0;
             }
 
             int rst = minValue;
