@@ -48,7 +48,7 @@ namespace Recreation.Tests
         }
 
         [Fact]
-        public void SignInOutlastsAFailedInitAndABusyLoginThenReadsTheAccountAndSignsOut()
+        public void SignInOutlastsAFailedInitAndABusyLoginThenReadsTheAccountSignsOutAndInAgain()
         {
             File.Delete(ConfigFile);
             BlockingCollection<int> statuses = new BlockingCollection<int>();
@@ -77,6 +77,12 @@ namespace Recreation.Tests
             Assert.True(statuses.TryTake(out status, 5000));
             Assert.Equal(0, status);
             Assert.True(CommonContext.Current.IsUserLogOut);
+
+            // The context is released, as when the session closes, and the user signs in again.
+            HilinkSDK.Instance.UnintCtx();
+            Assert.Equal(0, HilinkSDK.Instance.Login());
+            Assert.True(statuses.TryTake(out status, 5000));
+            Assert.Equal(1, status);
         }
 
         [Fact]

@@ -238,6 +238,7 @@ namespace Recreation.CommonLibrary.SDK
             try
             {
                 DllAccountImportCore.UnintCtx();
+                InitLogin = false;
                 DllHilinkSvcImportCore.PcHilinkSvcStop();
             }
             catch 
@@ -253,13 +254,13 @@ namespace Recreation.CommonLibrary.SDK
         public PushHdcConnectInfo GetHdcConnectInfo(string devId, out RequestCode requestCode)
         {
             requestCode = RequestCode.Unknown;
-            deviceInfoManualEvent.Reset();
 
             int count = 0;
             do
             {
                 try
                 {
+                    deviceInfoManualEvent.Reset();
                     hdcDeviceInfo = new PushHdcConnectInfo();
                     DllHilinkSvcImportCore.GetHdcConnectInfoByCallback(devId, hdcResetEventCallback);
 
@@ -280,6 +281,7 @@ namespace Recreation.CommonLibrary.SDK
                 catch (Exception ex)
                 {
                     SystemLogHelper.WriteErrorInfo("hlink sdk get hdc info exception:", ex);
+                    count++;
                 }
 
             } while (count < TRY_COUNT);

@@ -272,6 +272,7 @@ namespace Recreation.CommonLibrary.SDK
             try
             {
                 DllAccountImportCore.UnintCtx();
+                InitLogin = false;
                 //销毁当前登录用户和这个连接的HDC链接
                 DllHilinkSvcImportCore.PcHilinkSvcStop();
             }
