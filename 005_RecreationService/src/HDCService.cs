@@ -123,14 +123,14 @@ namespace Recreation.Service
                     new SQLiteParameter("@IsStart", isStart),
                 };
                 var updateFlag = SQLiteDBHelper.ExecuteSql("UPDATE t_HDCData SET IsStart= @IsStart where DeviceSN=@deviceSN", pt);
-                if (updateFlag > 0)
+                if (updateFlag > 0 && isStart)
                 {
                     SQLiteParameter[] pt1 =
                     {
                         new SQLiteParameter("@deviceSN", deviceSN),
                         new SQLiteParameter("@IsStart", !isStart),
                     };
-                    return SQLiteDBHelper.ExecuteSql("UPDATE t_HDCData SET IsStart= @IsStart where DeviceSN !=@deviceSN", pt1);
+                    SQLiteDBHelper.ExecuteSql("UPDATE t_HDCData SET IsStart= @IsStart where DeviceSN !=@deviceSN", pt1);
                 }
                 return updateFlag;
             }

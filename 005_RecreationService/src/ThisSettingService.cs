@@ -99,7 +99,7 @@ namespace Recreation.Service
                 string addSql = @"insert into t_SettingConfig(IsStart,DeviceStatus,DevId,Status,DeviceSN,FilePath,Name,SyncDoor,CreateTime) values (1,@DeviceStatus,@DevId,@Status,@DeviceSN,@FilePath,@Account,@Key,@CreateTime)";
 
                 //重置
-                SQLiteDbHelperThis.ExecuteSql("UPDATE t_SettingConfig SET IsStart= 0");
+                SQLiteDbHelperThis.ExecuteSql("UPDATE t_SettingConfig SET IsStart= 0 WHERE Name=@Account", new SQLiteParameter("@Account", item.Name));
                 //添加
                 var sqlParams = new SQLiteParameter[] {
                      new SQLiteParameter("@DeviceStatus",item.DeviceStatus),
@@ -135,20 +135,17 @@ namespace Recreation.Service
                 };
                 var q = SQLiteDbHelperThis.ExecuteSql(@"UPDATE t_SettingConfig SET DevId=@DevId,IsStart=@IsStart,FilePath=@FilePath
                                 WHERE DeviceSN=@DeviceSN AND Name=@Account", sqlParams);
-                if (q > 0)
+                if (q > 0 && item.IsStart)
                 {
                     sqlParams = new SQLiteParameter[] {
                         new SQLiteParameter("@DeviceSN",item.DeviceSN),
                         new SQLiteParameter("@Account",item.Name),
                         new SQLiteParameter("@IsStart",!item.IsStart)
                     };
-                    return SQLiteDbHelperThis.ExecuteSql(@"UPDATE t_SettingConfig SET IsStart= @IsStart
-                                   WHERE DeviceSN !=@DeviceSN", sqlParams);
+                    SQLiteDbHelperThis.ExecuteSql(@"UPDATE t_SettingConfig SET IsStart= @IsStart
+                                   WHERE DeviceSN !=@DeviceSN AND Name=@Account", sqlParams);
                 }
-                else
-                {
-                    return q;
-                }
+                return q;
             }
             catch (Exception ex)
             {

@@ -143,6 +143,31 @@ namespace Recreation.Tests
         }
 
         [Fact]
+        public void StartingADeviceIsReportedAndLeavesOnlyItStartedInItsAccount()
+        {
+            NewBusinessDb();
+            HDCService hdc = new HDCService();
+            Assert.Equal(1, hdc.AddHDCAsync(new HDCDataEntify { DevId = "dev-a", DeviceSN = "SN-A", IsStart = true }));
+            Assert.Equal(1, hdc.AddHDCAsync(new HDCDataEntify { DevId = "dev-a", DeviceSN = "SN-A", IsStart = true }));
+            Assert.Equal(1, hdc.AddHDCAsync(new HDCDataEntify { DevId = "dev-b", DeviceSN = "SN-B", IsStart = true }));
+            Assert.Equal(1, hdc.StartHDC("SN-B", false));
+            Assert.Null(hdc.GetStartInfo());
+
+            SysInitService.Instance.InitThisSettingDB();
+            ThisSettingService devices = new ThisSettingService();
+            string first = Guid.NewGuid().ToString("N");
+            string second = Guid.NewGuid().ToString("N");
+            devices.UpdateInfo(new ThisSettingServiceEntify { Name = first, DeviceSN = first + "A", DevId = "a", IsStart = true });
+            devices.UpdateInfo(new ThisSettingServiceEntify { Name = first, DeviceSN = first + "B", DevId = "b", IsStart = true });
+            devices.UpdateInfo(new ThisSettingServiceEntify { Name = second, DeviceSN = second + "C", DevId = "c", IsStart = true });
+            Assert.Equal(first + "B", devices.GetInfo(first).DeviceSN);
+            Assert.Equal(1, devices.UpdateInfo(new ThisSettingServiceEntify { Name = second, DeviceSN = second + "C", DevId = "c", IsStart = true }));
+            Assert.Equal(1, devices.UpdateInfo(new ThisSettingServiceEntify { Name = first, DeviceSN = first + "B", DevId = "b", IsStart = false }));
+            Assert.Null(devices.GetInfo(first));
+            Assert.Equal(second + "C", devices.GetInfo(second).DeviceSN);
+        }
+
+        [Fact]
         public void AppStatusIsWrittenOnceAndUpdated()
         {
             StatusService status = new StatusService();
