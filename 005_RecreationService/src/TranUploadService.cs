@@ -58,6 +58,7 @@ namespace Recreation.Service
                            sessionId text,
                            state int,
                            uploadsize INTEGER,
+                           uploadSpeedStr string,
                            fileSrcPath text,
                            ctime INTEGER,
                            mtime INTEGER,
@@ -203,7 +204,7 @@ namespace Recreation.Service
                 SQLiteParameter[] parameters = {
                                          new SQLiteParameter("@Id",entify.Id)
             };
-                string sql = @"delete from t_UploadInfo where Id =@Id";
+                string sql = @"update t_UploadInfo set isDel = 1 where Id =@Id";
                 return await Task.Run(() =>
                 {
                     return SQLiteDBHelper.ExecuteSql(sql, parameters);
@@ -234,7 +235,7 @@ namespace Recreation.Service
                     }
                     ids = string.Join(",", lids);
                 }
-                string sql = @"delete from t_UploadInfo where Id in (" + ids + ")";
+                string sql = @"update t_UploadInfo set isDel = 1 where Id in (" + ids + ")";
                 SQLiteParameter[] parameters = lparams.ToArray();
                 return await Task.Run(() =>
                 {

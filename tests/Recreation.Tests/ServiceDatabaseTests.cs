@@ -7,6 +7,7 @@ using Recreation.EntitiesLibrary.Transmit;
 using Recreation.Service;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -165,6 +166,26 @@ namespace Recreation.Tests
             Assert.Equal(1, devices.UpdateInfo(new ThisSettingServiceEntify { Name = first, DeviceSN = first + "B", DevId = "b", IsStart = false }));
             Assert.Null(devices.GetInfo(first));
             Assert.Equal(second + "C", devices.GetInfo(second).DeviceSN);
+        }
+
+        [Fact]
+        public async Task UploadsAreSavedInTheirOwnTableAndCancelledOnesRestored()
+        {
+            NewBusinessDb();
+            SQLiteDBHelper.ExecuteSql("drop table t_UploadInfo");
+            TranUploadService uploads = new TranUploadService();
+            Assert.True(uploads.CreateSqlUploadTable());
+            TranUploadEntify upload = new TranUploadEntify { Id = "u1", FileName = "photo.jpg", Size = 4096 };
+            Assert.Equal(1, await uploads.InSqlDataAsync(upload));
+            upload.UploadSize = 1024;
+            Assert.Equal(1, await uploads.UploadSizeAsync(upload));
+
+            Assert.Equal(1, await uploads.CancelUpDataAsync(upload));
+            Assert.Empty(await uploads.GetSqlDatasAsync());
+            Assert.Equal(1, await uploads.RestoresUpDataAsync(upload));
+            Assert.Equal(1, await uploads.CancelUpDatasAsync(new ObservableCollection<TranUploadEntify> { upload }));
+            Assert.Equal(1, await uploads.RestoresUpDatasAsync(new ObservableCollection<TranUploadEntify> { upload }));
+            Assert.Equal(1024, Assert.Single(await uploads.GetSqlDatasAsync()).UploadSize);
         }
 
         [Fact]
