@@ -132,17 +132,14 @@ namespace Recreation.Service
         #region 对外接口
         public async Task StartSync()
         {
-            //全量增量并行
+            //全量后增量(两者共用maxRowId)，相册并行
             await Task.WhenAll(new List<Task>()
             {
                 Task.Run(async()=>
                 {
                     await FullPhotosSync();
+                    await IncPhotosSync(); //增量
                 }),
-                Task.Run(async()=>
-                {
-                    await IncPhotosSync();
-                }), //增量
                 Task.Run(async()=>{
                     await GetMyAlbumsAsync();
                 }), //相册
@@ -540,14 +537,13 @@ namespace Recreation.Service
         /// </summary>
         public async Task GetShareAlbumsAsync(long albumId = 0)
         {
-            DeleteAlbumDatas(SharedAlbumDelSql);
-
             int ablumtype = Albumtypes.SharedAlbum;
             var albumList = await AlbumHDCService.Instance.GetAlbumList(ablumtype, albumId);
             if (albumList == null || albumList.Code != 0)
             {
                 return;
             }
+            DeleteAlbumDatas(SharedAlbumDelSql);
             var allAlbums = albumList.Albumlist;
             if (!allAlbums.Any())
             {

@@ -192,6 +192,19 @@ namespace Recreation.Tests
         }
 
         [Fact]
+        public async Task SharedAlbumsAreKeptWhenTheDeviceDoesNotAnswer()
+        {
+            SystemSetting.FileDefaultPath = Path.Combine(CommonContext.CommonPathItem.DBServicePath, Guid.NewGuid().ToString("N"), "SN1");
+            SysInitService.Instance.InitBusinessDB(new List<string>());
+            SQLiteDBHelper.ExecuteSql("insert into t_Album(albumId, albumName, albumType) values(7, 'Family', 6)");
+            device.Dispose();
+
+            await new SyncService().GetShareAlbumsAsync();
+
+            Assert.Equal("Family", SQLiteDBHelper.GetSingle("select albumName from t_Album where albumType = 6"));
+        }
+
+        [Fact]
         public async Task PrivacyAgreementsNeedSigningUntilSignedAndAgainAfterRevoking()
         {
             QueryAgreementRequest query = new QueryAgreementRequest { AgrInfo = new List<ConsumerAgreementQueryCondition> { new ConsumerAgreementQueryCondition { AgrType = 930, Country = "CN" }, new ConsumerAgreementQueryCondition { AgrType = 10429, Country = "CN" } } };
