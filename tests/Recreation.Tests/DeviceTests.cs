@@ -6,6 +6,9 @@ using Recreation.CommonLibrary.Model;
 using Recreation.CommonLibrary.SDK;
 using Recreation.EntitiesLibrary.Files;
 using Recreation.EntitiesLibrary.Setting;
+using Recreation.EntitiesLibrary.Transmit;
+using Recreation.EntitiesLibrary.Transmit.Down;
+using Recreation.EntitiesLibrary.Transmit.Upload;
 using Recreation.HDCServiceLibrary;
 using Recreation.Service;
 using Recreation.ServiceClientLibrary;
@@ -13,6 +16,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -277,6 +282,38 @@ namespace Recreation.Tests
 
             File.Delete(Path.Combine(folder, "html/copyright.html"));
             Assert.Equal(404, DownHDCService.Instance.HDCDownLoadAgreement().Code);
+        }
+
+        [Fact]
+        public void FileWithBracesInItsNameIsDownloaded()
+        {
+            Put("personal/notes {v2}.txt", "draft");
+
+            var file = DownHDCService.Instance.HDCDownLoad(new DownRequest { FilePath = "/file/notes {v2}.txt", Cookie = device.DataSession, Token = device.DataToken });
+            Assert.Equal(0, file.Code);
+            using (StreamReader reader = new StreamReader(file.Data.GetResponseStream()))
+            {
+                Assert.Equal("draft", reader.ReadToEnd());
+            }
+        }
+
+        [Fact]
+        public async Task UploadSendsTheCommentWhole()
+        {
+            TcpListener upload = new TcpListener(IPAddress.Loopback, 0);
+            upload.Start();
+            CommonContext.Current.HDCConnectInfo.DataHttpUrl = "http://127.0.0.1:" + ((IPEndPoint)upload.LocalEndpoint).Port + "/";
+            Task<UploadResponse> sent = UploadHDCService.Instance.Upload(new UploadRequest { Comment = "sea & sun = summer", SrcPath = "/a.jpg" }, new byte[] { 1 }, new TranUploadEntify { Size = 1, FileName = "a.jpg", FilePath = "/file/" });
+
+            string requestLine;
+            using (TcpClient client = await upload.AcceptTcpClientAsync())
+            {
+                requestLine = await new StreamReader(client.GetStream()).ReadLineAsync();
+            }
+
+            upload.Stop();
+            await sent;
+            Assert.Equal("sea & sun = summer", System.Web.HttpUtility.ParseQueryString(new Uri(new Uri("http://127.0.0.1"), requestLine.Split(' ')[1]).Query)["comment"]);
         }
 
         [Fact]

@@ -49,13 +49,11 @@ namespace Recreation.ServiceClientLibrary
                 // instead of a second "?": "/x?id=1" becomes "download/x?id=1&fileVer=...".
                 if (data.FilePath.Contains("?"))
                 {
-                    url += "&fileVer={0}&service={1}&type={2}&category={3}&usb={4}";
-                    url = string.Format(url, data.FileVer, data.Service, data.Type, data.Category, data.Usb);
+                    url += string.Format("&fileVer={0}&service={1}&type={2}&category={3}&usb={4}", data.FileVer, data.Service, data.Type, data.Category, data.Usb);
                 }
                 else
                 {
-                    url += "?fileVer={0}&service={1}&type={2}&category={3}&usb={4}";
-                    url = string.Format(url, data.FileVer, data.Service, data.Type, data.Category, data.Usb);
+                    url += string.Format("?fileVer={0}&service={1}&type={2}&category={3}&usb={4}", data.FileVer, data.Service, data.Type, data.Category, data.Usb);
                 }
 
                 Dictionary<string, object> dict = new Dictionary<string, object>();

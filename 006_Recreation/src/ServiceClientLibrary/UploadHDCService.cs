@@ -101,7 +101,7 @@ namespace Recreation.ServiceClientLibrary
                     headerDictionary.Add("Content-Range", rangeString);
 
                     // The relative upload path carries the file's metadata as query parameters;
-                    // only SrcPath is URL-encoded, and the other values are appended as they are.
+                    // SrcPath and Comment are URL-encoded, and the other values are appended as they are.
                     var PostData = new StringBuilder("upload");
                     PostData.Append("?size=" + updata.Size);
                     PostData.Append("&service=" + updata.Service);
@@ -115,7 +115,7 @@ namespace Recreation.ServiceClientLibrary
                     PostData.Append("&mtime=" + updata.MTime);
                     PostData.Append("&srcPath=" + HttpHelper.UrlEncode(updata.SrcPath));
                     PostData.Append("&fileId=" + updata.FileId);
-                    PostData.Append("&comment=" + updata.Comment);
+                    PostData.Append("&comment=" + HttpHelper.UrlEncode(updata.Comment));
                     PostData.Append("&sourceAlbum=" + updata.SourceAlbum);
 
                     return HttpHelper.UploadPostAsync<UploadResponse>(PostData.ToString(), buffer, headerDictionary, EnumFile.RequestDataType.HdcUpload);
