@@ -7,6 +7,7 @@ using Recreation.EntitiesLibrary.Transmit;
 using Recreation.Service;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -140,6 +141,51 @@ namespace Recreation.Tests
             Assert.True(hdc.StartHDC("SN-A") > 0);
             Assert.Equal("SN-A", hdc.GetStartInfo().DeviceSN);
             Assert.Equal("dev-b", hdc.GetInfo("dev-b").DevId);
+        }
+
+        [Fact]
+        public void StartingADeviceIsReportedAndLeavesOnlyItStartedInItsAccount()
+        {
+            NewBusinessDb();
+            HDCService hdc = new HDCService();
+            Assert.Equal(1, hdc.AddHDCAsync(new HDCDataEntify { DevId = "dev-a", DeviceSN = "SN-A", IsStart = true }));
+            Assert.Equal(1, hdc.AddHDCAsync(new HDCDataEntify { DevId = "dev-a", DeviceSN = "SN-A", IsStart = true }));
+            Assert.Equal(1, hdc.AddHDCAsync(new HDCDataEntify { DevId = "dev-b", DeviceSN = "SN-B", IsStart = true }));
+            Assert.Equal(1, hdc.StartHDC("SN-B", false));
+            Assert.Null(hdc.GetStartInfo());
+
+            SysInitService.Instance.InitThisSettingDB();
+            ThisSettingService devices = new ThisSettingService();
+            string first = Guid.NewGuid().ToString("N");
+            string second = Guid.NewGuid().ToString("N");
+            devices.UpdateInfo(new ThisSettingServiceEntify { Name = first, DeviceSN = first + "A", DevId = "a", IsStart = true });
+            devices.UpdateInfo(new ThisSettingServiceEntify { Name = first, DeviceSN = first + "B", DevId = "b", IsStart = true });
+            devices.UpdateInfo(new ThisSettingServiceEntify { Name = second, DeviceSN = second + "C", DevId = "c", IsStart = true });
+            Assert.Equal(first + "B", devices.GetInfo(first).DeviceSN);
+            Assert.Equal(1, devices.UpdateInfo(new ThisSettingServiceEntify { Name = second, DeviceSN = second + "C", DevId = "c", IsStart = true }));
+            Assert.Equal(1, devices.UpdateInfo(new ThisSettingServiceEntify { Name = first, DeviceSN = first + "B", DevId = "b", IsStart = false }));
+            Assert.Null(devices.GetInfo(first));
+            Assert.Equal(second + "C", devices.GetInfo(second).DeviceSN);
+        }
+
+        [Fact]
+        public async Task UploadsAreSavedInTheirOwnTableAndCancelledOnesRestored()
+        {
+            NewBusinessDb();
+            SQLiteDBHelper.ExecuteSql("drop table t_UploadInfo");
+            TranUploadService uploads = new TranUploadService();
+            Assert.True(uploads.CreateSqlUploadTable());
+            TranUploadEntify upload = new TranUploadEntify { Id = "u1", FileName = "photo.jpg", Size = 4096 };
+            Assert.Equal(1, await uploads.InSqlDataAsync(upload));
+            upload.UploadSize = 1024;
+            Assert.Equal(1, await uploads.UploadSizeAsync(upload));
+
+            Assert.Equal(1, await uploads.CancelUpDataAsync(upload));
+            Assert.Empty(await uploads.GetSqlDatasAsync());
+            Assert.Equal(1, await uploads.RestoresUpDataAsync(upload));
+            Assert.Equal(1, await uploads.CancelUpDatasAsync(new ObservableCollection<TranUploadEntify> { upload }));
+            Assert.Equal(1, await uploads.RestoresUpDatasAsync(new ObservableCollection<TranUploadEntify> { upload }));
+            Assert.Equal(1024, Assert.Single(await uploads.GetSqlDatasAsync()).UploadSize);
         }
 
         [Fact]
