@@ -238,8 +238,8 @@ namespace MemoSpace.Core
         public static string GetRootKey()
         {
             string result = string.Empty;
-            string rootValue = KEYS_CACHE[KEY_THIRD_ROOT_KEY];
-            string fourthRoot = KEYS_CACHE[KEY_FOURTH_ROOT_KEY];
+            KEYS_CACHE.TryGetValue(KEY_THIRD_ROOT_KEY, out string rootValue);
+            KEYS_CACHE.TryGetValue(KEY_FOURTH_ROOT_KEY, out string fourthRoot);
             if (rootValue == null || fourthRoot == null)
             {
                 return result;
@@ -512,7 +512,7 @@ namespace MemoSpace.Core
         private static void ForDerive(HMACSHA256 mac, byte[] destBytes, int offset, byte[] saltBytes, Dictionary<string, int> mapParams)
         {
             if (mac!=null && saltBytes!=null && mapParams!=null) {                   
-                int hashSize = mac.HashSize;
+                int hashSize = mac.HashSize / 8;
                 byte[] blockNumBytes = new byte[saltBytes.Length + 4];
                 Array.Copy(saltBytes, blockNumBytes, saltBytes.Length);
                 ShiftToInt(blockNumBytes, saltBytes.Length, mapParams["blockNumIndex"]);
@@ -586,7 +586,7 @@ namespace MemoSpace.Core
         public static string GetAesCbcKey()
         {
             string result = string.Empty;
-            string jsonValue = KEYS_CACHE[KEY_JSON_KEYS];
+            KEYS_CACHE.TryGetValue(KEY_JSON_KEYS, out string jsonValue);
             if (jsonValue == null)
             {
                 return result;
