@@ -389,12 +389,22 @@ namespace MemoSpace.Core
                 JObject rootObject = JObject.Parse(KEYS_CACHE[KEY_THIRD_ROOT_KEY]);
                 JObject keyObject = JObject.Parse(KEYS_CACHE[KEY_JSON_KEYS]);
                 string hiviewSecret = getHiViewSecret();
+                byte[] oldRootKey = GetNewRootKey();
+                List<byte[]> aesKeys = keyObject[AES_KEY]?.Select(key => AesCbcDecrypt(HexStringToBytes(key.ToString()), oldRootKey)).ToList();
 
                 rootObject[ROOT_KEY] = RandomHexString(THIRD_ROOT_KEY_START);
                 rootObject[NEW_ROOT_KEY] = RandomHexString(NEW_INDEX_OFFSET);
+                // The secrets are encrypted again under the new root, which the cache holds from here on, as the files will.
+                KEYS_CACHE[KEY_THIRD_ROOT_KEY] = StringHelper.ToJSON(rootObject);
+                byte[] newRootKey = GetNewRootKey();
                         
-                byte[] resultHiViewKey = AesCbcEncrypt(UTF8.GetBytes(hiviewSecret), GetNewRootKey());
+                byte[] resultHiViewKey = AesCbcEncrypt(UTF8.GetBytes(hiviewSecret), newRootKey);
                 keyObject[HIVEW_KEY] = BytesToHexString(resultHiViewKey);
+                if (aesKeys != null)
+                {
+                    keyObject[AES_KEY] = new JArray(aesKeys.Select(aesKey => BytesToHexString(AesCbcEncrypt(aesKey, newRootKey))));
+                }
+                KEYS_CACHE[KEY_JSON_KEYS] = StringHelper.ToJSON(keyObject);
                                
                 string destPath = CommonContext.CommonPathItem.DBAppSettingPath;
                 File.WriteAllBytes(Path.Combine(destPath, ROOT_KEY_THIRD_JSON), System.Text.Encoding.UTF8.GetBytes(StringHelper.ToJSON(rootObject)));
