@@ -29,7 +29,7 @@ namespace MemoSpace.Core
 				string diagnoseTag = "";
 				try
 				{
-					diagnoseTag = await LogHelper.UploadHDCLog();
+					diagnoseTag = question.IsShareLog ? await LogHelper.UploadHDCLog() : "";
 				}
 				catch (Exception)
 				{
