@@ -226,6 +226,7 @@ namespace MemoSpace.Helpers
                     Contact = "12300000000",
                     OccurTime = nowTime.ToString("yyyy-MM-dd HH:mm")
                 };
+                Directory.CreateDirectory(DumpTmpPath);
                 File.Create(zipFile).Dispose();
                 ZIPHelper.CompressEntry(zipFile: zipFile
                     , entryName: string.Format("pc_windows_FeedbackUILOG.log")
