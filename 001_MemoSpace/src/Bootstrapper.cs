@@ -37,7 +37,7 @@ namespace MemoSpace
         protected override IContainerExtension CreateContainerExtension()
         {
             var containerExtension = new UnityContainerExtension();
-            MainContext.Current.Container = Container;
+            MainContext.Current.Container = containerExtension;
             return containerExtension;
         }
 
