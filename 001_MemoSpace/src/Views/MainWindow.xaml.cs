@@ -111,8 +111,8 @@ namespace MemoSpace.Views
         {
             if (this.WindowState == WindowState.Maximized)
             {
-                this.btnMax.Visibility = Visibility.Visible;
-                this.btnRestore.Visibility = Visibility.Collapsed;
+                this.btnMax.Visibility = Visibility.Collapsed;
+                this.btnRestore.Visibility = Visibility.Visible;
             }
         }
 
