@@ -238,8 +238,8 @@ namespace MemoSpace.Core
         public static string GetRootKey()
         {
             string result = string.Empty;
-            string rootValue = KEYS_CACHE[KEY_THIRD_ROOT_KEY];
-            string fourthRoot = KEYS_CACHE[KEY_FOURTH_ROOT_KEY];
+            KEYS_CACHE.TryGetValue(KEY_THIRD_ROOT_KEY, out string rootValue);
+            KEYS_CACHE.TryGetValue(KEY_FOURTH_ROOT_KEY, out string fourthRoot);
             if (rootValue == null || fourthRoot == null)
             {
                 return result;
@@ -389,12 +389,22 @@ namespace MemoSpace.Core
                 JObject rootObject = JObject.Parse(KEYS_CACHE[KEY_THIRD_ROOT_KEY]);
                 JObject keyObject = JObject.Parse(KEYS_CACHE[KEY_JSON_KEYS]);
                 string hiviewSecret = getHiViewSecret();
+                byte[] oldRootKey = GetNewRootKey();
+                List<byte[]> aesKeys = keyObject[AES_KEY]?.Select(key => AesCbcDecrypt(HexStringToBytes(key.ToString()), oldRootKey)).ToList();
 
                 rootObject[ROOT_KEY] = RandomHexString(THIRD_ROOT_KEY_START);
                 rootObject[NEW_ROOT_KEY] = RandomHexString(NEW_INDEX_OFFSET);
+                // The secrets are encrypted again under the new root, which the cache holds from here on, as the files will.
+                KEYS_CACHE[KEY_THIRD_ROOT_KEY] = StringHelper.ToJSON(rootObject);
+                byte[] newRootKey = GetNewRootKey();
                         
-                byte[] resultHiViewKey = AesCbcEncrypt(UTF8.GetBytes(hiviewSecret), GetNewRootKey());
+                byte[] resultHiViewKey = AesCbcEncrypt(UTF8.GetBytes(hiviewSecret), newRootKey);
                 keyObject[HIVEW_KEY] = BytesToHexString(resultHiViewKey);
+                if (aesKeys != null)
+                {
+                    keyObject[AES_KEY] = new JArray(aesKeys.Select(aesKey => BytesToHexString(AesCbcEncrypt(aesKey, newRootKey))));
+                }
+                KEYS_CACHE[KEY_JSON_KEYS] = StringHelper.ToJSON(keyObject);
                                
                 string destPath = CommonContext.CommonPathItem.DBAppSettingPath;
                 File.WriteAllBytes(Path.Combine(destPath, ROOT_KEY_THIRD_JSON), System.Text.Encoding.UTF8.GetBytes(StringHelper.ToJSON(rootObject)));
@@ -512,7 +522,7 @@ namespace MemoSpace.Core
         private static void ForDerive(HMACSHA256 mac, byte[] destBytes, int offset, byte[] saltBytes, Dictionary<string, int> mapParams)
         {
             if (mac!=null && saltBytes!=null && mapParams!=null) {                   
-                int hashSize = mac.HashSize;
+                int hashSize = mac.HashSize / 8;
                 byte[] blockNumBytes = new byte[saltBytes.Length + 4];
                 Array.Copy(saltBytes, blockNumBytes, saltBytes.Length);
                 ShiftToInt(blockNumBytes, saltBytes.Length, mapParams["blockNumIndex"]);
@@ -586,7 +596,7 @@ namespace MemoSpace.Core
         public static string GetAesCbcKey()
         {
             string result = string.Empty;
-            string jsonValue = KEYS_CACHE[KEY_JSON_KEYS];
+            KEYS_CACHE.TryGetValue(KEY_JSON_KEYS, out string jsonValue);
             if (jsonValue == null)
             {
                 return result;
