@@ -37,15 +37,17 @@ namespace MemoSpace.Converter
             try
             {
                 using (MemoryStream memoryStream = new MemoryStream())
+                using (WebClient webClient = new WebClient())
                 {
-                    WebClient webClient = new WebClient();
                     webClient.Headers.Add("Token", CommonContext.Current.HDCConnectInfo.DataToken);
                     webClient.Headers.Add("Cookie", "ID=" + CommonContext.Current.HDCConnectInfo.DataSession);
 
                     //先把缩略图放入内存中
-                    var stream = webClient.OpenRead(url);
-                    Bitmap data = new Bitmap(stream);
-                    data.Save(memoryStream, data.RawFormat);
+                    using (var stream = webClient.OpenRead(url))
+                    using (Bitmap data = new Bitmap(stream))
+                    {
+                        data.Save(memoryStream, data.RawFormat);
+                    }
 
                     //内存中的数据放入image中
                     memoryStream.Seek(0, SeekOrigin.Begin);

@@ -39,12 +39,15 @@ namespace MemoSpace.Converter {
             try
             {
                 using (var memoryStream = new MemoryStream())
+                using (var webClient = new System.Net.WebClient())
                 {
-                    var webClient = new System.Net.WebClient();
                     webClient.Headers.Add("Token", CommonContext.Current.HDCConnectInfo.DataToken);
                     webClient.Headers.Add("Cookie", "ID=" + CommonContext.Current.HDCConnectInfo.DataSession);
-                    var dBitmap = new System.Drawing.Bitmap(webClient.OpenRead(url));
-                    dBitmap.Save(memoryStream, dBitmap.RawFormat);
+                    using (var stream = webClient.OpenRead(url))
+                    using (var dBitmap = new System.Drawing.Bitmap(stream))
+                    {
+                        dBitmap.Save(memoryStream, dBitmap.RawFormat);
+                    }
 
                     memoryStream.Seek(0, SeekOrigin.Begin);
                     bitmap = new BitmapImage();

@@ -21,11 +21,13 @@ namespace MemoSpace.Converter {
             try
             {
                 using (var memoryStream = new MemoryStream())
+                using (var webClient = new System.Net.WebClient())
                 {
-                    var webClient = new System.Net.WebClient();
-                  
-                    var dBitmap = new System.Drawing.Bitmap(webClient.OpenRead(value.ToString()));
-                    dBitmap.Save(memoryStream, dBitmap.RawFormat);
+                    using (var stream = webClient.OpenRead(value.ToString()))
+                    using (var dBitmap = new System.Drawing.Bitmap(stream))
+                    {
+                        dBitmap.Save(memoryStream, dBitmap.RawFormat);
+                    }
 
                     memoryStream.Seek(0, SeekOrigin.Begin);
                     bitmap = new BitmapImage();
