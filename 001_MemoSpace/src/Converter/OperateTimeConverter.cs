@@ -26,7 +26,7 @@ namespace MemoSpace.Converter {
                 return string.Format("{0}{1}", (int)flagSpan.TotalMinutes, Application.Current.TryFindResource("MinutesAgo"));
             }
 
-            if (flagSpan < TimeSpan.FromDays(1)) {
+            if (dTime.Date == DateTime.Now.Date) {
                 return string.Format("{0} {1}", Application.Current.TryFindResource("Today"), dTime.ToString("HH:mm"));
             }
 
