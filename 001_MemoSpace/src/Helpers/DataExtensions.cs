@@ -168,7 +168,7 @@ namespace MemoSpace.Helpers
             }
 
             var coverInfo = new CoverInfo();
-            thumbPath = album.CoverInfo.ToObject<List<CoverInfo>>().FirstOrDefault().ThumbFilePath;
+            thumbPath = album.CoverInfo.ToObject<List<CoverInfo>>().FirstOrDefault()?.ThumbFilePath;
             return thumbPath;
         }
 
@@ -328,7 +328,7 @@ namespace MemoSpace.Helpers
             }
 
             var info = new CoverInfo();
-            return coverInfo.ToObject<List<CoverInfo>>().FirstOrDefault().OwnerName;
+            return coverInfo.ToObject<List<CoverInfo>>().FirstOrDefault()?.OwnerName;
         }
 
         /// <summary>
@@ -471,7 +471,7 @@ namespace MemoSpace.Helpers
                 var dToday = System.Windows.Application.Current.Resources["Today"];
                 var dYesterday = System.Windows.Application.Current.Resources["Yesterday"];
                 var dBeforeYesterday = System.Windows.Application.Current.Resources["BeforeYesterday"];
-                var cvtText = string.Empty;
+                var cvtText = cvtTime;
                 if (timeArry[0] == 0 && timeArry[1] == 0 && timeArry[2] >= 0)
                 {
                     switch (timeArry[2])
