@@ -188,9 +188,9 @@ namespace MemoSpace.Helpers
                 }
                 else
                 {
-                    // Everything else falls back to a format icon. type is passed in its original
-                    // case, and ReturnPicUrlByExtension matches lower-case names only.
-                    return PictureHelper.ReturnPicUrlByExtension(type);
+                    // Everything else falls back to a format icon. type is passed lowered, since
+                    // ReturnPicUrlByExtension matches lower-case names only.
+                    return PictureHelper.ReturnPicUrlByExtension(type.ToLower());
                 }
             }
         }
