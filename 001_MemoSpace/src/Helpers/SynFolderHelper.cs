@@ -71,6 +71,8 @@ namespace MemoSpace.Helpers
             }
            
             //共享空间
+            // TureChecked starts true so that each child's state is asked of the sync service;
+            // the loop below then sets the root from its children.
             SynFolder publicFolder = new SynFolder()
             {
                 IsModifyDirName = false,
@@ -79,13 +81,13 @@ namespace MemoSpace.Helpers
                 DiskType = DiskSpaceType.Public,
                 CurDir = "/file/",
                 IsChecked = false,
+                TureChecked = true,
             };
 
             MyFolders.Add(publicFolder);
 
-            // GetCurDirData is async void, so this call returns once the request has started, not
-            // when the children are in place.
-            LoadNodeData(publicFolder);
+            // Awaited, so the children are in place before the check below.
+            await LoadNodeData(publicFolder);
             // The public root is checked only when every child present in Childrens is
             // TureChecked. An empty collection leaves it checked.
             bool isChecked = true;
@@ -106,14 +108,14 @@ namespace MemoSpace.Helpers
         /// 加载自动化目录下的子文件夹数据
         /// </summary>
         /// <param name="obj">当前文件夹节点</param>
-        public void LoadNodeData(object obj)
+        public async Task LoadNodeData(object obj)
         {
             var folderInfo = obj as SynFolder;
            // Loads each node once. A node that already has children is left alone, and null or a
            // non-SynFolder is ignored.
            if (folderInfo!= null&&folderInfo.Childrens.Count == 0)
             {
-                GetCurDirData(folderInfo);
+                await GetCurDirData(folderInfo);
             }
         }
 
@@ -122,18 +124,18 @@ namespace MemoSpace.Helpers
         /// </summary>
         /// <param name="folderInfo"></param>
         /// <param name="isLoad">默认刷新当前文件夹数据，否则切换其他文件夹</param>
-        public async void GetCurDirData(SynFolder folderInfo, bool isLoad = true)
+        public async Task GetCurDirData(SynFolder folderInfo, bool isLoad = true)
         {
             //创建发送请求实体
             FileBrowRequestEntity requestEntity = new FileBrowRequestEntity();
-            // Callers cannot await this async void method or catch its exceptions. Children appear
-            // in folderInfo.Childrens when the request completes.
+            // Children appear in folderInfo.Childrens when the request completes; callers that
+            // need them await the returned task.
             requestEntity.Offset = 0;
             requestEntity.Limit = 200;
             requestEntity.Filter = FilterType.All;
             requestEntity.Category = folderInfo.DiskType;
             FileBrowResponseEntity<FileDataEntity> response = await this.iFileService.GetMyFileAsync(folderInfo.CurDir, requestEntity);
-            if (response == null)
+            if (response == null || response.Data == null)
             {
                 return;
             }
