@@ -493,9 +493,9 @@ namespace MemoSpace.Helpers
         {
             string inputPath = string.Empty;
             if(isRegister)
-                inputPath= Path.Combine(CommonContext.CommonPathItem.SyncRootPath, "registerMenure.bat");
+                inputPath= Path.Combine(CommonContext.CommonPathItem.SyncRootPath, "registerServicere.bat");
             else
-                inputPath = Path.Combine(CommonContext.CommonPathItem.SyncRootPath, "registerMenuun.bat");
+                inputPath = Path.Combine(CommonContext.CommonPathItem.SyncRootPath, "registerServiceun.bat");
             if (!File.Exists(inputPath))
             {
                 var fcb = new StringBuilder();
@@ -584,7 +584,7 @@ namespace MemoSpace.Helpers
         }
         private void MemoSpaceSyncCopyHook()
         {
-            string inputPath = Path.Combine(CommonContext.CommonPathItem.SyncRootPath, "registerMenuOpen.bat");
+            string inputPath = Path.Combine(CommonContext.CommonPathItem.SyncRootPath, "registerCopyHook.bat");
             if (!File.Exists(inputPath))
             {
                 var fcb = new StringBuilder();
