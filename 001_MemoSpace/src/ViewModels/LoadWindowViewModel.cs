@@ -282,8 +282,8 @@ namespace MemoSpace.ViewModels
             }
             foreach (var item in lstThisSns)
             {
-                if (string.IsNullOrEmpty(item.DeviceSN))
-                    break;
+                if (!string.Equals(item.DeviceSN, hdcSN, StringComparison.OrdinalIgnoreCase))
+                    continue;
                 if (thisSettingService.Delete(item.DeviceSN, CommonContext.Current.UserInfo.Account)
                     && !string.IsNullOrEmpty(item.FilePath))
                 {
@@ -351,7 +351,7 @@ namespace MemoSpace.ViewModels
                     }
                 }
                 if (string.IsNullOrEmpty(strSn) || string.IsNullOrEmpty(strdevid))
-                    break;
+                    continue;
                 if (string.IsNullOrEmpty(CommonContext.Current.UserInfo.Account))
                     break;
                 if (strdevid == StringHelper.GetSHA256HashFromString(CommonContext.Current.HDCConnectInfo.HDCDevId))
@@ -417,7 +417,7 @@ namespace MemoSpace.ViewModels
                 });
                 return false;
             }
-            else if (data.Where(item => item.DeviceStatus.ToUpper() != StringHelper.HdcStatus).Count() == data.Count())
+            else if (data.Where(item => item.DeviceStatus?.ToUpper() != StringHelper.HdcStatus).Count() == data.Count())
             {
                 CommonFunHelper.Current.ShowWindows();
                 Application.Current.Dispatcher.Invoke(() =>
