@@ -143,7 +143,7 @@ namespace MemoSpace.ViewModels
                 SystemLogHelper.WriteLogInfo("syncdisk close from app exit");
                 MainContext.Current.SetData.IsOpenSync = false;
                 MainContext.Current.SetData.SyncIsInit = false;
-                this.settingService.UpdateSetDataAsync(MainContext.Current.SetData);
+                Task.Run(() => this.settingService.UpdateSetDataAsync(MainContext.Current.SetData)).Wait();
                 string pathItem = CommonContext.CommonPathItem.AppRootPath;
                 SystemHelper.AutoRunRegistryKey("MemoSpaceSync", pathItem, false);
             }
@@ -369,7 +369,7 @@ namespace MemoSpace.ViewModels
             MainContext.Current.SetData.IsOpenSync = false;
             MainContext.Current.SetData.SyncIsInit = false;
             MainContext.Current.SetData.SyncIsAutoBoot = false;
-            this.settingService.UpdateBySyncInitAsync(MainContext.Current.SetData);
+            Task.Run(() => this.settingService.UpdateBySyncInitAsync(MainContext.Current.SetData)).Wait();
         }
 
         private async void DiskFormatProcessEventAsync()
