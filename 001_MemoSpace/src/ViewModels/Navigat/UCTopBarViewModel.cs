@@ -586,6 +586,7 @@ namespace MemoSpace.ViewModels.Navigat
             set
             {
                 isDetailInformationEnable = value;
+                this.RaisePropertyChanged(nameof(IsDetailInformationEnable));
             }
         }
 
