@@ -26,7 +26,7 @@ namespace MemoSpace.ViewModels.Setting
 
         public string Title { get; }
 
-        private ObservableCollection<SynFolder> myFolders;
+        private ObservableCollection<SynFolder> myFolders = new ObservableCollection<SynFolder>();
         private bool isAllChecked;
 
         public DelegateCommand CloseThisPageCmd { get; private set; }
@@ -115,7 +115,7 @@ namespace MemoSpace.ViewModels.Setting
             {
                 foreach (var item in synFolder.Childrens)
                 {
-                    AddSyncRootData(item);
+                    GetSyncRoot(item);
                 }
             }
         }
