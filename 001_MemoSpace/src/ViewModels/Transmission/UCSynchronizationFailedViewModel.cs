@@ -99,7 +99,7 @@ namespace MemoSpace.ViewModels.Transmission
                 }
             }
 
-            this.eventAggregator.GetEvent<TransferCountChangedEvent>().Subscribe(this.OnFailedCountChanged, ThreadOption.BackgroundThread);
+            this.eventAggregator.GetEvent<TransferCountChangedEvent>().Subscribe(this.OnFailedCountChanged, ThreadOption.PublisherThread);
         }
 
         private void Unloaded()

@@ -428,6 +428,7 @@ namespace MemoSpace.ViewModels.Transmission
                 }
                 this.syncPauseTimer.Interval = (double)interval;
                 this.syncPauseTimer.Start();
+                this.timerStopTime = DateTime.Now;
                 return;
             }
 
@@ -700,6 +701,7 @@ namespace MemoSpace.ViewModels.Transmission
                         var rval = this.syncPauseTimer.Interval - timeStopped * UPDATE_INTERVAL;
                         this.syncPauseTimer.Interval = rval < 0 ? 0 : rval;
                         this.syncPauseTimer.Start();
+                        this.timerStopTime = DateTime.Now;
                     }
                 }
             }
