@@ -209,29 +209,38 @@ namespace MemoSpace.ViewModels.Setting
         {
             Task.Factory.StartNew(() =>
             {
-                Directory.CreateDirectory(baseDir);
-                IsLoading = true;
-                bool isNewVersion = false;
-                //检查是否有新的版本
-                UpGradeSDK.Instance.GetUpGrade();
-                if (!string.IsNullOrEmpty(UpGradeSDK.Instance.NewAppInfo.VersionName))
+                try
                 {
-                    isNewVersion = SystemHelper.CompareVersion(App.VersionNumber, UpGradeSDK.Instance.NewAppInfo.VersionName);
-                }
-                //文件已经是最新的
-                if (!isNewVersion)
-                {
+                    Directory.CreateDirectory(baseDir);
+                    IsLoading = true;
+                    bool isNewVersion = false;
+                    //检查是否有新的版本
+                    UpGradeSDK.Instance.GetUpGrade();
+                    if (!string.IsNullOrEmpty(UpGradeSDK.Instance.NewAppInfo.VersionName))
+                    {
+                        isNewVersion = SystemHelper.CompareVersion(App.VersionNumber, UpGradeSDK.Instance.NewAppInfo.VersionName);
+                    }
+                    //文件已经是最新的
+                    if (!isNewVersion)
+                    {
+                        IsLoading = false;
+                        HasUpdate = false;
+                        IsUpdating = false;
+                        UpdateInfo = alreadyNewVersion;
+                        return;
+                    }
+                    //从远程服务器获取最新版本的信息
+                    UpdateInfo = GetUpdateInfo(UpGradeSDK.Instance.NewAppInfo);
                     IsLoading = false;
-                    HasUpdate = false;
+                    HasUpdate = true;//有新的更新
                     IsUpdating = false;
-                    UpdateInfo = alreadyNewVersion;
-                    return;
                 }
-                //从远程服务器获取最新版本的信息
-                UpdateInfo = GetUpdateInfo(UpGradeSDK.Instance.NewAppInfo);
-                IsLoading = false;
-                HasUpdate = true;//有新的更新
-                IsUpdating = false;
+                catch (Exception ex)
+                {
+                    SystemLogHelper.WriteErrorInfo($"check update exception：{ex}");
+                    IsLoading = false;
+                    UpdateInfo = Application.Current.Resources["UpdateError"] as string;
+                }
             });
 
         }
@@ -292,6 +301,7 @@ namespace MemoSpace.ViewModels.Setting
         {
             IsFinished = false;//更新未完成只是开始更新，设置状态为未完成更新
             IsUpdating = true;//正在更新
+            isStopWorker = false;
             worker.RunWorkerAsync();
         }
 
@@ -322,6 +332,11 @@ namespace MemoSpace.ViewModels.Setting
         /// <param name="args"></param>
         private void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs args)
         {
+            //出错、取消或未下载成功时不安装
+            if (args.Cancelled || args.Error != null)
+            {
+                return;
+            }
             IsFinished = true;//更新完成
 
             string path = Path.Combine(CommonContext.CommonPathItem.AppRootPath, "SoftUpdataApp.exe");
@@ -330,12 +345,20 @@ namespace MemoSpace.ViewModels.Setting
                 return;
             }
 
-            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo()
+            try
             {
-                FileName = path,
-                Arguments = UpGradeSDK.Instance.NewAppInfo.VersionName,
-                Verb = "runas"
-            });
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo()
+                {
+                    FileName = path,
+                    Arguments = UpGradeSDK.Instance.NewAppInfo.VersionName,
+                    Verb = "runas"
+                });
+            }
+            catch (Exception ex)
+            {
+                SystemLogHelper.WriteErrorInfo($"start update app exception:{ex}");
+                return;
+            }
             SystemHelper.KillPro("memospace.exe", "app update info():worker run worker completed");
         }
         /// <summary>
@@ -344,6 +367,7 @@ namespace MemoSpace.ViewModels.Setting
         /// <param name="args"></param>
         private void Worker_UpdateRptProcess(DoWorkEventArgs args)
         {
+            BackgroundWorker worker = this.worker;//重试会换新的worker，本次进度只用本次的worker
             DeleteDir(baseDir);
             worker.ReportProgress(0);
             string saveZipPath = Path.Combine(baseDir, updateAppName);
@@ -355,6 +379,7 @@ namespace MemoSpace.ViewModels.Setting
             {
                 SystemLogHelper.WriteErrorInfo(
                     $"UpdateRptProcess size err, {lengthSize}, {saveZipPath}");
+                args.Cancel = true;
                 return;
             }
 
@@ -362,7 +387,7 @@ namespace MemoSpace.ViewModels.Setting
 
             while (MamentProcess < 100)
             {
-                if (isStopWorker)
+                if (isStopWorker || worker.CancellationPending)
                 {
                     worker.RunWorkerCompleted -= Worker_RunWorkerCompleted;
                     worker.CancelAsync();
@@ -460,9 +485,9 @@ namespace MemoSpace.ViewModels.Setting
                 isSuccessDownload = IsDownLoadApp();
                 if (!isSuccessDownload)
                 {
+                    worker.ReportProgress(ComplateStatus);
                     worker.CancelAsync();
                     worker.RunWorkerCompleted -= Worker_RunWorkerCompleted;
-                    worker.ReportProgress(ComplateStatus);
                     HandleException();
                     return;
                 }
@@ -579,6 +604,7 @@ namespace MemoSpace.ViewModels.Setting
             IsFinished = false;//更新未完成只是开始更新，设置状态为未完成更新
             IsUpdating = true;//正在更新
             HasUpdate = true;//有新的更新
+            isStopWorker = false;
 
             worker = new BackgroundWorker();
             worker.WorkerReportsProgress = true;
