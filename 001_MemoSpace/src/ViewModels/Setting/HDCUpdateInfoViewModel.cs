@@ -311,10 +311,9 @@ namespace MemoSpace.ViewModels.Setting
         /// <param name="args"></param>
         private void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs args)
         {
-            IsFinished = true;//更新完成
-
             if ((bool)args.Result)
             {
+                IsFinished = true;//更新完成
                 MainContext.Current.SetData.HDCVersion = LastEdition;
                 MainContext.Current.SetData.HasNewHDCVersion = false;
                 ChangeSetSqlData();
@@ -334,6 +333,10 @@ namespace MemoSpace.ViewModels.Setting
         private void Worker_ProgressChanged(object sender, ProgressChangedEventArgs args)
         {
             ProgressValue = args.ProgressPercentage;
+            if (args.UserState != null)
+            {
+                UpdateInfo = args.UserState.ToString();//下载失败的原因
+            }
         }
 
         /// <summary>
@@ -346,20 +349,20 @@ namespace MemoSpace.ViewModels.Setting
             string downloadPath = this.UpdateUrl + this.UpdatePath;
             string downFile = SystemHelper.CurrentPersonal + "\\" + System.IO.Path.GetFileName(downloadPath);
             int MamentProcess = 0;
-            //用于刷新下载进度
-            string tempPath = Path.GetDirectoryName(downFile) + "\\temp";
-            Directory.CreateDirectory(tempPath);
-            string tempFile = tempPath + "\\" + System.IO.Path.GetFileName(downFile) + ".temp"; //临时文件
-            if (File.Exists(tempFile))
-            {
-                File.Delete(tempFile);    //存在则删除
-            }
             try
             {
-                FileStream softFile = new FileStream(tempFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
+                //用于刷新下载进度
+                string tempPath = Path.GetDirectoryName(downFile) + "\\temp";
+                Directory.CreateDirectory(tempPath);
+                string tempFile = tempPath + "\\" + System.IO.Path.GetFileName(downFile) + ".temp"; //临时文件
+                if (File.Exists(tempFile))
+                {
+                    File.Delete(tempFile);    //存在则删除
+                }
+                using FileStream softFile = new FileStream(tempFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
                 WebRequest requestToDownLoad = WebRequest.Create(downloadPath);
-                HttpWebResponse downloadResponse = (HttpWebResponse)requestToDownLoad.GetResponse();
-                Stream responseStream = downloadResponse.GetResponseStream();
+                using HttpWebResponse downloadResponse = (HttpWebResponse)requestToDownLoad.GetResponse();
+                using Stream responseStream = downloadResponse.GetResponseStream();
                 byte[] buffer = new byte[N1024];
                 int osize = responseStream.Read(buffer, 0, buffer.Length);
                 int repLatestProcess = 0;
