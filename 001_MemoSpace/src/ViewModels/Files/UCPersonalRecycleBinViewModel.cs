@@ -129,11 +129,13 @@ namespace MemoSpace.ViewModels.Files
             deleteWorker           = new BackgroundWorker();
             deleteWorker.DoWork   += DeleteWorker_DoWork;
             deleteWorker.ProgressChanged += DeleteWorker_ProgressChanged;
+            deleteWorker.RunWorkerCompleted += Worker_RunWorkerCompleted;
             deleteWorker.WorkerReportsProgress = true;
 
             restoreWorker          = new BackgroundWorker();
             restoreWorker.DoWork  += RestoreWorker_DoWork;
             restoreWorker.ProgressChanged += RestoreWorker_ProgressChanged;
+            restoreWorker.RunWorkerCompleted += Worker_RunWorkerCompleted;
             restoreWorker.WorkerReportsProgress = true;
         }
 
@@ -346,6 +348,21 @@ namespace MemoSpace.ViewModels.Files
             }
         }
 
+        /// <summary>
+        /// 删除、还原出错结束时，结束操作中状态并提示重试
+        /// </summary>
+        protected void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs args)
+        {
+            if (args.Error == null)
+            {
+                return;
+            }
+            SystemLogHelper.WriteErrorInfo("recyclebin worker exception:", args.Error);
+            IsBusy               = false;
+            Message              = Application.Current.Resources[sender == deleteWorker ? "RecycleBin_PleaseRetryDeleteForPartFiles" : "RecycleBin_PleaseRetryRestoreForPartFiles"].ToString();
+            IsOpen               = true;
+        }
+
         protected virtual void Restore()
         {
             if (SelectedFiles == null || SelectedFiles.Count == 0 || IsBusy)
@@ -478,7 +495,8 @@ namespace MemoSpace.ViewModels.Files
                 }
             }
 
-            for (int i = 0; i < targetDatas.Count; i++)
+            //只接在已有的列表之后，列表变短时不留空位
+            for (int i = 0; i < targetDatas.Count && beginIndex + i <= Files.Count; i++)
             {
                 int currIndex                             = beginIndex + i;
                 RecycleBinModel file                      = Files.ElementAtOrDefault(currIndex);
