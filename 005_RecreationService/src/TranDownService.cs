@@ -159,7 +159,7 @@ namespace Recreation.Service
                 SQLiteParameter[] parameters = new SQLiteParameter[]{
                     new SQLiteParameter("@Id",entify.Id)
                 };
-                string sql = @"delete from t_DownInfo where Id =@Id";
+                string sql = @"update t_DownInfo set isDel = 1 where Id =@Id";
 
                 return await Task.Run(() =>
                 {
@@ -195,7 +195,7 @@ namespace Recreation.Service
                     }
                     ids = string.Join(",", cons);
                 }
-                string sql = @"delete from t_DownInfo  where Id in (" + ids + ")";
+                string sql = @"update t_DownInfo set isDel = 1 where Id in (" + ids + ")";
                 return await Task.Run(() =>
                 {
                     return SQLiteDBHelper.ExecuteSql(sql, parameters.ToArray());

@@ -94,7 +94,7 @@ namespace Recreation.Tests
         }
 
         [Fact]
-        public async Task TransferListsKeepLargeSizesAndDropCancelledItems()
+        public async Task TransferListsKeepLargeSizesAndDropCancelledItemsUntilRestored()
         {
             NewBusinessDb();
             TranDownService downloads = new TranDownService();
@@ -108,6 +108,8 @@ namespace Recreation.Tests
 
             Assert.Equal(1, await downloads.CancelDataAsync(stored));
             Assert.Empty(await downloads.GetFtpDatasAsync());
+            Assert.Equal(1, await downloads.RestoresDataAsync(stored));
+            Assert.Single(await downloads.GetFtpDatasAsync());
 
             TranUploadService uploads = new TranUploadService();
             Assert.Equal(1, await uploads.InSqlDataAsync(new TranUploadEntify { Id = "u1", FileName = "photo.jpg", Size = 4096, UploadSize = 1024 }));
