@@ -20,7 +20,6 @@ namespace Recreation.Tests
         [Fact]
         public void ADiskChangeOfTheDeviceReachesTheRegisteredActionOnce()
         {
-            Directory.CreateDirectory(TestEnvironment.Root);
             File.WriteAllLines(ConfigFile, new[] { "event.1=diskChange {\"devId\":\"dev-e1\",\"services\":[{\"sid\":\"diskChange\",\"data\":{\"ErrorCode\":0,\"DiskChangeInfo\":[{\"Slot\":1,\"EventType\":2}]}}]}" });
             Assert.Equal(0, DllHilinkSvcImportCore.PcHilinkSvcStart());
             BlockingCollection<string> events = new BlockingCollection<string>();
@@ -36,7 +35,6 @@ namespace Recreation.Tests
         [Fact]
         public void ADeviceGoingOfflineReachesTheRemoveEventOfTheStatusCallback()
         {
-            Directory.CreateDirectory(TestEnvironment.Root);
             File.WriteAllLines(ConfigFile, new[] { "event.1=deviceStatus {\"devId\":\"dev-e2\",\"status\":\"offline\"}" });
             Assert.Equal(0, DllHilinkSvcImportCore.PcHilinkSvcStart());
             BlockingCollection<BodyModel> events = new BlockingCollection<BodyModel>();

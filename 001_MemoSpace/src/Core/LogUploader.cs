@@ -112,7 +112,7 @@ namespace MemoSpace.Core
 
 		private async Task<ServerDomainResponse> GetServerDomain(LogUploadInfo logUploadInfo)
 		{
-			logUploadInfo.RequestUrl = string.Format("{0}{1}?appID={2}", "https://logs.upload.example", "/v2/getServerDomain", logUploadInfo.AppID);
+			logUploadInfo.RequestUrl = string.Format("{0}{1}?appID={2}", PROTOCOL + SERVERE_DOMAIN, "/v2/getServerDomain", logUploadInfo.AppID);
 			string queryString = this.JsonToUrlString(logUploadInfo.GetCommonParam());
 			string authorication = SecretHelper.GetAuthorication(logUploadInfo.AppID, "/v2/getServerDomain", queryString, this.initKey);
 			return await this.Request<ServerDomainResponse>(logUploadInfo.RequestUrl, queryString, authorication);
