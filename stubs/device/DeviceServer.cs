@@ -1,7 +1,7 @@
 /*
  * Stand-in for the home storage device and the cloud services that the client reaches over HTTP
  * (the device's web interface, the privacy agreement service, the update service), which can't be
- * had here. Written from the client's calls in 006_Recreation and MemoSpace. One listener on
+ * had here. Written from the client's calls in Recreation.ServiceClientLibrary and MemoSpace. One listener on
  * 127.0.0.1 serves them all from a real folder:
  *   personal/, public/   the personal and public spaces (device paths /file/...); members/ other
  *                        members' spaces, counted in the usage only
