@@ -19,9 +19,9 @@ namespace MemoSpace_Setup
     {
         public const string VersionNumber = "3.0.0.131";
 
-        protected override void OnStartup(StartupEventArgs eva)
+        protected override void OnStartup(StartupEventArgs e)
         {
-            base.OnStartup(eva);
+            base.OnStartup(e);
             var config = Helper.Common.GetSysInstallConfig("MemoSpace_Setup.Helper.InstallApp.config");
             List<Helper.ProgramsEntity> ProgramsEntityList = config.ListPrograms.Where(o => o.ProgramName == config.UsingProgramName).ToList();
             // Only exactly one match continues; zero or duplicate entries both lead to the error
@@ -39,9 +39,9 @@ namespace MemoSpace_Setup
             // Without arguments this stays the integer 0; otherwise it becomes the first argument
             // as a string.
             Properties["RunType"] = 0;
-            if (eva.Args != null && eva.Args.Count() > 0)
+            if (e.Args != null && e.Args.Count() > 0)
             {
-                Properties["RunType"] = eva.Args[0];
+                Properties["RunType"] = e.Args[0];
             }
             // Replaces the start window set in App.xaml.
             Current.StartupUri = new Uri(Helper.Common.InstallEntity.StartupUri, UriKind.RelativeOrAbsolute);
