@@ -212,14 +212,14 @@ namespace MemoSpace_Setup
 		{
 			try
 			{
-				IntPtr ipToken = GetCurrentProcess();
+				IntPtr processHandle = GetCurrentProcess();
 
 				TokPriv1Luid tokenPrivileges;
 				IntPtr htok = IntPtr.Zero;
 				// The order matters: open the token, look up the LUID of SeShutdownPrivilege into
 				// the struct, and enable it. ExitWindowsEx runs last because it requires that
 				// privilege to be enabled.
-				OpenProcessToken(ipToken, TOKEN_ADJUST_PRIVILEGES | TOKEN_QUERY, ref htok);
+				OpenProcessToken(processHandle, TOKEN_ADJUST_PRIVILEGES | TOKEN_QUERY, ref htok);
 				tokenPrivileges.Count = 1;
 				tokenPrivileges.Luid = 0;
 				tokenPrivileges.Attr = SE_PRIVILEGE_ENABLED;
