@@ -137,17 +137,17 @@ namespace Recreation.CommonLibrary.Infrastructure
                 return false;
 
             Sqlite3Exec(db, "begin;", 0, IntPtr.Zero, null);
-            bool flag = true;
+            bool succeeded = true;
             foreach (string sql in sqls)
             {
                 if (Sqlite3Exec(db, sql + ";", 0, IntPtr.Zero, null) != SQLITE_OK)
                 {
-                    flag = false;
+                    succeeded = false;
                     break;
                 }
             }
-            string cmd = flag ? "commit;" : "rollback;";
-            return Sqlite3Exec(db, cmd, 0, IntPtr.Zero, null) == SQLITE_OK && flag;
+            string cmd = succeeded ? "commit;" : "rollback;";
+            return Sqlite3Exec(db, cmd, 0, IntPtr.Zero, null) == SQLITE_OK && succeeded;
         }
 
         /// <summary>
@@ -164,27 +164,27 @@ namespace Recreation.CommonLibrary.Infrastructure
             Sqlite3Exec(db, "begin;", 0, IntPtr.Zero, null);
 
             IntPtr stmHandle = IntPtr.Zero;
-            bool flag = true;
+            bool succeeded = true;
             for (int i = 0; i < sqls.Count; i++)
             {
                 Sqlite3Finalize(stmHandle);
                 stmHandle = SqlPrepare(sqls[i], argsList[i]);
                 if (stmHandle == IntPtr.Zero)
                 {
-                    flag = false;
+                    succeeded = false;
                     break;
                 }
                 if (SQLITE_DONE != Sqlite3Step(stmHandle))
                 {
-                    flag = false;
+                    succeeded = false;
                     break;
                 }
             }
 
             Sqlite3Finalize(stmHandle);
 
-            string cmd = flag ? "commit;" : "rollback;";
-            return Sqlite3Exec(db, cmd, 0, IntPtr.Zero, null) == 0 && flag;
+            string cmd = succeeded ? "commit;" : "rollback;";
+            return Sqlite3Exec(db, cmd, 0, IntPtr.Zero, null) == 0 && succeeded;
         }
         /// <summary>
         /// 执行带返回结果查询的SQL
@@ -232,14 +232,14 @@ namespace Recreation.CommonLibrary.Infrastructure
         public object QueryObject(string sql, string[] args)
         {
 
-            object c = null;
+            object value = null;
             IntPtr stmHandle = SqlPrepare(sql, args);
             if (SQLITE_ROW == Sqlite3Step(stmHandle))
             {
-                c = ColumnText(stmHandle, 0);
+                value = ColumnText(stmHandle, 0);
             }
             Sqlite3Finalize(stmHandle);
-            return c;
+            return value;
         }
 
         /// <summary>

@@ -40,22 +40,22 @@ namespace Recreation.CommonLibrary.Infrastructure
         /// <param name="dirPath">directory</param>
         public static bool CreateDirectory(string dirPath)
         {
-            var flag = false;
+            var exists = false;
 
-            if (string.IsNullOrEmpty(dirPath)) return flag;
+            if (string.IsNullOrEmpty(dirPath)) return exists;
 
             try
             {
                 if (!Directory.Exists(dirPath)) Directory.CreateDirectory(dirPath);
 
-                flag = true;
+                exists = true;
             }
             catch
             {
-                flag = false;
+                exists = false;
             }
 
-            return flag;
+            return exists;
         }
 
         /// <summary>

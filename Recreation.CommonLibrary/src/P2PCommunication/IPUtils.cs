@@ -59,13 +59,13 @@ namespace Recreation.CommonLibrary.P2PCommunication
             SystemLogHelper.WriteLogInfo("p2p proxy server: getusableport 》 begin 1");
             IList ports = PortIsUsed();
             int port = 0;
-            bool flag = true;
+            bool inUse = true;
             Random r = new Random((int)DateTime.Now.Ticks);
             SystemLogHelper.WriteLogInfo("p2p proxy server: getusableport 》 begin 2");
-            while (flag)
+            while (inUse)
             {
                 port = r.Next(MIN_PORT, MAX_PORT);
-                flag = ports.Contains(port);
+                inUse = ports.Contains(port);
             }
             SystemLogHelper.WriteLogInfo($"p2p proxy server: getusableport 》 port : {port}");
             return port;
@@ -77,14 +77,14 @@ namespace Recreation.CommonLibrary.P2PCommunication
 
             int port = 0;
 
-            bool flag = true;
+            bool inUse = true;
 
             Random r = new Random((int)DateTime.Now.Ticks);
-            while (flag)
+            while (inUse)
             {
                 port = r.Next(MIN_PORT, MAX_PORT);
 
-                flag = exceptPort == port || ports.Contains(port);
+                inUse = exceptPort == port || ports.Contains(port);
             }
 
             return port;
