@@ -184,7 +184,7 @@ namespace Recreation.CommonLibrary.Infrastructure
             Sqlite3Finalize(stmHandle);
 
             string cmd = succeeded ? "commit;" : "rollback;";
-            return Sqlite3Exec(db, cmd, 0, IntPtr.Zero, null) == 0 && succeeded;
+            return Sqlite3Exec(db, cmd, 0, IntPtr.Zero, null) == SQLITE_OK && succeeded;
         }
         /// <summary>
         /// 执行带返回结果查询的SQL

@@ -120,7 +120,7 @@ namespace Recreation.CommonLibrary.SDK
         /// </summary>
         public int SetLogoutDescription(string name, string description = "")
         {
-            int result = -1;
+            int result = Fail;
             try
             {
                 result = DllAccountImportCore.SetLogoutDescription(StringHelper.ToJSON(new { name = name, description = description }));
@@ -140,7 +140,7 @@ namespace Recreation.CommonLibrary.SDK
         {
             CommonContext.Current.IsUserLogOut = true;
 
-            int result = -1;
+            int result = Fail;
             int repairCount = 4;
             try
             {
@@ -167,7 +167,7 @@ namespace Recreation.CommonLibrary.SDK
         /// </summary>
         public int Login()
         {
-            int result = -1;
+            int result = Fail;
             try
             {
                 int loginInitResult = LoginInit();
@@ -291,7 +291,7 @@ namespace Recreation.CommonLibrary.SDK
 
         private int DeviceInfoCallback(string notifyType, string sid, string msgr)
         {
-            int result = -1;
+            int result = Fail;
             try
             {
                 if (string.IsNullOrEmpty(msgr) || string.IsNullOrEmpty(sid))
@@ -438,7 +438,7 @@ namespace Recreation.CommonLibrary.SDK
             catch (Exception ex)
             {
                 SystemLogHelper.WriteErrorInfo("register hdc disk change evt callback error:", ex);
-                result = -1;
+                result = Fail;
             }
             return result;
         }
@@ -457,7 +457,7 @@ namespace Recreation.CommonLibrary.SDK
             catch (Exception ex)
             {
                 SystemLogHelper.WriteErrorInfo("register hdc evt callback error:", ex);
-                result = -1;
+                result = Fail;
             }
             return result;
         }
@@ -475,7 +475,7 @@ namespace Recreation.CommonLibrary.SDK
             catch (Exception ex)
             {
                 SystemLogHelper.WriteErrorInfo("register hdc evt callback error:", ex);
-                result = -1;
+                result = Fail;
             }
             return result;
         }
@@ -492,7 +492,7 @@ namespace Recreation.CommonLibrary.SDK
             catch (Exception ex)
             {
                 SystemLogHelper.WriteErrorInfo("register hdc evt device deleted callback error:", ex);
-                result = -1;
+                result = Fail;
             }
             return result;
         }
@@ -509,7 +509,7 @@ namespace Recreation.CommonLibrary.SDK
             catch (Exception ex)
             {
                 SystemLogHelper.WriteErrorInfo("register hdc evt delete home device callback error:", ex);
-                result = -1;
+                result = Fail;
             }
             return result;
         }
@@ -526,7 +526,7 @@ namespace Recreation.CommonLibrary.SDK
             catch (Exception ex)
             {
                 SystemLogHelper.WriteErrorInfo("register hdc evt multihome&delete device callback error:", ex);
-                result = -1;
+                result = Fail;
             }
             return result;
         }
@@ -543,7 +543,7 @@ namespace Recreation.CommonLibrary.SDK
             catch (Exception ex)
             {
                 SystemLogHelper.WriteErrorInfo("register hdc evt multihome error:", ex);
-                result = -1;
+                result = Fail;
             }
             return result;
         }
@@ -560,7 +560,7 @@ namespace Recreation.CommonLibrary.SDK
             catch (Exception ex)
             {
                 SystemLogHelper.WriteErrorInfo("delete home member callback error:", ex);
-                result = -1;
+                result = Fail;
             }
             return result;
         }
@@ -604,7 +604,7 @@ namespace Recreation.CommonLibrary.SDK
             catch (Exception ex)
             {
                 SystemLogHelper.WriteErrorInfo("login back error:", ex);
-                return -1;
+                return Fail;
             }
         }
 
@@ -628,7 +628,7 @@ namespace Recreation.CommonLibrary.SDK
         private int HdcEventFun(string notifyType, string sid, string msgr)
         {
             if (string.IsNullOrEmpty(msgr) || string.IsNullOrEmpty(sid))
-                return -1;
+                return Fail;
 
             try
             {
@@ -653,7 +653,7 @@ namespace Recreation.CommonLibrary.SDK
                 SystemLogHelper.WriteErrorInfo("hilink sdk hdc event fun error:", ex);
             }
 
-            return -1;
+            return Fail;
         }
 
         private int PushFileChangeServiceFun(string notifyType, string sid, string msgr)
@@ -691,7 +691,7 @@ namespace Recreation.CommonLibrary.SDK
         {
             BodyModel bodyModel = StringHelper.FromJSON<BodyModel>(msgr);
             if (bodyModel == null)
-                return -1;
+                return Fail;
 
             if (HDCRemoveEventChanged != null)
             {
@@ -704,7 +704,7 @@ namespace Recreation.CommonLibrary.SDK
 
         public void GetPushGeneral(string notifyType, string msgr)
         {
-            IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", 1);
+            IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", (uint)PipeRole.UI);
         }
         #endregion
 
@@ -721,7 +721,7 @@ namespace Recreation.CommonLibrary.SDK
             SystemLogHelper.WriteLogInfo("back hdc device change event fun:" + sid);
             if (string.IsNullOrEmpty(msgr))
             {
-                return -1;
+                return Fail;
             }
 
             try
@@ -730,7 +730,7 @@ namespace Recreation.CommonLibrary.SDK
 
                 JObject receiveInfo = JObject.Parse(msgr);
                 if (receiveInfo == null || receiveInfo["services"] == null)
-                    return -1;
+                    return Fail;
                 string devId = receiveInfo["devId"]?.ToString();
                 // services 为callback返回的list，据此通知分别回调
                 foreach (JToken item in receiveInfo["services"])
@@ -741,7 +741,7 @@ namespace Recreation.CommonLibrary.SDK
             catch (Exception ex)
             {
                 SystemLogHelper.WriteErrorInfo("disk change info parse failed", ex);
-                return -1;
+                return Fail;
             }
 
             return Success;

@@ -214,7 +214,7 @@ namespace Recreation.CommonLibrary.SDK
 
                     SystemLogHelper.WriteLogInfo("account sdk login result:" + loginStatus);
 
-                    if (loginStatus != 9)
+                    if (loginStatus != (int)RequestCode.PacakageNoValid)
                     {
                         break;
                     }
@@ -398,7 +398,7 @@ namespace Recreation.CommonLibrary.SDK
 
                 var result = DllHilinkSvcImportCore.GetLoginAccountHdcsWithCallback(this.getHdcsInfoCallback);
 
-                if (result == 80117)
+                if (result == (int)RequestCode.SVC_CALL_DEV_API_ERR)
                 {
                     requestCode = RequestCode.SVC_CALL_DEV_API_ERR;
                     SystemLogHelper.WriteLogInfo("hlink sdk get account hdcs count 0,result:" + result);
@@ -649,7 +649,7 @@ namespace Recreation.CommonLibrary.SDK
 
                 if (this.LoginedStatusChanged != null)
                 {
-                    if (1 == mesgType)
+                    if ((int)LoginType.ON_SIGN_IN == mesgType)
                     {
                         GetUserInfo();
                     }
@@ -765,7 +765,7 @@ namespace Recreation.CommonLibrary.SDK
 
         public void GetPushGeneral(string notifyType, string msgr)
         {
-                IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", 1, 0, String.Empty);
+                IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", (uint)PipeRole.UI, 0, String.Empty);
         }
 
         private int HdcDeviceChangeEventFun(string notifyType, string sid, string msgr)
