@@ -95,7 +95,6 @@ namespace Recreation.CommonLibrary.Infrastructure
             {
                 var randomNumber = new byte[randomNum];
                 rng.GetBytes(randomNumber);
-                var str = Encoding.Default.GetString(randomNumber);
                 for (var i = 0; i < randomNumber.Length; i++) //以十六进制输出到字符串
                     stringBuilder.Append(randomNumber[i].ToString("X2"));
             }
