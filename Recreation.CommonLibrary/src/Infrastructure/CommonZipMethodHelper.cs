@@ -16,12 +16,12 @@ namespace Recreation.CommonLibrary.Infrastructure
         public static System.IO.FileInfo GetDirectorie(string path, string extName=".ZIP")
         {
             System.IO.FileInfo fileInfo = null;
-            string[] fileArray = Directory.GetDirectories(path);//获取所有文件夹
+            string[] directories = Directory.GetDirectories(path);//获取所有文件夹
 
             DirectoryInfo folder = new DirectoryInfo(path);
             FileInfo[] files = folder.GetFiles();
 
-            if (files.Length == 0&fileArray.Length==0)
+            if (files.Length == 0&directories.Length==0)
             {
                 return fileInfo;
             }
@@ -35,7 +35,7 @@ namespace Recreation.CommonLibrary.Infrastructure
                     }
                 }
 
-                foreach (string dir in fileArray)
+                foreach (string dir in directories)
                 {
                     FileInfo found = GetDirectorie(dir, extName);//递归子文件夹
                     if (found != null)

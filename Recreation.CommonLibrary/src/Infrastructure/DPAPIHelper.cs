@@ -189,11 +189,11 @@ namespace Recreation.CommonLibrary.Infrastructure
                 //convert entropy to structure
                 InitBLOB(entropyBytes, ref _entropyBlob);
                 //defined flag
-                var flag = CRYPTPROTECT_UI_FORBIDDEN;
+                var flags = CRYPTPROTECT_UI_FORBIDDEN;
                 if (keyType == KeyType.MachineKey)
-                    flag |= CRYPTPROTECT_LOCAL_MACHINE;
+                    flags |= CRYPTPROTECT_LOCAL_MACHINE;
                 //using dpapi encrypt
-                if (!DPAPIEncrypt(ref _plainTextBlob, description, ref _entropyBlob, IntPtr.Zero, ref _prompt, flag,
+                if (!DPAPIEncrypt(ref _plainTextBlob, description, ref _entropyBlob, IntPtr.Zero, ref _prompt, flags,
                     ref _cipherTextBlob))
                     throw new CryptographicException(Marshal.GetLastWin32Error());
 
@@ -258,7 +258,7 @@ namespace Recreation.CommonLibrary.Infrastructure
                 }
 
                 //defined flag
-                var flag = CRYPTPROTECT_UI_FORBIDDEN;
+                var flags = CRYPTPROTECT_UI_FORBIDDEN;
                 //using dpapi decrypt data 
                 if (!DPAPIDecrypt(
                     ref _cipherTextBlob,
@@ -266,7 +266,7 @@ namespace Recreation.CommonLibrary.Infrastructure
                     ref _entropyBlob,
                     IntPtr.Zero,
                     ref _prompt,
-                    flag,
+                    flags,
                     ref _plainTextBlob))
                     throw new CryptographicException(Marshal.GetLastWin32Error());
 

@@ -658,14 +658,14 @@ namespace Recreation.CommonLibrary.P2PCommunication
                 return true;
             }
 
-            bool rslt = DataReceived(state.Id, state.Buffer, state.Length, state.Type);
+            bool delivered = DataReceived(state.Id, state.Buffer, state.Length, state.Type);
 
-            if (!rslt)
+            if (!delivered)
             {
                 Thread.Sleep(20);
             }
 
-            return rslt;
+            return delivered;
         }
 
         /// <summary>
@@ -683,14 +683,14 @@ namespace Recreation.CommonLibrary.P2PCommunication
                 return 0;
             }
 
-            int rst = minValue;
-            while (exceptIds != null && exceptIds.Contains(rst))
+            int clientId = minValue;
+            while (exceptIds != null && exceptIds.Contains(clientId))
             {
                 Thread.Sleep(20);
-                rst = random.Next(minValue, maxValue);
+                clientId = random.Next(minValue, maxValue);
             }
 
-            return rst;
+            return clientId;
         }
 
         /// <summary>

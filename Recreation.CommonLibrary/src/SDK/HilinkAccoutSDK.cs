@@ -379,27 +379,27 @@ namespace Recreation.CommonLibrary.SDK
             return HdcDeviceInfos.ToList();
         }
 
-        private int GetHDCInfoFun(IntPtr intptr)
+        private int GetHDCInfoFun(IntPtr jsonPtr)
         {
             try
             {
-                string content = Marshal.PtrToStringAnsi(intptr);
+                string content = Marshal.PtrToStringAnsi(jsonPtr);
                 if (string.IsNullOrEmpty(content) || content == "null")
                     return 0;
 
-                var listHdcResults = StringHelper.FromJSON<List<HdcDeviceInfoSDK>>(content).Select(temp => new HdcDeviceInfo()
+                var listHdcResults = StringHelper.FromJSON<List<HdcDeviceInfoSDK>>(content).Select(sdkDevice => new HdcDeviceInfo()
                 {
-                    ProductType = temp.ProductType,
-                    Productid = temp.Productid,
-                    ProductName = StringHelper.ConvertUTF8(temp.ProductName),
-                    DeviceSN = StringHelper.GetSHA256HashFromString(temp.DeviceSN),
-                    Deviceid = temp.Deviceid,
-                    Deviceid_SHA = StringHelper.GetSHA256HashFromString(temp.Deviceid),
-                    DeviceName = StringHelper.Convertbase64ToUTF8(temp.DeviceName),
-                    DeviceStatus = temp.DeviceStatus,
-                    Role = temp.Role,
-                    MemberGroupStatus = StringHelper.ConvertUTF8(temp.MemberGroupStatus),
-                    HomeType = temp.HomeType,
+                    ProductType = sdkDevice.ProductType,
+                    Productid = sdkDevice.Productid,
+                    ProductName = StringHelper.ConvertUTF8(sdkDevice.ProductName),
+                    DeviceSN = StringHelper.GetSHA256HashFromString(sdkDevice.DeviceSN),
+                    Deviceid = sdkDevice.Deviceid,
+                    Deviceid_SHA = StringHelper.GetSHA256HashFromString(sdkDevice.Deviceid),
+                    DeviceName = StringHelper.Convertbase64ToUTF8(sdkDevice.DeviceName),
+                    DeviceStatus = sdkDevice.DeviceStatus,
+                    Role = sdkDevice.Role,
+                    MemberGroupStatus = StringHelper.ConvertUTF8(sdkDevice.MemberGroupStatus),
+                    HomeType = sdkDevice.HomeType,
                 }).OrderByDescending(item => item.DeviceStatus).ToList();
 
                 HdcDeviceInfos = DataSourceHelper.ConvertCollection(listHdcResults);

@@ -424,37 +424,37 @@ namespace Recreation.CommonLibrary.SDK
             return this.HdcDeviceInfos.ToList();
         }
 
-        private int GetHDCInfoFun(IntPtr intptr)
+        private int GetHDCInfoFun(IntPtr jsonPtr)
         {
             try
             {
-                string infoString = Marshal.PtrToStringAnsi(intptr);
+                string infoString = Marshal.PtrToStringAnsi(jsonPtr);
 
                 if (!string.IsNullOrEmpty(infoString) && infoString != "null")
                 {
-                    var sdkHdcInfoModels = infoString.FromJSON<List<HdcDeviceInfoSDK>>().Select(temp => new HdcDeviceInfo
+                    var sdkHdcInfoModels = infoString.FromJSON<List<HdcDeviceInfoSDK>>().Select(sdkDevice => new HdcDeviceInfo
                         {
-                            ProductType = temp.ProductType,
+                            ProductType = sdkDevice.ProductType,
 
-                            Productid = temp.Productid,
+                            Productid = sdkDevice.Productid,
 
-                            ProductName = temp.ProductName.ConvertUTF8(),
+                            ProductName = sdkDevice.ProductName.ConvertUTF8(),
 
-                            DeviceSN = temp.DeviceSN.GetSHA256HashFromString(),
+                            DeviceSN = sdkDevice.DeviceSN.GetSHA256HashFromString(),
 
-                            Deviceid = temp.Deviceid,
+                            Deviceid = sdkDevice.Deviceid,
 
-                            Deviceid_SHA = temp.Deviceid.GetSHA256HashFromString(),
+                            Deviceid_SHA = sdkDevice.Deviceid.GetSHA256HashFromString(),
 
-                            DeviceName = temp.DeviceName.Convertbase64ToUTF8(),
+                            DeviceName = sdkDevice.DeviceName.Convertbase64ToUTF8(),
 
-                            DeviceStatus = temp.DeviceStatus,
+                            DeviceStatus = sdkDevice.DeviceStatus,
 
-                            Role = temp.Role,
+                            Role = sdkDevice.Role,
 
-                            MemberGroupStatus = temp.MemberGroupStatus.ConvertUTF8(),
+                            MemberGroupStatus = sdkDevice.MemberGroupStatus.ConvertUTF8(),
 
-                            HomeType = temp.HomeType
+                            HomeType = sdkDevice.HomeType
 
                         }).OrderByDescending(item => item.DeviceStatus).ToList();
 

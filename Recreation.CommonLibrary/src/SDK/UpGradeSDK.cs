@@ -121,11 +121,11 @@ namespace Recreation.CommonLibrary.SDK
             return updatePath + "\\";
         }
 
-        private int GetUpdateMessag(Boolean mesgType, string result)
+        private int GetUpdateMessag(Boolean success, string result)
         {
             try
             {
-                if (mesgType)
+                if (success)
                 {
                     this.UpdateInfo = result;
                     return 0;

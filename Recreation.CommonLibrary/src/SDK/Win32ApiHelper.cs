@@ -103,15 +103,15 @@ namespace Recreation.CommonLibrary.SDK
             return true;
         }
 
-        public static void ShowAPP(nint intPtr, uint showType = SW_SHOW)
+        public static void ShowAPP(nint hWnd, uint showType = SW_SHOW)
         {
-            if (intPtr == IntPtr.Zero)
+            if (hWnd == IntPtr.Zero)
             {
                 return;
             }
 
-            ShowWindow(intPtr, showType);
-            SetForegroundWindow(intPtr);
+            ShowWindow(hWnd, showType);
+            SetForegroundWindow(hWnd);
         }
 
         public static void HideWindowFun(nint hWnd, uint showType = SW_HIDE)
