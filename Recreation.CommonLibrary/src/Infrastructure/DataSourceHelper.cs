@@ -42,24 +42,24 @@ namespace Recreation.CommonLibrary.Infrastructure
             return model;
         }
 
-        private static void SetData<T>(PropertyInfo[] propertyInfo, DataTable dt, int fori, int forj, T tobj)
+        private static void SetData<T>(PropertyInfo[] propertyInfo, DataTable dt, int rowIndex, int columnIndex, T model)
         {
-            if (propertyInfo == null || dt == null || fori < 0 || forj < 0 || tobj == null)
+            if (propertyInfo == null || dt == null || rowIndex < 0 || columnIndex < 0 || model == null)
                 return;
 
             foreach (PropertyInfo p in propertyInfo)
             {
-                if (dt.Columns[forj].ColumnName.ToUpper().Equals(p.Name.ToUpper()))
+                if (dt.Columns[columnIndex].ColumnName.ToUpper().Equals(p.Name.ToUpper()))
                 {
-                    if (dt.Rows[fori][forj] != DBNull.Value)
+                    if (dt.Rows[rowIndex][columnIndex] != DBNull.Value)
                     {
-                        if (dt.Rows[fori][forj].GetType() == typeof(long))
-                            p.SetValue(tobj, StringHelper.ToInt32(dt.Rows[fori][forj] + ""), null);
+                        if (dt.Rows[rowIndex][columnIndex].GetType() == typeof(long))
+                            p.SetValue(model, StringHelper.ToInt32(dt.Rows[rowIndex][columnIndex] + ""), null);
                         else
-                            p.SetValue(tobj, dt.Rows[fori][forj], null);
+                            p.SetValue(model, dt.Rows[rowIndex][columnIndex], null);
                     }
                     else
-                        p.SetValue(tobj, null, null);
+                        p.SetValue(model, null, null);
                     break;
                 }
             }
@@ -108,13 +108,13 @@ namespace Recreation.CommonLibrary.Infrastructure
             List<T> objs = new List<T>();
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                T T_Data = Activator.CreateInstance<T>();
+                T item = Activator.CreateInstance<T>();
 
-                PropertyInfo[] propertyInfo = T_Data.GetType().GetProperties();
+                PropertyInfo[] propertyInfo = item.GetType().GetProperties();
 
-                SetDataToObject(dt, propertyInfo, ColumnProperty, i, T_Data);
+                SetDataToObject(dt, propertyInfo, ColumnProperty, i, item);
 
-                objs.Add(T_Data);
+                objs.Add(item);
             }
             return objs;
         }
@@ -126,11 +126,11 @@ namespace Recreation.CommonLibrary.Infrastructure
         /// <param name="dt"></param>
         /// <param name="propertyInfo"></param>
         /// <param name="columnProperty"></param>
-        /// <param name="fori"></param>
+        /// <param name="rowIndex"></param>
         /// <param name="tData"></param>
-        private static void SetDataToObject<T>(DataTable dt, PropertyInfo[] propertyInfo, Func<DataColumn, PropertyInfo, bool> columnProperty, int fori, T tData)
+        private static void SetDataToObject<T>(DataTable dt, PropertyInfo[] propertyInfo, Func<DataColumn, PropertyInfo, bool> columnProperty, int rowIndex, T tData)
         {
-            if (dt == null || propertyInfo == null || columnProperty == null || fori < 0 || tData == null)
+            if (dt == null || propertyInfo == null || columnProperty == null || rowIndex < 0 || tData == null)
                 return;
 
             for (int i = 0; i < dt.Columns.Count; i++)
@@ -139,12 +139,12 @@ namespace Recreation.CommonLibrary.Infrastructure
                 {
                     if (columnProperty(dt.Columns[i], p))
                     {
-                        if (dt.Rows[fori][i] == DBNull.Value)
+                        if (dt.Rows[rowIndex][i] == DBNull.Value)
                             p.SetValue(tData, null, null);
-                        else if (dt.Rows[fori][i].GetType() == typeof(long))
-                            p.SetValue(tData, dt.Rows[fori][i].ToString().ToInt64(), null);
+                        else if (dt.Rows[rowIndex][i].GetType() == typeof(long))
+                            p.SetValue(tData, dt.Rows[rowIndex][i].ToString().ToInt64(), null);
                         else
-                            p.SetValue(tData, dt.Rows[fori][i], null);
+                            p.SetValue(tData, dt.Rows[rowIndex][i], null);
                     }
                 }
             }
@@ -158,17 +158,17 @@ namespace Recreation.CommonLibrary.Infrastructure
             List<T> objs = new List<T>();
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                T T_Data = Activator.CreateInstance<T>();
-                PropertyInfo[] propertyInfo = T_Data.GetType().GetProperties();
-                SetDataToList(dt, propertyInfo, ColumnProperty, i, T_Data);
-                objs.Add(T_Data);
+                T item = Activator.CreateInstance<T>();
+                PropertyInfo[] propertyInfo = item.GetType().GetProperties();
+                SetDataToList(dt, propertyInfo, ColumnProperty, i, item);
+                objs.Add(item);
             }
             return objs;
         }
 
-        private static void SetDataToList<T>(DataTable dt, PropertyInfo[] propertyInfo, Func<DataColumn, PropertyInfo, bool> columnProperty, int fori, T tData)
+        private static void SetDataToList<T>(DataTable dt, PropertyInfo[] propertyInfo, Func<DataColumn, PropertyInfo, bool> columnProperty, int rowIndex, T tData)
         {
-            if (dt == null || propertyInfo == null || columnProperty == null || fori < 0 || tData == null)
+            if (dt == null || propertyInfo == null || columnProperty == null || rowIndex < 0 || tData == null)
                 return;
 
             for (int i = 0; i < dt.Columns.Count; i++)
@@ -177,14 +177,14 @@ namespace Recreation.CommonLibrary.Infrastructure
                 {
                     if (columnProperty(dt.Columns[i], p))
                     {
-                        if (dt.Rows[fori][i] == DBNull.Value)
+                        if (dt.Rows[rowIndex][i] == DBNull.Value)
                             p.SetValue(tData, null, null);
-                        else if (dt.Rows[fori][i].GetType() == typeof(long))
-                            p.SetValue(tData, StringHelper.ToInt64(dt.Rows[fori][i] + ""), null);
-                        else if (dt.Rows[fori][i].GetType() == typeof(int))
-                            p.SetValue(tData, StringHelper.ToInt32(dt.Rows[fori][i] + ""), null);
+                        else if (dt.Rows[rowIndex][i].GetType() == typeof(long))
+                            p.SetValue(tData, StringHelper.ToInt64(dt.Rows[rowIndex][i] + ""), null);
+                        else if (dt.Rows[rowIndex][i].GetType() == typeof(int))
+                            p.SetValue(tData, StringHelper.ToInt32(dt.Rows[rowIndex][i] + ""), null);
                         else
-                            p.SetValue(tData, dt.Rows[fori][i], null);
+                            p.SetValue(tData, dt.Rows[rowIndex][i], null);
                     }
                 }
             }
@@ -226,12 +226,12 @@ namespace Recreation.CommonLibrary.Infrastructure
             ObservableCollection<T> objs = new ObservableCollection<T>();
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                T T_Data = Activator.CreateInstance<T>();
+                T item = Activator.CreateInstance<T>();
                 //得到实体类的 所有属性
-                PropertyInfo[] propertyInfo = T_Data.GetType().GetProperties();
+                PropertyInfo[] propertyInfo = item.GetType().GetProperties();
                 //为 T 赋值
-                SetDataToList(dt, propertyInfo, columnProperty, i, T_Data);
-                objs.Add(T_Data);
+                SetDataToList(dt, propertyInfo, columnProperty, i, item);
+                objs.Add(item);
             }
             return objs;
         }
