@@ -203,15 +203,15 @@ namespace Recreation.CommonLibrary.Infrastructure
                 while (SQLITE_ROW == Sqlite3Step(stmHandle))
                 {
                     int clmCount = Sqlite3ColumnCount(stmHandle);
-                    Dictionary<string, string> temp = new Dictionary<string, string>();
+                    Dictionary<string, string> row = new Dictionary<string, string>();
                     for (int j = 0; j < clmCount; j++)
                     {
                         string name = ColumnNameText(stmHandle, j);
                         string value = ColumnText(stmHandle, j);
-                        temp[name.ToUpper()] = value;
-                        temp[name] = value;
+                        row[name.ToUpper()] = value;
+                        row[name] = value;
                     }
-                    objs.Add(temp);
+                    objs.Add(row);
                 }
             }
             else

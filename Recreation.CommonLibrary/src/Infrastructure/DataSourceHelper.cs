@@ -303,17 +303,17 @@ namespace Recreation.CommonLibrary.Infrastructure
             dic = new Dictionary<string, ObservableCollection<object>>(); ;
 
             //获取类型与集合型一致的字段集合
-            foreach (var o in listInfo)
+            foreach (var property in listInfo)
             {
                 //检测到与对应的名称
-                if (typeInfo.Keys.Contains(o.Name) && typeInfo[o.Name] == o.PropertyType)
+                if (typeInfo.Keys.Contains(property.Name) && typeInfo[property.Name] == property.PropertyType)
                 {
 
                     ObservableCollection<object> objs = ConvertCollection<object>(
-                    listValue.Select(i => { return i.GetType().GetProperty(o.Name).GetValue(i); }).ToList()
+                    listValue.Select(i => { return i.GetType().GetProperty(property.Name).GetValue(i); }).ToList()
                         );
                     //将结果保存到col中
-                    dic.Add(o.Name, objs);
+                    dic.Add(property.Name, objs);
                 }
             }
 
@@ -323,13 +323,13 @@ namespace Recreation.CommonLibrary.Infrastructure
 
                 for (int i = 0; i < count; i++)
                 {
-                    T v = Activator.CreateInstance<T>();
+                    T target = Activator.CreateInstance<T>();
                     foreach (var kv in dic)
                     {
-                        v.GetType().GetProperty(kv.Key).SetValue(v, kv.Value.ElementAt(i));
+                        target.GetType().GetProperty(kv.Key).SetValue(target, kv.Value.ElementAt(i));
                     }
 
-                    list.Add(v);
+                    list.Add(target);
                 }
             }
             return list;

@@ -60,11 +60,11 @@ namespace Recreation.CommonLibrary.P2PCommunication
             IList ports = PortIsUsed();
             int port = 0;
             bool inUse = true;
-            Random r = new Random((int)DateTime.Now.Ticks);
+            Random random = new Random((int)DateTime.Now.Ticks);
             SystemLogHelper.WriteLogInfo("p2p proxy server: getusableport 》 begin 2");
             while (inUse)
             {
-                port = r.Next(MIN_PORT, MAX_PORT);
+                port = random.Next(MIN_PORT, MAX_PORT);
                 inUse = ports.Contains(port);
             }
             SystemLogHelper.WriteLogInfo($"p2p proxy server: getusableport 》 port : {port}");
@@ -79,10 +79,10 @@ namespace Recreation.CommonLibrary.P2PCommunication
 
             bool inUse = true;
 
-            Random r = new Random((int)DateTime.Now.Ticks);
+            Random random = new Random((int)DateTime.Now.Ticks);
             while (inUse)
             {
-                port = r.Next(MIN_PORT, MAX_PORT);
+                port = random.Next(MIN_PORT, MAX_PORT);
 
                 inUse = exceptPort == port || ports.Contains(port);
             }
