@@ -214,7 +214,7 @@ namespace Recreation.CommonLibrary.SDK
 
                     SystemLogHelper.WriteLogInfo("account sdk login result:" + loginStatus);
 
-                    if (loginStatus != 9)
+                    if (loginStatus != (int)RequestCode.PacakageNoValid)
                     {
                         break;
                     }
@@ -398,7 +398,7 @@ namespace Recreation.CommonLibrary.SDK
 
                 var result = DllHilinkSvcImportCore.GetLoginAccountHdcsWithCallback(this.getHdcsInfoCallback);
 
-                if (result == 80117)
+                if (result == (int)RequestCode.SVC_CALL_DEV_API_ERR)
                 {
                     requestCode = RequestCode.SVC_CALL_DEV_API_ERR;
                     SystemLogHelper.WriteLogInfo("hlink sdk get account hdcs count 0,result:" + result);
@@ -424,37 +424,37 @@ namespace Recreation.CommonLibrary.SDK
             return this.HdcDeviceInfos.ToList();
         }
 
-        private int GetHDCInfoFun(IntPtr intptr)
+        private int GetHDCInfoFun(IntPtr jsonPtr)
         {
             try
             {
-                string infoString = Marshal.PtrToStringAnsi(intptr);
+                string infoString = Marshal.PtrToStringAnsi(jsonPtr);
 
                 if (!string.IsNullOrEmpty(infoString) && infoString != "null")
                 {
-                    var sdkHdcInfoModels = infoString.FromJSON<List<HdcDeviceInfoSDK>>().Select(temp => new HdcDeviceInfo
+                    var sdkHdcInfoModels = infoString.FromJSON<List<HdcDeviceInfoSDK>>().Select(sdkDevice => new HdcDeviceInfo
                         {
-                            ProductType = temp.ProductType,
+                            ProductType = sdkDevice.ProductType,
 
-                            Productid = temp.Productid,
+                            Productid = sdkDevice.Productid,
 
-                            ProductName = temp.ProductName.ConvertUTF8(),
+                            ProductName = sdkDevice.ProductName.ConvertUTF8(),
 
-                            DeviceSN = temp.DeviceSN.GetSHA256HashFromString(),
+                            DeviceSN = sdkDevice.DeviceSN.GetSHA256HashFromString(),
 
-                            Deviceid = temp.Deviceid,
+                            Deviceid = sdkDevice.Deviceid,
 
-                            Deviceid_SHA = temp.Deviceid.GetSHA256HashFromString(),
+                            Deviceid_SHA = sdkDevice.Deviceid.GetSHA256HashFromString(),
 
-                            DeviceName = temp.DeviceName.Convertbase64ToUTF8(),
+                            DeviceName = sdkDevice.DeviceName.Convertbase64ToUTF8(),
 
-                            DeviceStatus = temp.DeviceStatus,
+                            DeviceStatus = sdkDevice.DeviceStatus,
 
-                            Role = temp.Role,
+                            Role = sdkDevice.Role,
 
-                            MemberGroupStatus = temp.MemberGroupStatus.ConvertUTF8(),
+                            MemberGroupStatus = sdkDevice.MemberGroupStatus.ConvertUTF8(),
 
-                            HomeType = temp.HomeType
+                            HomeType = sdkDevice.HomeType
 
                         }).OrderByDescending(item => item.DeviceStatus).ToList();
 
@@ -649,7 +649,7 @@ namespace Recreation.CommonLibrary.SDK
 
                 if (this.LoginedStatusChanged != null)
                 {
-                    if (1 == mesgType)
+                    if ((int)LoginType.ON_SIGN_IN == mesgType)
                     {
                         GetUserInfo();
                     }
@@ -765,7 +765,7 @@ namespace Recreation.CommonLibrary.SDK
 
         public void GetPushGeneral(string notifyType, string msgr)
         {
-                IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", 1, 0, String.Empty);
+                IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", (uint)PipeRole.UI, 0, String.Empty);
         }
 
         private int HdcDeviceChangeEventFun(string notifyType, string sid, string msgr)
