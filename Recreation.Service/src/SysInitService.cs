@@ -80,7 +80,7 @@ namespace Recreation.Service
         /// </summary>
         private void Createt_StatusDB()
         {
-            if (!VerifyThisTabelIsNotExists("t_StatusConfig"))
+            if (!VerifyThisTabelExists("t_StatusConfig"))
             {
                 SQLiteDbHelperThis.ExecuteReader(@"create table 't_StatusConfig'
                     (IsStart boolean,ProHwnd INTEGER,ViewType INTEGER,IsInstallHmsCore boolean)");
@@ -92,7 +92,7 @@ namespace Recreation.Service
         /// </summary>
         private void Createt_SettingDB()
         {
-            if (!VerifyThisTabelIsNotExists("t_SettingConfig"))
+            if (!VerifyThisTabelExists("t_SettingConfig"))
             {
                 SQLiteDbHelperThis.ExecuteReader(@"create table 't_SettingConfig'(
                         IsStart boolean,
@@ -112,7 +112,7 @@ namespace Recreation.Service
         /// </summary>
         private void Createt_t_HDCData()
         {
-            if (!VerifyTabelIsNotExists("t_HDCData"))
+            if (!VerifyTabelExists("t_HDCData"))
             {
                 SQLiteDBHelper.ExecuteReader(@"create table 't_HDCData'(
                             IsStart boolean,
@@ -128,7 +128,7 @@ namespace Recreation.Service
         /// </summary>
         public void Createt_t_SystemSettingConfig()
         {
-            if (!VerifyTabelIsNotExists("t_SystemSettingConfig"))
+            if (!VerifyTabelExists("t_SystemSettingConfig"))
             {
                 SQLiteDBHelper.ExecuteReader(@"create table 't_SystemSettingConfig'(defaultPath text,
                            appVersion text,
@@ -157,7 +157,7 @@ namespace Recreation.Service
         /// </summary>
         public void Createt_t_Album()
         {
-            if (!VerifyTabelIsNotExists("t_Album"))
+            if (!VerifyTabelExists("t_Album"))
             {
                 SQLiteDBHelper.ExecuteReader(@"CREATE TABLE t_Album (albumId INTEGER,
                             albumName TEXT,albumType INT,num INTEGER,albumAttr TEXT,coverInfo  TEXT,
@@ -172,7 +172,7 @@ namespace Recreation.Service
         /// </summary>
         public void Createt_t_AlbumBackup()
         {
-            if (!VerifyTabelIsNotExists("t_AlbumBackup"))
+            if (!VerifyTabelExists("t_AlbumBackup"))
             {
                 SQLiteDBHelper.ExecuteReader(@"CREATE TABLE t_AlbumBackup (
                     taskID          INTEGER PRIMARY KEY AUTOINCREMENT,
@@ -200,7 +200,7 @@ namespace Recreation.Service
         /// </summary>
         public void Createt_t_AllAsset()
         {
-            if (!VerifyTabelIsNotExists("t_AllAsset"))
+            if (!VerifyTabelExists("t_AllAsset"))
             {
                 SQLiteDBHelper.ExecuteReader(@"CREATE TABLE t_AllAsset (
                         assetID         INTEGER PRIMARY KEY AUTOINCREMENT,
@@ -243,7 +243,7 @@ namespace Recreation.Service
         /// </summary>
         public void Createt_t_DownInfo()
         {
-            if (!VerifyTabelIsNotExists("t_DownInfo"))
+            if (!VerifyTabelExists("t_DownInfo"))
             {
                 SQLiteDBHelper.ExecuteReader(@"create table 't_DownInfo'(Id text,
                            size INTEGER,
@@ -267,7 +267,7 @@ namespace Recreation.Service
         /// </summary>
         public void Createt_t_IncConfig()
         {
-            if (!VerifyTabelIsNotExists("t_IncConfig"))
+            if (!VerifyTabelExists("t_IncConfig"))
             {
                 SQLiteDBHelper.ExecuteReader(@"create table t_IncConfig(Name text, RowId integer);
                         INSERT INTO t_IncConfig(Name, rowId)VALUES('RowId',0);");
@@ -280,7 +280,7 @@ namespace Recreation.Service
         /// <param name="sqls"></param>
         public void Createt_t_menu(List<string> sqls)
         {
-            if (!VerifyTabelIsNotExists("t_menu"))
+            if (!VerifyTabelExists("t_menu"))
             {
                 SQLiteDBHelper.ExecuteReader(@"CREATE TABLE t_menu (
                         id   VARCHAR PRIMARY KEY UNIQUE NOT NULL,
@@ -301,7 +301,7 @@ namespace Recreation.Service
         /// </summary>
         public void Createt_t_UploadInfo()
         {
-            if (!VerifyTabelIsNotExists("t_UploadInfo"))
+            if (!VerifyTabelExists("t_UploadInfo"))
             {
                 SQLiteDBHelper.ExecuteReader(@"create table 't_UploadInfo'(Id text,
                            fileId INTEGER,
@@ -341,7 +341,7 @@ namespace Recreation.Service
         /// </summary>
         /// <param name="tableName"></param>
         /// <returns></returns>
-        private bool VerifyThisTabelIsNotExists(string tableName)
+        private bool VerifyThisTabelExists(string tableName)
         {
             var r = SQLiteDbHelperThis.GetSingle("select count(0) as rows from  sqlite_master where type='table' and name ='" + tableName + "'");
             if (r != null && StringHelper.ToInt(r) > 0)
@@ -357,7 +357,7 @@ namespace Recreation.Service
         /// <param name="tableName"></param>
         /// <returns></returns>
 
-        private bool VerifyTabelIsNotExists(string tableName)
+        private bool VerifyTabelExists(string tableName)
         {
             var r = SQLiteDBHelper.GetSingle("select count(0) as rows from  sqlite_master where type='table' and name ='" + tableName + "'");
             if (r != null && StringHelper.ToInt(r) > 0)
