@@ -137,7 +137,7 @@ namespace Recreation.Service
         public async Task UpdateFavorite(long favorite, List<PhotoFileInfo> fileIds)
         {
             string sql = @"update t_AllAsset set favorite=@favorite where fileId=@fileId";
-            List<Hashtable> slqs = new List<Hashtable>();
+            List<Hashtable> sqls = new List<Hashtable>();
             var param = new string[] { "favorite", "fileId" };
 
             Func<int, long, object> func = (index, value) =>
@@ -148,25 +148,25 @@ namespace Recreation.Service
             foreach (var item in fileIds)
             {
                 Hashtable ht = new Hashtable();
-                var npra = new SQLiteParameter[param.Length];
+                var sqlParams = new SQLiteParameter[param.Length];
                 for (int i = 0; i < param.Length; i++)
                 {
-                    npra[i] = new SQLiteParameter(param[i], func(i, item.FileId));
+                    sqlParams[i] = new SQLiteParameter(param[i], func(i, item.FileId));
                 }
-                ht.Add(sql, npra);
-                slqs.Add(ht);
+                ht.Add(sql, sqlParams);
+                sqls.Add(ht);
             }
 
             await Task.Run(() =>
             {
-                SQLiteDBHelper.ExecuteSqlTran(slqs);
+                SQLiteDBHelper.ExecuteSqlTran(sqls);
             });
         }
 
         public async Task<int> DeletedAlbums(List<long> albumIds)
         {
-            long[] intArray = albumIds.ToArray();
-            string idsString = string.Join(",", intArray);
+            long[] ids = albumIds.ToArray();
+            string idsString = string.Join(",", ids);
             string sql = "delete from t_album where albumid in (" + idsString + ")";
 
             return await Task.Run(() =>
@@ -191,8 +191,8 @@ namespace Recreation.Service
         /// <summary>获取照片列表</summary>
         public async Task<List<AllAssetEntity>> GetAddPhotoAsync(List<long> faileIds)
         {
-            long[] intArray = faileIds.ToArray();
-            string idsString = string.Join(",", intArray);
+            long[] ids = faileIds.ToArray();
+            string idsString = string.Join(",", ids);
             string sql = @"select AssetID,CreateTime,ThumbFilePath,FileSrcPath,Favorite,
                         Day,Month,MediaType,HdcFilePath,FileId,duration,size,dateModified,
                         comment from t_allasset where FileId in (" + idsString + ")";

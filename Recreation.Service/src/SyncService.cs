@@ -166,8 +166,8 @@ namespace Recreation.Service
             InclPhoto<List<AllAssetEntity>> incPhotos = new InclPhoto<List<AllAssetEntity>>();
             incPhotos.IncPhotos = new List<HDCIncPhotoResponse>();
             incPhotos.Photos = new List<AllAssetEntity>();
-            Finish di = Finish.Unfinished;
-            while (di == Finish.Unfinished)
+            Finish finish = Finish.Unfinished;
+            while (finish == Finish.Unfinished)
             {
                 try
                 {
@@ -179,17 +179,17 @@ namespace Recreation.Service
                     {
                         //增量枚举
                         incPhotos.IncPhotos.AddRange(incMsg.Data);
-                        di = (Finish)incMsg.Finish;
+                        finish = (Finish)incMsg.Finish;
                         List<AllAssetEntity> photosData = await Save(incMsg.Data);
                         incPhotos.Photos.AddRange(photosData);
                         continue;
                     }
-                    di = Finish.Success;
+                    finish = Finish.Success;
                 }
                 catch (Exception ex)
                 {
                     SystemLogHelper.WriteErrorInfo("photos sync exception:" + ex.Message);
-                    di = Finish.Success;
+                    finish = Finish.Success;
                 }
             }
 
@@ -338,8 +338,8 @@ namespace Recreation.Service
             {
                 return;
             }
-            Finish di = Finish.Unfinished;
-            while (di == Finish.Unfinished)
+            Finish finish = Finish.Unfinished;
+            while (finish == Finish.Unfinished)
             {
                 fileId = GetStartFileId();
                 try
@@ -350,15 +350,15 @@ namespace Recreation.Service
                         //全量增量
                         maxRowId = incMsg.Num + maxRowId;
                         Save(incMsg);
-                        di = (Finish)incMsg.Finish;
+                        finish = (Finish)incMsg.Finish;
                         continue;
                     }
-                    di = Finish.Success;
+                    finish = Finish.Success;
                 }
                 catch (Exception ex)
                 {
                     SystemLogHelper.WriteErrorInfo(ex.Message);
-                    di = Finish.Success;
+                    finish = Finish.Success;
                 }
             }
         }
@@ -392,9 +392,9 @@ namespace Recreation.Service
         /// </summary>
         private SQLiteParameter[] GetUpdateRowIdParam()
         {
-            SQLiteParameter[] paper = new SQLiteParameter[1];
-            paper[0] = new SQLiteParameter(RowIdName, maxRowId);
-            return paper;
+            SQLiteParameter[] parameters = new SQLiteParameter[1];
+            parameters[0] = new SQLiteParameter(RowIdName, maxRowId);
+            return parameters;
         }
 
 
@@ -432,10 +432,10 @@ namespace Recreation.Service
             try
             {
                 //execcute
-                object obj = SQLiteDBHelper.QueryObject(sql);
-                if (obj != null)
+                object maxId = SQLiteDBHelper.QueryObject(sql);
+                if (maxId != null)
                 {
-                    fileId = Convert.ToInt64(obj);
+                    fileId = Convert.ToInt64(maxId);
                 }
             }
             catch (Exception ex)

@@ -15,9 +15,9 @@ namespace Recreation.Service
             get
             {
 
-                var s = _instance == null ? (new SysInitService()) : _instance;
-                _instance = s;
-                return s;
+                var instance = _instance == null ? (new SysInitService()) : _instance;
+                _instance = instance;
+                return instance;
             }
         }
 
@@ -343,8 +343,8 @@ namespace Recreation.Service
         /// <returns></returns>
         private bool VerifyThisTabelExists(string tableName)
         {
-            var r = SQLiteDbHelperThis.GetSingle("select count(0) as rows from  sqlite_master where type='table' and name ='" + tableName + "'");
-            if (r != null && StringHelper.ToInt(r) > 0)
+            var count = SQLiteDbHelperThis.GetSingle("select count(0) as rows from  sqlite_master where type='table' and name ='" + tableName + "'");
+            if (count != null && StringHelper.ToInt(count) > 0)
             {
                 return true;
             }
@@ -359,8 +359,8 @@ namespace Recreation.Service
 
         private bool VerifyTabelExists(string tableName)
         {
-            var r = SQLiteDBHelper.GetSingle("select count(0) as rows from  sqlite_master where type='table' and name ='" + tableName + "'");
-            if (r != null && StringHelper.ToInt(r) > 0)
+            var count = SQLiteDBHelper.GetSingle("select count(0) as rows from  sqlite_master where type='table' and name ='" + tableName + "'");
+            if (count != null && StringHelper.ToInt(count) > 0)
             {
                 return true;
             }

@@ -133,9 +133,9 @@ namespace Recreation.Service
                     new SQLiteParameter("@FilePath",item.FilePath),
                     new SQLiteParameter("@Account",item.Name)
                 };
-                var q = SQLiteDbHelperThis.ExecuteSql(@"UPDATE t_SettingConfig SET DevId=@DevId,IsStart=@IsStart,FilePath=@FilePath
+                var updateCount = SQLiteDbHelperThis.ExecuteSql(@"UPDATE t_SettingConfig SET DevId=@DevId,IsStart=@IsStart,FilePath=@FilePath
                                 WHERE DeviceSN=@DeviceSN AND Name=@Account", sqlParams);
-                if (q > 0 && item.IsStart)
+                if (updateCount > 0 && item.IsStart)
                 {
                     sqlParams = new SQLiteParameter[] {
                         new SQLiteParameter("@DeviceSN",item.DeviceSN),
@@ -145,7 +145,7 @@ namespace Recreation.Service
                     SQLiteDbHelperThis.ExecuteSql(@"UPDATE t_SettingConfig SET IsStart= @IsStart
                                    WHERE DeviceSN !=@DeviceSN AND Name=@Account", sqlParams);
                 }
-                return q;
+                return updateCount;
             }
             catch (Exception ex)
             {

@@ -20,8 +20,8 @@ namespace Recreation.Service
         {
             try
             {
-                var r = SQLiteDBHelper.GetSingle("select count(0) as rows from  sqlite_master where type='table' and name ='t_DownInfo'");
-                if (int.Parse(r.ToString()) > 0)
+                var count = SQLiteDBHelper.GetSingle("select count(0) as rows from  sqlite_master where type='table' and name ='t_DownInfo'");
+                if (int.Parse(count.ToString()) > 0)
                 {
                     return true;
                 }

@@ -227,11 +227,11 @@ namespace Recreation.Service
                 {
                     List<string> lids = new List<string>();
                     int index = 0;
-                    foreach (TranUploadEntify id in entifys)
+                    foreach (TranUploadEntify item in entifys)
                     {
                         string name = "@id" + index++;
                         lids.Add(name);
-                        lparams.Add(new SQLiteParameter(name, id.Id));
+                        lparams.Add(new SQLiteParameter(name, item.Id));
                     }
                     ids = string.Join(",", lids);
                 }
@@ -281,11 +281,11 @@ namespace Recreation.Service
                 {
                     List<string> lids = new List<string>();
                     int index = 0;
-                    foreach (TranUploadEntify id in entifys)
+                    foreach (TranUploadEntify item in entifys)
                     {
                         string name = "@id" + index++;
                         lids.Add(name);
-                        lparams.Add(new SQLiteParameter(name, id.Id));
+                        lparams.Add(new SQLiteParameter(name, item.Id));
                     }
                     ids = string.Join(",", lids);
                 }
