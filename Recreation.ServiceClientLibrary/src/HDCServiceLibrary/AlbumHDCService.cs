@@ -190,8 +190,7 @@ namespace Recreation.HDCServiceLibrary
                 });
                 // Code 0 is the only success value: a reply with Code 0 returns true, and Code 1
                 // or any other value returns false.
-                bool flag = model.Code == 0;
-                res =  flag ? true : false;
+                res = model.Code == 0;
              }
             catch(Exception ex)
             {
@@ -225,8 +224,7 @@ namespace Recreation.HDCServiceLibrary
                          newName = newName
                      }));
                  });
-                bool flag = model.Code == 0;
-                res = flag ? true : false;
+                res = model.Code == 0;
             }
             catch (Exception ex)
             {
