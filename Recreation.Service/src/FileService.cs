@@ -32,7 +32,7 @@ namespace Recreation.Service
         /// <returns></returns>
         public async Task<FileBrowResponseEntity<RecentDataEntity>> GetRecentlyFileAsync(long limit, long offset)
         {
-            return await FileHDCService.Instance.InitRecycleFilesInfoAsync(limit, offset);
+            return await FileHDCService.Instance.InitRecentFilesInfoAsync(limit, offset);
         }
 
         /// <summary>

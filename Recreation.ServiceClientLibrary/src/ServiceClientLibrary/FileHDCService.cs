@@ -67,7 +67,7 @@ namespace Recreation.ServiceClientLibrary
         /// <param name="limit"></param>
         /// <param name="offset"></param>
         /// <returns></returns>
-        public async Task<FileBrowResponseEntity<RecentDataEntity>> InitRecycleFilesInfoAsync(long limit, long offset)
+        public async Task<FileBrowResponseEntity<RecentDataEntity>> InitRecentFilesInfoAsync(long limit, long offset)
         {
             try
             {
