@@ -39,22 +39,22 @@ namespace Recreation.ServiceClientLibrary
         public string GetQueryURL<T>(T requestEntity)
         {
             StringBuilder queryUrl = new StringBuilder("?");
-            System.Reflection.PropertyInfo[] ps = requestEntity.GetType().GetProperties();
-            if (ps.Length == 0)
+            System.Reflection.PropertyInfo[] properties = requestEntity.GetType().GetProperties();
+            if (properties.Length == 0)
             {
                 return string.Empty;
             }
 
-            foreach (System.Reflection.PropertyInfo p in ps)
+            foreach (System.Reflection.PropertyInfo property in properties)
             {
-                if (p.CanRead && p.GetValue(requestEntity) != null)
+                if (property.CanRead && property.GetValue(requestEntity) != null)
                 {
-                    if (p.Name.ToLower().Equals("category"))
-                        queryUrl.Append(p.Name.ToLower() + "=" + p.GetValue(requestEntity).ToString().ToLower() + "&");
-                    else if (p.Name.ToLower().Equals("sorttype"))
-                        queryUrl.Append(p.Name.Substring(0, 1).ToLower() + p.Name.Substring(1) + "=" + p.GetValue(requestEntity).ToString().Substring(0, 1).ToLower() + p.GetValue(requestEntity).ToString().Substring(1) + "&");
+                    if (property.Name.ToLower().Equals("category"))
+                        queryUrl.Append(property.Name.ToLower() + "=" + property.GetValue(requestEntity).ToString().ToLower() + "&");
+                    else if (property.Name.ToLower().Equals("sorttype"))
+                        queryUrl.Append(property.Name.Substring(0, 1).ToLower() + property.Name.Substring(1) + "=" + property.GetValue(requestEntity).ToString().Substring(0, 1).ToLower() + property.GetValue(requestEntity).ToString().Substring(1) + "&");
                     else
-                        queryUrl.Append(p.Name.ToLower() + "=" + p.GetValue(requestEntity).ToString() + "&");
+                        queryUrl.Append(property.Name.ToLower() + "=" + property.GetValue(requestEntity).ToString() + "&");
                 }
             }
 

@@ -39,8 +39,8 @@ namespace Recreation.ServiceClientLibrary
         /// <summary>
         /// 上传方式准备
         /// </summary>
-        /// <param name="uploadReuseIn">Upload reuse in.</param>
-        public async Task<PreUploadResponse> UploadPreAsync(PreUploadRequest uploadReuseIn, string services,string category)
+        /// <param name="preUploadRequest">The prepare request, sent as the JSON body.</param>
+        public async Task<PreUploadResponse> UploadPreAsync(PreUploadRequest preUploadRequest, string services,string category)
         {
             PreUploadResponse  result;
             try
@@ -56,7 +56,7 @@ namespace Recreation.ServiceClientLibrary
 
                 result =
                     await HttpHelper.HttpPostRequestAsync<PreUploadResponse>(uri,
-                        JsonConvert.SerializeObject(uploadReuseIn), EnumFile.RequestDataType.Hdc);
+                        JsonConvert.SerializeObject(preUploadRequest), EnumFile.RequestDataType.Hdc);
             }
             catch (Exception ee)
             {
