@@ -90,7 +90,7 @@ namespace Recreation.ServiceClientLibrary
                     // When no HTTP response arrived, for example on a timeout or refused
                     // connection, the failure is reported as 504 with the exception text.
                     // Exceptions other than WebException still reach the caller.
-                    result.Code = 504;
+                    result.Code = (long)HttpStatusCode.GatewayTimeout;
                     result.Des = ex.Message;
                 }
                 return result;
@@ -136,7 +136,7 @@ namespace Recreation.ServiceClientLibrary
                 }
                 else
                 {
-                    result.Code = 504;
+                    result.Code = (long)HttpStatusCode.GatewayTimeout;
                     result.Des = ex.Message;
                 }
                 return result;
