@@ -17,9 +17,8 @@ namespace MemoSpace.Core
 	{
 		public static async Task<string> BuildFeedbackLogAsync(QuestionModel question)
 		{
-			bool flag = question == null;
 			string result;
-			if (flag)
+			if (question == null)
 			{
 				result = string.Empty;
 			}
@@ -55,8 +54,7 @@ namespace MemoSpace.Core
 		{
 			string diagnoseTag = Guid.NewGuid().ToString("N").Substring(0, 15);
 			GetDeviceInfo deviceInfo = await HttpHelper.HttpGetRequestAsync<GetDeviceInfo>("cfg/system/device_info", RequestDataType.LocalConnectUrlAuth);
-			bool flag = deviceInfo == null;
-			if (!flag)
+			if (deviceInfo != null)
 			{
 				SystemLogHelper.WriteLogInfo("start upload hdc log with quesNo : " + diagnoseTag, new string[0]);
 				string hdcDevId = CommonContext.Current.HDCConnectInfo.HDCDevId;
@@ -79,8 +77,7 @@ namespace MemoSpace.Core
 			string result = macAddress.ToUpper();
 			for (int i = result.Length - 2; i > 0; i--)
 			{
-				bool flag = i % 2 == 0;
-				if (flag)
+				if (i % 2 == 0)
 				{
 					result = result.Insert(i, ":");
 				}

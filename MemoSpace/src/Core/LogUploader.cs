@@ -20,9 +20,8 @@ namespace MemoSpace.Core
 	{
 		public static LogUploader Instance()
 		{
-			bool flag = MemoSpace.Core.LogUploader.logUploader != null;
 			LogUploader result;
-			if (flag)
+			if (MemoSpace.Core.LogUploader.logUploader != null)
 			{
 				result = MemoSpace.Core.LogUploader.logUploader;
 			}
@@ -71,9 +70,8 @@ namespace MemoSpace.Core
 
 		public async Task<bool> StartUploadAsync(string filePath)
 		{
-			bool flag = filePath == null || this.initKey == null || !File.Exists(filePath);
 			bool result;
-			if (flag)
+			if (filePath == null || this.initKey == null || !File.Exists(filePath))
 			{
 				result = false;
 			}
@@ -81,14 +79,12 @@ namespace MemoSpace.Core
 			{
 				this.logUploadInfo.LogFile = new FileInfo(filePath);
 				ServerDomainResponse serverDomainResp = await this.GetServerDomain(this.logUploadInfo);
-				bool flag2 = serverDomainResp != null && serverDomainResp.ResponseCode == 0;
-				if (flag2)
+				if (serverDomainResp != null && serverDomainResp.ResponseCode == 0)
 				{
 					this.logUploadInfo.ServerDomain = "https://" + serverDomainResp.ServerDomain;
 					this.logUploadInfo.AccessToken = serverDomainResp.AccessToken;
 					PatchUploadInfoResponse uploadInfoResp = await this.GetUploadInfo(this.logUploadInfo);
-					bool flag3 = uploadInfoResp == null || uploadInfoResp.UploadInfoList == null || uploadInfoResp.UploadInfoList.Count != this.logUploadInfo.FileHashList.Count;
-					if (flag3)
+					if (uploadInfoResp == null || uploadInfoResp.UploadInfoList == null || uploadInfoResp.UploadInfoList.Count != this.logUploadInfo.FileHashList.Count)
 					{
 						SystemLogHelper.WriteLogInfo("getup load info failed with resean :" + ((uploadInfoResp != null) ? uploadInfoResp.Reason : null), new string[0]);
 						this.CleanFiles(this.logUploadInfo);
@@ -164,13 +160,11 @@ namespace MemoSpace.Core
 				patchUploadInfo.UploadInfoList[i].FilePath = logUploadInfo.FileHashList[i].FilePath;
 				i++;
 			}
-			bool flag = await this.UploadFiles(patchUploadInfo.UploadInfoList);
 			bool result;
-			if (flag)
+			if (await this.UploadFiles(patchUploadInfo.UploadInfoList))
 			{
 				CommonResponse response = await this.NotifyUploadSuccess(logUploadInfo, patchUploadInfo);
-				bool flag2 = response != null && response.ResponseCode == 0;
-				if (!flag2)
+				if (response == null || response.ResponseCode != 0)
 				{
 					SystemLogHelper.WriteLogInfo("notify upload success async failed with resean :" + ((response != null) ? response.Reason : null), new string[0]);
 					this.CleanFiles(logUploadInfo);
@@ -190,9 +184,8 @@ namespace MemoSpace.Core
 
 		private async Task<bool> UploadFiles(List<PatchUploadInfo> uploadFiles)
 		{
-			bool flag = uploadFiles == null || uploadFiles.Count == 0;
 			bool result;
-			if (flag)
+			if (uploadFiles == null || uploadFiles.Count == 0)
 			{
 				result = false;
 			}
@@ -204,8 +197,7 @@ namespace MemoSpace.Core
 					try
 					{
 						HttpWebRequest request = this.CreateUploadRequest(uploadInfo);
-						bool flag2 = request == null;
-						if (flag2)
+						if (request == null)
 						{
 							return false;
 						}
@@ -234,9 +226,8 @@ namespace MemoSpace.Core
 		private HttpWebRequest CreateUploadRequest(PatchUploadInfo uploadInfo)
 		{
 			HttpWebRequest uploadRequest = null;
-			bool flag = uploadInfo == null;
 			HttpWebRequest result;
-			if (flag)
+			if (uploadInfo == null)
 			{
 				result = uploadRequest;
 			}
@@ -246,8 +237,7 @@ namespace MemoSpace.Core
 				uploadRequest.ProtocolVersion = HttpVersion.Version11;
 				uploadRequest.AllowAutoRedirect = false;
 				string certPath = AppDomain.CurrentDomain.BaseDirectory + "/config/cacert_log.pem";
-				bool flag2 = File.Exists(certPath);
-				if (flag2)
+				if (File.Exists(certPath))
 				{
 					uploadRequest.ClientCertificates.Add(new X509Certificate(certPath));
 					ServicePointManager.ServerCertificateValidationCallback = ((object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) => LogUploader.ValidateServerCertificate(certificate, sslPolicyErrors, certPath));
@@ -312,8 +302,7 @@ namespace MemoSpace.Core
 
 		private void SplitLogFile(LogUploadInfo logUploadInfo, AesCipher aesCipher)
 		{
-			bool flag = !logUploadInfo.LogFile.Exists;
-			if (!flag)
+			if (logUploadInfo.LogFile.Exists)
 			{
 				try
 				{
@@ -357,18 +346,15 @@ namespace MemoSpace.Core
 
 		private void CleanFiles(LogUploadInfo logUploadInfo)
 		{
-			bool flag = logUploadInfo.LogFile != null && logUploadInfo.LogFile.Exists;
-			if (flag)
+			if (logUploadInfo.LogFile != null && logUploadInfo.LogFile.Exists)
 			{
 				logUploadInfo.LogFile.Delete();
 			}
-			bool flag2 = logUploadInfo.FileHashList != null && logUploadInfo.FileHashList.Count > 0;
-			if (flag2)
+			if (logUploadInfo.FileHashList != null && logUploadInfo.FileHashList.Count > 0)
 			{
 				foreach (PatchUploadInfo patchUploadInfo in logUploadInfo.FileHashList)
 				{
-					bool flag3 = File.Exists(patchUploadInfo.FilePath);
-					if (flag3)
+					if (File.Exists(patchUploadInfo.FilePath))
 					{
 						File.Delete(patchUploadInfo.FilePath);
 					}
@@ -399,8 +385,7 @@ namespace MemoSpace.Core
 				request.Headers.Add("Charset", "UTF-8");
 				request.Headers.Add("Authorization", authorization);
 				string certPath = AppDomain.CurrentDomain.BaseDirectory + "/config/cacert_log.pem";
-				bool flag = File.Exists(certPath);
-				if (flag)
+				if (File.Exists(certPath))
 				{
 					request.ClientCertificates.Add(new X509Certificate(certPath));
 					ServicePointManager.ServerCertificateValidationCallback = ((object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) => LogUploader.ValidateServerCertificate(certificate, sslPolicyErrors, certPath));
@@ -432,8 +417,7 @@ namespace MemoSpace.Core
 			int dataSize = 1024;
 			for (int len = 0; len < dataLength; len += dataSize)
 			{
-				bool flag = dataLength - len < dataSize;
-				if (flag)
+				if (dataLength - len < dataSize)
 				{
 					dataSize = dataLength - len;
 				}

@@ -20,11 +20,9 @@ namespace MemoSpace.Core
 
 		public void SetByFileSize(long fileSize)
 		{
-			bool flag = fileSize > this.PatchNum * this.PatchSize;
-			if (flag)
+			if (fileSize > this.PatchNum * this.PatchSize)
 			{
-				bool flag2 = fileSize % this.PatchNum == 0L;
-				if (flag2)
+				if (fileSize % this.PatchNum == 0L)
 				{
 					this.PatchSize = fileSize / this.PatchNum;
 				}
