@@ -32,7 +32,7 @@ namespace MemoSpace.Core
 				}
 				catch (Exception)
 				{
-					SystemLogHelper.WriteErrorInfo("upload hdc log failed.", new string[0]);
+					SystemLogHelper.WriteErrorInfo("upload hdc log failed.");
 				}
 				data["SelectDate"] = question.OccurTime;
 				data["current_sub_uuid"] = "000000001";
@@ -56,7 +56,7 @@ namespace MemoSpace.Core
 			GetDeviceInfo deviceInfo = await HttpHelper.HttpGetRequestAsync<GetDeviceInfo>("cfg/system/device_info", RequestDataType.LocalConnectUrlAuth);
 			if (deviceInfo != null)
 			{
-				SystemLogHelper.WriteLogInfo("start upload hdc log with quesNo : " + diagnoseTag, new string[0]);
+				SystemLogHelper.WriteLogInfo("start upload hdc log with quesNo : " + diagnoseTag);
 				string hdcDevId = CommonContext.Current.HDCConnectInfo.HDCDevId;
 				HdcUploadLogInfo hdcUploadLogInfo = new HdcUploadLogInfo
 				{

@@ -50,7 +50,7 @@ namespace MemoSpace.Core
 			}
 			catch (Exception)
 			{
-				SystemLogHelper.WriteErrorInfo("get hiview key failed.", new string[0]);
+				SystemLogHelper.WriteErrorInfo("get hiview key failed.");
 			}
 		}
 
@@ -86,7 +86,7 @@ namespace MemoSpace.Core
 					PatchUploadInfoResponse uploadInfoResp = await this.GetUploadInfo(this.logUploadInfo);
 					if (uploadInfoResp == null || uploadInfoResp.UploadInfoList == null || uploadInfoResp.UploadInfoList.Count != this.logUploadInfo.FileHashList.Count)
 					{
-						SystemLogHelper.WriteLogInfo("getup load info failed with resean :" + ((uploadInfoResp != null) ? uploadInfoResp.Reason : null), new string[0]);
+						SystemLogHelper.WriteLogInfo("getup load info failed with resean :" + ((uploadInfoResp != null) ? uploadInfoResp.Reason : null));
 						this.CleanFiles(this.logUploadInfo);
 						result = false;
 					}
@@ -98,7 +98,7 @@ namespace MemoSpace.Core
 				}
 				else
 				{
-					SystemLogHelper.WriteLogInfo("get  server domain failed : " + ((serverDomainResp != null) ? serverDomainResp.Reason : null), new string[0]);
+					SystemLogHelper.WriteLogInfo("get  server domain failed : " + ((serverDomainResp != null) ? serverDomainResp.Reason : null));
 					this.CleanFiles(this.logUploadInfo);
 					result = false;
 				}
@@ -166,16 +166,16 @@ namespace MemoSpace.Core
 				CommonResponse response = await this.NotifyUploadSuccess(logUploadInfo, patchUploadInfo);
 				if (response == null || response.ResponseCode != 0)
 				{
-					SystemLogHelper.WriteLogInfo("notify upload success async failed with resean :" + ((response != null) ? response.Reason : null), new string[0]);
+					SystemLogHelper.WriteLogInfo("notify upload success async failed with resean :" + ((response != null) ? response.Reason : null));
 					this.CleanFiles(logUploadInfo);
 					return false;
 				}
-				SystemLogHelper.WriteLogInfo("log upload success", new string[0]);
+				SystemLogHelper.WriteLogInfo("log upload success");
 				result = true;
 			}
 			else
 			{
-				SystemLogHelper.WriteLogInfo("patch upload failed.", new string[0]);
+				SystemLogHelper.WriteLogInfo("patch upload failed.");
 				this.CleanFiles(logUploadInfo);
 				result = false;
 			}
@@ -208,12 +208,12 @@ namespace MemoSpace.Core
 						using (StreamReader readerFromStream = new StreamReader((await request.GetResponseAsync() as HttpWebResponse).GetResponseStream(), Encoding.UTF8))
 						{
 							string responseFromServer = readerFromStream.ReadToEnd();
-							SystemLogHelper.WriteLogInfo("upload " + uploadInfo.ObjectId + ":" + responseFromServer, new string[0]);
+							SystemLogHelper.WriteLogInfo("upload " + uploadInfo.ObjectId + ":" + responseFromServer);
 						}
 					}
 					catch (Exception ex)
 					{
-						SystemLogHelper.WriteErrorInfo("upload files exception: " + ex.ToString(), new string[0]);
+						SystemLogHelper.WriteErrorInfo("upload files exception: " + ex.ToString());
 						isAllUpload = false;
 						break;
 					}
@@ -339,7 +339,7 @@ namespace MemoSpace.Core
 				}
 				catch (Exception ex)
 				{
-					SystemLogHelper.WriteErrorInfo("split log file exception: " + ex.ToString(), new string[0]);
+					SystemLogHelper.WriteErrorInfo("split log file exception: " + ex.ToString());
 				}
 			}
 		}
@@ -403,7 +403,7 @@ namespace MemoSpace.Core
 			}
 			catch (Exception ex)
 			{
-				SystemLogHelper.WriteErrorInfo("log requst exception: " + ex.ToString(), new string[0]);
+				SystemLogHelper.WriteErrorInfo("log requst exception: " + ex.ToString());
 				result = default(T);
 			}
 			return result;
@@ -434,7 +434,7 @@ namespace MemoSpace.Core
 				}
 				catch (Exception ex)
 				{
-					SystemLogHelper.WriteErrorInfo("encrypt or decrypt bytes exception:" + ex.ToString(), new string[0]);
+					SystemLogHelper.WriteErrorInfo("encrypt or decrypt bytes exception:" + ex.ToString());
 				}
 			}
 			byte[] ret = ms.ToArray();

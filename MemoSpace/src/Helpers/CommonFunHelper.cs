@@ -679,7 +679,7 @@ namespace MemoSpace.Helpers
             }
             catch (Exception e)
             {               
-                SystemLogHelper.WriteErrorInfo(e.Message, new String[] { });
+                SystemLogHelper.WriteErrorInfo(e.Message);
             }
             return null;
         }
@@ -699,7 +699,7 @@ namespace MemoSpace.Helpers
             }
             catch (Exception e)
             {
-                SystemLogHelper.WriteErrorInfo(e.Message, new String[] { });                
+                SystemLogHelper.WriteErrorInfo(e.Message);                
             }
             return null;
         }
