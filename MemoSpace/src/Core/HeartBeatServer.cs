@@ -448,7 +448,7 @@ public class HeartBeatServer
         string url = $"{baseAddress}/access/heartBeat";
         try
         {
-            HttpWebRequest request = (HttpWebRequest)CreateWebRequest(url, timeout, session, token);
+            HttpWebRequest request = CreateWebRequest(url, timeout, session, token);
             response = (HttpWebResponse)request.GetResponse();
             if (response != null && response.StatusCode == HttpStatusCode.OK)
             {

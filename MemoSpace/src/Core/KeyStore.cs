@@ -261,11 +261,11 @@ namespace MemoSpace.Core
                 }
                 JObject jsonObject = JObject.Parse(rootValue);
 
-                if (((JObject)jsonObject)[ROOT_KEY] == null)
+                if (jsonObject[ROOT_KEY] == null)
                 {
                     return result;
                 }
-                string ri = ((JObject)jsonObject)[ROOT_KEY].ToString().Trim();
+                string ri = jsonObject[ROOT_KEY].ToString().Trim();
                 if (ri.Length > THIRD_ROOT_KEY_START + INDEX_OFFSET)
                 {
                     thirdRootKey = ri.Substring(THIRD_ROOT_KEY_START, INDEX_OFFSET);
@@ -316,11 +316,11 @@ namespace MemoSpace.Core
                 }
                 JObject jsonObject = JObject.Parse(rootValue);
 
-                if (((JObject)jsonObject)[NEW_ROOT_KEY] == null)
+                if (jsonObject[NEW_ROOT_KEY] == null)
                 {
                     return new byte[0];
                 }
-                string ri = ((JObject)jsonObject)[NEW_ROOT_KEY].ToString().Trim();
+                string ri = jsonObject[NEW_ROOT_KEY].ToString().Trim();
                 if (ri.Length > THIRD_ROOT_KEY_START + NEW_INDEX_OFFSET)
                 {
                     thirdRootKey = ri.Substring(THIRD_ROOT_KEY_START, NEW_INDEX_OFFSET);
@@ -366,9 +366,9 @@ namespace MemoSpace.Core
             try
             {
                 JObject jsonObject = JObject.Parse(jsonValue);
-                if (((JObject)jsonObject)[key] != null)
+                if (jsonObject[key] != null)
                 {
-                    byte[] aesKey = AesCbcDecrypt(HexStringToBytes(((JObject)jsonObject)[key].ToString().Trim()), GetNewRootKey());
+                    byte[] aesKey = AesCbcDecrypt(HexStringToBytes(jsonObject[key].ToString().Trim()), GetNewRootKey());
                     result = UTF8.GetString(aesKey);
                 }
             }
@@ -464,11 +464,11 @@ namespace MemoSpace.Core
             try
             {
                 JObject jsonObject = JObject.Parse(jsonValue);
-                if (((JObject)jsonObject)[SALT_KEY] == null)
+                if (jsonObject[SALT_KEY] == null)
                 {
                     return result;
                 }
-                result = ((JObject)jsonObject)[SALT_KEY].ToString().Trim();
+                result = jsonObject[SALT_KEY].ToString().Trim();
             }
             catch (Exception e)
             {
@@ -604,11 +604,11 @@ namespace MemoSpace.Core
             try
             {
                 JObject jsonObject = JObject.Parse(jsonValue);
-                if (((JObject)jsonObject)[AES_KEY] == null)
+                if (jsonObject[AES_KEY] == null)
                 {
                     return result;
                 }
-                List<JToken> keylist = ((JObject)jsonObject)[AES_KEY].ToList();
+                List<JToken> keylist = jsonObject[AES_KEY].ToList();
                 byte[] aeskey = GetNewRootKey();
                 StringBuilder aesSb = new StringBuilder();
                 foreach (var key in keylist)

@@ -246,7 +246,7 @@ namespace MemoSpace.Core
 				uploadRequest.Method = uploadInfo.UploadMethod;
 				uploadRequest.Timeout = 20000;
 				uploadRequest.ReadWriteTimeout = 20000;
-				uploadRequest.ContentLength = (long)uploadInfo.UploadHeaders.ContentLength;
+				uploadRequest.ContentLength = uploadInfo.UploadHeaders.ContentLength;
 				uploadRequest.ContentType = uploadInfo.UploadHeaders.ContentType;
 				uploadRequest.Host = uploadInfo.UploadHeaders.Host;
 				uploadRequest.UserAgent = uploadInfo.UploadHeaders.UserAgent;
@@ -313,12 +313,12 @@ namespace MemoSpace.Core
 					byte[] totalInputBytes = File.ReadAllBytes(logUploadInfo.LogFile.FullName);
 					logUploadInfo.FileHashList = new List<PatchUploadInfo>((int)patchPolicy.PatchNum);
 					int i = 0;
-					while ((long)i < patchPolicy.PatchNum)
+					while (i < patchPolicy.PatchNum)
 					{
-						long patchOffset = (long)i * patchPolicy.PatchSize;
+						long patchOffset = i * patchPolicy.PatchSize;
 						long patchLength = (sourceFile.Length - patchOffset > patchPolicy.PatchSize) ? patchPolicy.PatchSize : (sourceFile.Length - patchOffset);
 						byte[] input = new byte[patchLength];
-						Array.Copy(totalInputBytes, (long)i * patchPolicy.PatchSize, input, 0L, patchLength);
+						Array.Copy(totalInputBytes, i * patchPolicy.PatchSize, input, 0L, patchLength);
 						byte[] encryptBytes = this.EncryptBytes(aesCipher, input);
 						string fileName = string.Format("{0}\\{1}_{2}{3}", new object[]
 						{
@@ -365,7 +365,7 @@ namespace MemoSpace.Core
 		private string JsonToUrlString(JObject json)
 		{
 			List<string> parms = new List<string>();
-			foreach (KeyValuePair<string, JToken> keyValue in ((IEnumerable<KeyValuePair<string, JToken>>)json))
+			foreach (KeyValuePair<string, JToken> keyValue in json)
 			{
 				parms.Add(keyValue.Key + "=" + keyValue.Value);
 			}

@@ -77,7 +77,7 @@ namespace MemoSpace.Helpers
                 PhotoAlbumBackground = serverUrl + ToAlbumThumbPath(personAlbum),
                 AlbumId = personAlbum.AlbumID,
                 AlbumAttr = personAlbum.AlbumAttr?.ToObject<AlbumAttrInfo>(),
-                CreateTime = (Int64)personAlbum.CreateTime,
+                CreateTime = personAlbum.CreateTime,
                 OwnerName = ToOwnerName(personAlbum.CoverInfo)
             }).ToObservableCollection();
         }
@@ -123,7 +123,7 @@ namespace MemoSpace.Helpers
             return assets.ToList().Select(momentAlbums => new MomentAlbum()
             {
                 MomentName = momentAlbums.AlbumName,
-                CreateDataTime = ToMomentDatetime((long)momentAlbums.CreateTime)
+                CreateDataTime = ToMomentDatetime(momentAlbums.CreateTime)
             }).ToObservableCollection();
         }
 
