@@ -611,7 +611,7 @@ namespace MemoSpace
                         break;
                 }
                 //IPC数据传输回来统一发布事件
-                MainContext.Current.EventAggregator.GetEvent<IPCNoticeEvent>().Publish(new ICPData { MsgType = msgType, Command = (CommandStaus)command, Data = data });
+                MainContext.Current.EventAggregator.GetEvent<IPCNoticeEvent>().Publish(new IPCData { MsgType = msgType, Command = (CommandStaus)command, Data = data });
 
             }
             catch (Exception ex)

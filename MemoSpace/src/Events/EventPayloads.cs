@@ -193,7 +193,7 @@ namespace MemoSpace.Events
     /// <summary>
     /// 同步程序推送的管道消息
     /// </summary>
-    public class ICPData
+    public class IPCData
     {
         public int MsgType { get; set; }
 

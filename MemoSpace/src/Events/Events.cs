@@ -255,7 +255,7 @@ namespace MemoSpace.Events
     {
     }
 
-    public class IPCNoticeEvent : PubSubEvent<ICPData>
+    public class IPCNoticeEvent : PubSubEvent<IPCData>
     {
     }
 

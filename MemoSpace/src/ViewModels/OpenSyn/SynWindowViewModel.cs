@@ -203,7 +203,7 @@ namespace MemoSpace.ViewModels.OpenSyn
         /// 切换云盘 盘符
         /// </summary>
         /// <param name="data"></param>
-        private void ChangeFolder(ICPData data)
+        private void ChangeFolder(IPCData data)
         {
             if (data != null && data.Command == CommandStaus.InitSuccess)
             {
