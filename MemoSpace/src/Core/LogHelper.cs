@@ -52,7 +52,7 @@ namespace MemoSpace.Core
 
 		private static async Task<string> UploadHDCLog()
 		{
-			string diagnoseTag = Guid.NewGuid().ToString("N").Substring(0, 15);
+			string diagnoseTag = Guid.NewGuid().ToString("N").Substring(0, DIAGNOSE_TAG_LEN);
 			GetDeviceInfo deviceInfo = await HttpHelper.HttpGetRequestAsync<GetDeviceInfo>("cfg/system/device_info", RequestDataType.LocalConnectUrlAuth);
 			if (deviceInfo != null)
 			{
@@ -75,9 +75,9 @@ namespace MemoSpace.Core
 		private static string FormatMacAddress(string macAddress)
 		{
 			string result = macAddress.ToUpper();
-			for (int i = result.Length - 2; i > 0; i--)
+			for (int i = result.Length - SPAN; i > 0; i--)
 			{
-				if (i % 2 == 0)
+				if (i % SPAN == 0)
 				{
 					result = result.Insert(i, ":");
 				}

@@ -57,10 +57,10 @@ namespace MemoSpace.Core
 		private void CreateLogUploadInfo()
 		{
 			this.logUploadInfo = new LogUploadInfo();
-			this.logUploadInfo.AppID = "YOUR_APP_ID";
+			this.logUploadInfo.AppID = APP_ID;
 			this.logUploadInfo.EMUIVersion = "EMUI6.0";
 			this.logUploadInfo.OSVersion = "Win10";
-			this.logUploadInfo.CountryCode = "460";
+			this.logUploadInfo.CountryCode = CHINA_CODE;
 			this.logUploadInfo.RomVersion = "v100f252";
 			this.logUploadInfo.Model = "MHA-AL00";
 			this.logUploadInfo.SN = ((CommonContext.Current.HDCConnectInfo == null) ? "MemoPC" : CommonContext.Current.HDCConnectInfo.DeviceSN);
@@ -79,9 +79,9 @@ namespace MemoSpace.Core
 			{
 				this.logUploadInfo.LogFile = new FileInfo(filePath);
 				ServerDomainResponse serverDomainResp = await this.GetServerDomain(this.logUploadInfo);
-				if (serverDomainResp != null && serverDomainResp.ResponseCode == 0)
+				if (serverDomainResp != null && serverDomainResp.ResponseCode == CODE_SUCCESS)
 				{
-					this.logUploadInfo.ServerDomain = "https://" + serverDomainResp.ServerDomain;
+					this.logUploadInfo.ServerDomain = PROTOCOL + serverDomainResp.ServerDomain;
 					this.logUploadInfo.AccessToken = serverDomainResp.AccessToken;
 					PatchUploadInfoResponse uploadInfoResp = await this.GetUploadInfo(this.logUploadInfo);
 					if (uploadInfoResp == null || uploadInfoResp.UploadInfoList == null || uploadInfoResp.UploadInfoList.Count != this.logUploadInfo.FileHashList.Count)
@@ -108,15 +108,15 @@ namespace MemoSpace.Core
 
 		private async Task<ServerDomainResponse> GetServerDomain(LogUploadInfo logUploadInfo)
 		{
-			logUploadInfo.RequestUrl = string.Format("{0}{1}?appID={2}", PROTOCOL + SERVERE_DOMAIN, "/v2/getServerDomain", logUploadInfo.AppID);
+			logUploadInfo.RequestUrl = string.Format("{0}{1}?appID={2}", PROTOCOL + SERVERE_DOMAIN, REQ_DOMAIN_URL, logUploadInfo.AppID);
 			string queryString = this.JsonToUrlString(logUploadInfo.GetCommonParam());
-			string authorication = SecretHelper.GetAuthorication(logUploadInfo.AppID, "/v2/getServerDomain", queryString, this.initKey);
+			string authorication = SecretHelper.GetAuthorication(logUploadInfo.AppID, REQ_DOMAIN_URL, queryString, this.initKey);
 			return await this.Request<ServerDomainResponse>(logUploadInfo.RequestUrl, queryString, authorication);
 		}
 
 		private async Task<PatchUploadInfoResponse> GetUploadInfo(LogUploadInfo logUploadInfo)
 		{
-			logUploadInfo.RequestUrl = string.Format("{0}{1}?appID={2}", logUploadInfo.ServerDomain, "/v2/getUploadInfo", logUploadInfo.AppID);
+			logUploadInfo.RequestUrl = string.Format("{0}{1}?appID={2}", logUploadInfo.ServerDomain, REQ_UPLOAD_URL, logUploadInfo.AppID);
 			AesCipher aesCipher = new AesCipher
 			{
 				key = SecretHelper.RandomKey().Substring(0, 16),
@@ -148,7 +148,7 @@ namespace MemoSpace.Core
 			uploadParam["patchVer"] = logUploadInfo.Policy.PatchVer;
 			string body;
 			string queryString = body = this.JsonToUrlString(uploadParam);
-			string authorication = SecretHelper.GetAuthorication(logUploadInfo.AppID, "/v2/getUploadInfo", body, logUploadInfo.AccessToken);
+			string authorication = SecretHelper.GetAuthorication(logUploadInfo.AppID, REQ_UPLOAD_URL, body, logUploadInfo.AccessToken);
 			return await this.Request<PatchUploadInfoResponse>(logUploadInfo.RequestUrl, queryString, authorication);
 		}
 
@@ -164,7 +164,7 @@ namespace MemoSpace.Core
 			if (await this.UploadFiles(patchUploadInfo.UploadInfoList))
 			{
 				CommonResponse response = await this.NotifyUploadSuccess(logUploadInfo, patchUploadInfo);
-				if (response == null || response.ResponseCode != 0)
+				if (response == null || response.ResponseCode != CODE_SUCCESS)
 				{
 					SystemLogHelper.WriteLogInfo("notify upload success async failed with resean :" + ((response != null) ? response.Reason : null));
 					this.CleanFiles(logUploadInfo);
@@ -236,7 +236,7 @@ namespace MemoSpace.Core
 				uploadRequest = (WebRequest.Create(uploadInfo.UploadUrl) as HttpWebRequest);
 				uploadRequest.ProtocolVersion = HttpVersion.Version11;
 				uploadRequest.AllowAutoRedirect = false;
-				string certPath = AppDomain.CurrentDomain.BaseDirectory + "/config/cacert_log.pem";
+				string certPath = AppDomain.CurrentDomain.BaseDirectory + CERT_PATH;
 				if (File.Exists(certPath))
 				{
 					uploadRequest.ClientCertificates.Add(new X509Certificate(certPath));
@@ -244,8 +244,8 @@ namespace MemoSpace.Core
 					ServicePointManager.Expect100Continue = true;
 				}
 				uploadRequest.Method = uploadInfo.UploadMethod;
-				uploadRequest.Timeout = 20000;
-				uploadRequest.ReadWriteTimeout = 20000;
+				uploadRequest.Timeout = TIME_OUT;
+				uploadRequest.ReadWriteTimeout = TIME_OUT;
 				uploadRequest.ContentLength = uploadInfo.UploadHeaders.ContentLength;
 				uploadRequest.ContentType = uploadInfo.UploadHeaders.ContentType;
 				uploadRequest.Host = uploadInfo.UploadHeaders.Host;
@@ -294,9 +294,9 @@ namespace MemoSpace.Core
 			JObject uploadParam = logUploadInfo.GetCommonParam();
 			uploadParam["fileUniqueFlag"] = patchUploadInfo.FileUniqueFlag;
 			uploadParam["uploadTime"] = patchUploadInfo.CurrentTime;
-			logUploadInfo.RequestUrl = string.Format("{0}{1}?appID={2}", logUploadInfo.ServerDomain, "/v2/notifyUploadSucc", logUploadInfo.AppID);
+			logUploadInfo.RequestUrl = string.Format("{0}{1}?appID={2}", logUploadInfo.ServerDomain, REQ_NOTIFY_URL, logUploadInfo.AppID);
 			string queryString = this.JsonToUrlString(uploadParam);
-			string authorication = SecretHelper.GetAuthorication(logUploadInfo.AppID, "/v2/notifyUploadSucc", queryString, logUploadInfo.AccessToken);
+			string authorication = SecretHelper.GetAuthorication(logUploadInfo.AppID, REQ_NOTIFY_URL, queryString, logUploadInfo.AccessToken);
 			return await this.Request<CommonResponse>(logUploadInfo.RequestUrl, queryString, authorication);
 		}
 
@@ -379,12 +379,12 @@ namespace MemoSpace.Core
 			{
 				HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
 				request.Method = "POST";
-				request.Timeout = 20000;
-				request.ReadWriteTimeout = 20000;
+				request.Timeout = TIME_OUT;
+				request.ReadWriteTimeout = TIME_OUT;
 				request.ContentType = "application/x-www-form-urlencoded";
 				request.Headers.Add("Charset", "UTF-8");
 				request.Headers.Add("Authorization", authorization);
-				string certPath = AppDomain.CurrentDomain.BaseDirectory + "/config/cacert_log.pem";
+				string certPath = AppDomain.CurrentDomain.BaseDirectory + CERT_PATH;
 				if (File.Exists(certPath))
 				{
 					request.ClientCertificates.Add(new X509Certificate(certPath));
@@ -411,10 +411,10 @@ namespace MemoSpace.Core
 
 		private byte[] EncryptBytes(AesCipher aesCipher, byte[] input)
 		{
-			aesCipher.task = 1;
+			aesCipher.task = TASK_ENCRYPT;
 			MemoryStream ms = new MemoryStream();
 			int dataLength = input.Length;
-			int dataSize = 1024;
+			int dataSize = AES_DATA_SIZE;
 			for (int len = 0; len < dataLength; len += dataSize)
 			{
 				if (dataLength - len < dataSize)
@@ -423,13 +423,13 @@ namespace MemoSpace.Core
 				}
 				try
 				{
-					aesCipher.input = new byte[1024];
+					aesCipher.input = new byte[AES_DATA_SIZE];
 					Array.Copy(input, len, aesCipher.input, 0, dataSize);
 					aesCipher.dataLen = dataSize;
 					DllHiviewReportImportCore.AesGcm(ref aesCipher);
-					byte[] retBytes = new byte[dataSize + 16];
+					byte[] retBytes = new byte[dataSize + AES_TAG_SIZE];
 					Array.Copy(aesCipher.output, 0, retBytes, 0, aesCipher.outLen);
-					Array.Copy(aesCipher.tag, 0, retBytes, aesCipher.outLen, 16);
+					Array.Copy(aesCipher.tag, 0, retBytes, aesCipher.outLen, AES_TAG_SIZE);
 					ms.Write(retBytes, 0, retBytes.Length);
 				}
 				catch (Exception ex)

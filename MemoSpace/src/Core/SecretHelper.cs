@@ -21,7 +21,7 @@ namespace MemoSpace.Core
 
 		public static string RandomBase64String()
 		{
-			byte[] buffer = new byte[48];
+			byte[] buffer = new byte[LEN];
 			RandomNumberGenerator.Create().GetBytes(buffer);
 			return Convert.ToBase64String(buffer);
 		}
