@@ -1,5 +1,6 @@
 using MemoSpace.Helpers;
 using Recreation.CommonLibrary;
+using Recreation.CommonLibrary.EnumFile;
 using Recreation.CommonLibrary.P2PCommunication;
 using System;
 using System.Collections.Generic;
@@ -777,7 +778,7 @@ namespace MemoSpace.Core
 
             string ip = string.Empty;
 
-            if (1 == CommonContext.Current.HDCConnectInfo.SafeMode)
+            if ((int)SafeMode.Safe == CommonContext.Current.HDCConnectInfo.SafeMode)
             {
                 ip = Regex.Match(CommonContext.Current.HDCConnectInfo.HttpsUrl, @"(\d{1,3}\.){3}\d{1,3}").Value;
             }
@@ -798,7 +799,7 @@ namespace MemoSpace.Core
 
             string port = string.Empty;
 
-            if (1 == CommonContext.Current.HDCConnectInfo.SafeMode)
+            if ((int)SafeMode.Safe == CommonContext.Current.HDCConnectInfo.SafeMode)
             {
                 port = CommonContext.Current.HDCConnectInfo.HttpsUrl.Substring(CommonContext.Current.HDCConnectInfo.HttpsUrl.LastIndexOf(':') + 1).TrimEnd(
                     '/');

@@ -1,4 +1,5 @@
 using Recreation.CommonLibrary;
+using Recreation.CommonLibrary.EnumFile;
 using Recreation.CommonLibrary.P2PCommunication;
 using System.Net;
 using static Recreation.CommonLibrary.P2PCommunication.P2PCommunicationProxy;
@@ -59,7 +60,7 @@ namespace MemoSpace.Core
         /// </summary>
         public void Start()
         {
-            string scheme = CommonContext.Current.HDCConnectInfo.SafeMode == 1 ? "https" : "http";
+            string scheme = CommonContext.Current.HDCConnectInfo.SafeMode == (int)SafeMode.Safe ? "https" : "http";
             //启动本地代理启动
             if (P2PProxy == null)
             {

@@ -40,7 +40,7 @@ namespace MemoSpace.Helpers
         /// </summary>
         public static void StopSync()
         {
-            IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 1u, 6u, "-1");
+            IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI, 6u, "-1");
             TrayHelper.Current.ShowBalloon(Application.Current.FindResource("Tray_SyncHasBeenPaused").ToString()
                 , Application.Current.FindResource("Tray_SyncIsPausedForTheCurrentFile").ToString()
                 , 3000);

@@ -228,7 +228,7 @@ namespace MemoSpace.Helpers
                 // "/Docs/". Replace swaps every occurrence, not only the prefix.
                 var folder = file.CurDir.Replace("/file/", "/");
                
-                string strJson = IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 1u, 3u, "{\"paths\":[{\"path\":\"" + folder+ "\",\"visible\":0}]}");
+                string strJson = IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI, 3u, "{\"paths\":[{\"path\":\"" + folder+ "\",\"visible\":0}]}");
                 // Anything after the last closing brace is cut before parsing. A reply with no
                 // brace becomes "" and deserializes to null. A null reply throws into the catch,
                 // so both cases end as false.

@@ -84,7 +84,7 @@ namespace MemoSpace.Helpers
                // Sends the pipe arguments 1 and 16 with the task type's numeric value as text. A
                // missing or non-integer "count" gives 0, and pipe or parse exceptions are logged
                // and also give 0.
-               string strJson= IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 1u, 16u, ((uint)taskType).ToString());
+               string strJson= IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI, 16u, ((uint)taskType).ToString());
                 if (!string.IsNullOrEmpty(strJson))
                 {
                     var obj = Newtonsoft.Json.Linq.JToken.Parse(strJson);
