@@ -130,11 +130,11 @@ namespace MemoSpace.Core
 			JArray patchArray = new JArray();
 			foreach (PatchUploadInfo patchUploadInfo in logUploadInfo.FileHashList)
 			{
-				JObject temp = new JObject();
-				temp["fileMd5"] = patchUploadInfo.FileMd5;
-				temp["fileSha256"] = patchUploadInfo.FileSha256;
-				temp["fileSize"] = patchUploadInfo.FileSize;
-				patchArray.Add(temp);
+				JObject patch = new JObject();
+				patch["fileMd5"] = patchUploadInfo.FileMd5;
+				patch["fileSha256"] = patchUploadInfo.FileSha256;
+				patch["fileSize"] = patchUploadInfo.FileSize;
+				patchArray.Add(patch);
 			}
 			uploadParam["policy"] = "uploadperiod=2";
 			uploadParam["fileHashList"] = StringHelper.ToJSON(patchArray);

@@ -12,11 +12,11 @@ namespace MemoSpace.Core
 			TimeSpan timestamp = DateTime.Now - TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1, 0, 0, 0, 0));
 			string val = Convert.ToString((long)timestamp.TotalMilliseconds);
 			string key = SecretHelper.RandomBase64String();
-			HMACSHA256 hamc = new HMACSHA256
+			HMACSHA256 hmac = new HMACSHA256
 			{
 				Key = Encoding.UTF8.GetBytes(key)
 			};
-			return BitConverter.ToString(hamc.ComputeHash(Encoding.UTF8.GetBytes(val))).Replace("-", string.Empty).ToLower();
+			return BitConverter.ToString(hmac.ComputeHash(Encoding.UTF8.GetBytes(val))).Replace("-", string.Empty).ToLower();
 		}
 
 		public static string RandomBase64String()

@@ -45,11 +45,11 @@ namespace MemoSpace.Helpers
         /// <returns></returns>
         public static List<FileCopyTaskRequestEntity> GetFromClipboard()
         {
-            var obj = Clipboard.GetDataObject();
+            var dataObject = Clipboard.GetDataObject();
             var format = typeof(List<FileCopyTaskRequestEntity>).FullName;
-            if (obj.GetDataPresent(format))
+            if (dataObject.GetDataPresent(format))
             {
-                return obj.GetData(format) as List<FileCopyTaskRequestEntity>;
+                return dataObject.GetData(format) as List<FileCopyTaskRequestEntity>;
             }
             return null;
         }

@@ -107,10 +107,10 @@ namespace MemoSpace.Helpers
         /// <summary>
         /// 加载自动化目录下的子文件夹数据
         /// </summary>
-        /// <param name="obj">当前文件夹节点</param>
-        public async Task LoadNodeData(object obj)
+        /// <param name="node">当前文件夹节点</param>
+        public async Task LoadNodeData(object node)
         {
-            var folderInfo = obj as SynFolder;
+            var folderInfo = node as SynFolder;
            // Loads each node once. A node that already has children is left alone, and null or a
            // non-SynFolder is ignored.
            if (folderInfo!= null&&folderInfo.Childrens.Count == 0)
@@ -232,12 +232,12 @@ namespace MemoSpace.Helpers
                 // Anything after the last closing brace is cut before parsing. A reply with no
                 // brace becomes "" and deserializes to null. A null reply throws into the catch,
                 // so both cases end as false.
-                FileInfoRoot jobject = Newtonsoft.Json.JsonConvert.DeserializeObject<FileInfoRoot>(strJson.Substring(0, strJson.LastIndexOf("}") + 1));
+                FileInfoRoot reply = Newtonsoft.Json.JsonConvert.DeserializeObject<FileInfoRoot>(strJson.Substring(0, strJson.LastIndexOf("}") + 1));
                 // Only a Success of 0 with at least one Info entry counts as an answer, and the
                 // first entry's Visible decides.
-                if (jobject != null && jobject.Success == 0 && jobject.Info != null && jobject.Info.Count > 0)
+                if (reply != null && reply.Success == 0 && reply.Info != null && reply.Info.Count > 0)
                 {
-                   return  Convert.ToBoolean(jobject.Info.First().Visible);                     
+                   return  Convert.ToBoolean(reply.Info.First().Visible);                     
                 }
             }
             catch { }

@@ -37,9 +37,9 @@ namespace MemoSpace.Helpers
             // throws.
             if (oldStr.Length>maxLength)
             {
-                var until = oldStr.Substring(0, startLen);
-                var afet = oldStr.Substring(oldStr.Length - endLen, endLen);
-                return $"{until}{replaceStr}{afet}";
+                var head = oldStr.Substring(0, startLen);
+                var tail = oldStr.Substring(oldStr.Length - endLen, endLen);
+                return $"{head}{replaceStr}{tail}";
             }
             return oldStr;
         }

@@ -16,7 +16,7 @@ namespace MemoSpace.Helpers
     {
         private static TransferCountHelper instance = null;
         private const double TIMER_INTERVAL = 1000;  //1second
-        private int flag = 0;
+        private int busy = 0;
         private System.Timers.Timer timer = null;
         private readonly static object objLock = new object();
 
@@ -60,16 +60,16 @@ namespace MemoSpace.Helpers
 
         private void Timer_Elapsed(object sender, ElapsedEventArgs args)
         {
-            // Interlocked.Exchange sets the flag and returns its old value. A tick that finds 1
+            // Interlocked.Exchange sets the busy flag and returns its old value. A tick that finds 1
             // returns at once, so a slow pipe call never runs twice in parallel. The flag is
             // cleared after publishing.
-            if (Interlocked.Exchange(ref this.flag, 1) != 0)
+            if (Interlocked.Exchange(ref this.busy, 1) != 0)
                 return;
 
             // Published every tick, even when unchanged; a failed query publishes 0.
             int count = this.GetTaskCount(SyncTaskType.Download);
             MainContext.Current.EventAggregator.GetEvent<Events.DownloadCountChangedEvent>().Publish(count);
-            Interlocked.Exchange(ref this.flag, 0);
+            Interlocked.Exchange(ref this.busy, 0);
         }
         /// <summary>
         /// 获取上传或者下载的总数量
@@ -87,8 +87,8 @@ namespace MemoSpace.Helpers
                string strJson= IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI, 16u, ((uint)taskType).ToString());
                 if (!string.IsNullOrEmpty(strJson))
                 {
-                    var obj = Newtonsoft.Json.Linq.JToken.Parse(strJson);
-                    if (obj.SelectToken("count") == null || !int.TryParse(obj.SelectToken("count").ToString(), out count))
+                    var reply = Newtonsoft.Json.Linq.JToken.Parse(strJson);
+                    if (reply.SelectToken("count") == null || !int.TryParse(reply.SelectToken("count").ToString(), out count))
                     {
                         count = 0;
                     }
