@@ -120,7 +120,7 @@ namespace MemoSpace.Helpers
                     var title = Application.Current.Resources["LoadingTip"]?.ToString();
                     var msgKey = IsAdmin() ? "RepairModeAdmin" : "RepairModeCommon";
                     var content = Application.Current.Resources[msgKey]?.ToString();
-                    WpfMessageBox messageBoxProductListWindow = new WpfMessageBox(content
+                    WpfMessageBox messageBox = new WpfMessageBox(content
                         , title
                         , WpfMessageBoxButtonType.OK
                         , null)
@@ -129,8 +129,8 @@ namespace MemoSpace.Helpers
                         OKContent = Application.Current.Resources["Exit"].ToString(),
                         OKContentForeground = new SolidColorBrush(Colors.Red),
                     };
-                    messageBoxProductListWindow.ShowDialog();
-                    if (messageBoxProductListWindow.WpfMessageBoxResult == WpfMessageBoxResult.OK)
+                    messageBox.ShowDialog();
+                    if (messageBox.WpfMessageBoxResult == WpfMessageBoxResult.OK)
                     {
                         //退出程序
                         CommonFunHelper.StopApp(onlyProcess);
@@ -228,7 +228,7 @@ namespace MemoSpace.Helpers
             {
                 var caption = Application.Current.Resources["LoadingTip"]?.ToString();
                 //展示消息框
-                WpfMessageBox messageBoxProductListWindow = new WpfMessageBox(title
+                WpfMessageBox messageBox = new WpfMessageBox(title
                     , caption
                     , WpfMessageBoxButtonType.OK
                     , null)
@@ -240,8 +240,8 @@ namespace MemoSpace.Helpers
                     OKContent = Application.Current.Resources["Exit"].ToString(),
                     OKContentForeground = new SolidColorBrush(Colors.Red),
                 };
-                messageBoxProductListWindow.ShowDialog();
-                if (messageBoxProductListWindow.WpfMessageBoxResult == WpfMessageBoxResult.OK)
+                messageBox.ShowDialog();
+                if (messageBox.WpfMessageBoxResult == WpfMessageBoxResult.OK)
                 {
                     //退出程序
                     CommonFunHelper.StopApp(true);
@@ -333,7 +333,7 @@ namespace MemoSpace.Helpers
             Application.Current.Dispatcher.Invoke(() =>
             {
                 //展示消息框
-                WpfMessageBox messageBoxProductListWindow = new WpfMessageBox(subTitle
+                WpfMessageBox messageBox = new WpfMessageBox(subTitle
                     , title
                     , WpfMessageBoxButtonType.OK
                     , null)
@@ -345,8 +345,8 @@ namespace MemoSpace.Helpers
                     OKContent = Application.Current.Resources["Exit"].ToString(),
                     OKContentForeground = new SolidColorBrush(Colors.Red),
                 };
-                messageBoxProductListWindow.ShowDialog();
-                if (messageBoxProductListWindow.WpfMessageBoxResult == WpfMessageBoxResult.OK)
+                messageBox.ShowDialog();
+                if (messageBox.WpfMessageBoxResult == WpfMessageBoxResult.OK)
                 {
                     //退出程序
                     CommonFunHelper.StopApp(true);

@@ -16,7 +16,7 @@ namespace MemoSpace.Helpers
     public class PictureHelper
     {
         static PicConverter picConverter = new PicConverter();
-        private static string[] videos = new string[] { "mp3", "wav", "flac", "aac", "m4a" };//音频
+        private static string[] audios = new string[] { "mp3", "wav", "flac", "aac", "m4a" };//音频
         private static string[] docs = new string[] { "doc", "docx", "pages" };//word
         private static string[] xls = new string[] { "xls", "xlsx", "xlsm", "numbers" };//excel
         private static string[] ppts = new string[] { "ppt", "pptx", "key" };//ppt
@@ -52,7 +52,7 @@ namespace MemoSpace.Helpers
                 //Excel
                 return picConverter.ConvertBack("ic_format_excel.png").ToString();
             }
-            else if (videos.Contains(extension))
+            else if (audios.Contains(extension))
             {
                 //Audio
                 return picConverter.ConvertBack("ic_format_music.png").ToString();
