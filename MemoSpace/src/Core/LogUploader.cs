@@ -21,17 +21,17 @@ namespace MemoSpace.Core
 		public static LogUploader Instance()
 		{
 			LogUploader result;
-			if (MemoSpace.Core.LogUploader.logUploader != null)
+			if (LogUploader.logUploader != null)
 			{
-				result = MemoSpace.Core.LogUploader.logUploader;
+				result = LogUploader.logUploader;
 			}
 			else
 			{
-				lock (MemoSpace.Core.LogUploader.objLock)
+				lock (LogUploader.objLock)
 				{
-					MemoSpace.Core.LogUploader.logUploader = new LogUploader();
+					LogUploader.logUploader = new LogUploader();
 				}
-				result = MemoSpace.Core.LogUploader.logUploader;
+				result = LogUploader.logUploader;
 			}
 			return result;
 		}
