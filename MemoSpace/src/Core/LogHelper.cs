@@ -17,9 +17,8 @@ namespace MemoSpace.Core
 	{
 		public static async Task<string> BuildFeedbackLogAsync(QuestionModel question)
 		{
-			bool flag = question == null;
 			string result;
-			if (flag)
+			if (question == null)
 			{
 				result = string.Empty;
 			}
@@ -33,7 +32,7 @@ namespace MemoSpace.Core
 				}
 				catch (Exception)
 				{
-					SystemLogHelper.WriteErrorInfo("upload hdc log failed.", new string[0]);
+					SystemLogHelper.WriteErrorInfo("upload hdc log failed.");
 				}
 				data["SelectDate"] = question.OccurTime;
 				data["current_sub_uuid"] = "000000001";
@@ -53,12 +52,11 @@ namespace MemoSpace.Core
 
 		private static async Task<string> UploadHDCLog()
 		{
-			string diagnoseTag = Guid.NewGuid().ToString("N").Substring(0, 15);
+			string diagnoseTag = Guid.NewGuid().ToString("N").Substring(0, DIAGNOSE_TAG_LEN);
 			GetDeviceInfo deviceInfo = await HttpHelper.HttpGetRequestAsync<GetDeviceInfo>("cfg/system/device_info", RequestDataType.LocalConnectUrlAuth);
-			bool flag = deviceInfo == null;
-			if (!flag)
+			if (deviceInfo != null)
 			{
-				SystemLogHelper.WriteLogInfo("start upload hdc log with quesNo : " + diagnoseTag, new string[0]);
+				SystemLogHelper.WriteLogInfo("start upload hdc log with quesNo : " + diagnoseTag);
 				string hdcDevId = CommonContext.Current.HDCConnectInfo.HDCDevId;
 				HdcUploadLogInfo hdcUploadLogInfo = new HdcUploadLogInfo
 				{
@@ -77,10 +75,9 @@ namespace MemoSpace.Core
 		private static string FormatMacAddress(string macAddress)
 		{
 			string result = macAddress.ToUpper();
-			for (int i = result.Length - 2; i > 0; i--)
+			for (int i = result.Length - SPAN; i > 0; i--)
 			{
-				bool flag = i % 2 == 0;
-				if (flag)
+				if (i % SPAN == 0)
 				{
 					result = result.Insert(i, ":");
 				}

@@ -20,19 +20,18 @@ namespace MemoSpace.Core
 	{
 		public static LogUploader Instance()
 		{
-			bool flag = MemoSpace.Core.LogUploader.logUploader != null;
 			LogUploader result;
-			if (flag)
+			if (LogUploader.logUploader != null)
 			{
-				result = MemoSpace.Core.LogUploader.logUploader;
+				result = LogUploader.logUploader;
 			}
 			else
 			{
-				lock (MemoSpace.Core.LogUploader.objLock)
+				lock (LogUploader.objLock)
 				{
-					MemoSpace.Core.LogUploader.logUploader = new LogUploader();
+					LogUploader.logUploader = new LogUploader();
 				}
-				result = MemoSpace.Core.LogUploader.logUploader;
+				result = LogUploader.logUploader;
 			}
 			return result;
 		}
@@ -51,17 +50,17 @@ namespace MemoSpace.Core
 			}
 			catch (Exception)
 			{
-				SystemLogHelper.WriteErrorInfo("get hiview key failed.", new string[0]);
+				SystemLogHelper.WriteErrorInfo("get hiview key failed.");
 			}
 		}
 
 		private void CreateLogUploadInfo()
 		{
 			this.logUploadInfo = new LogUploadInfo();
-			this.logUploadInfo.AppID = "YOUR_APP_ID";
+			this.logUploadInfo.AppID = APP_ID;
 			this.logUploadInfo.EMUIVersion = "EMUI6.0";
 			this.logUploadInfo.OSVersion = "Win10";
-			this.logUploadInfo.CountryCode = "460";
+			this.logUploadInfo.CountryCode = CHINA_CODE;
 			this.logUploadInfo.RomVersion = "v100f252";
 			this.logUploadInfo.Model = "MHA-AL00";
 			this.logUploadInfo.SN = ((CommonContext.Current.HDCConnectInfo == null) ? "MemoPC" : CommonContext.Current.HDCConnectInfo.DeviceSN);
@@ -71,9 +70,8 @@ namespace MemoSpace.Core
 
 		public async Task<bool> StartUploadAsync(string filePath)
 		{
-			bool flag = filePath == null || this.initKey == null || !File.Exists(filePath);
 			bool result;
-			if (flag)
+			if (filePath == null || this.initKey == null || !File.Exists(filePath))
 			{
 				result = false;
 			}
@@ -81,16 +79,14 @@ namespace MemoSpace.Core
 			{
 				this.logUploadInfo.LogFile = new FileInfo(filePath);
 				ServerDomainResponse serverDomainResp = await this.GetServerDomain(this.logUploadInfo);
-				bool flag2 = serverDomainResp != null && serverDomainResp.ResponseCode == 0;
-				if (flag2)
+				if (serverDomainResp != null && serverDomainResp.ResponseCode == CODE_SUCCESS)
 				{
-					this.logUploadInfo.ServerDomain = "https://" + serverDomainResp.ServerDomain;
+					this.logUploadInfo.ServerDomain = PROTOCOL + serverDomainResp.ServerDomain;
 					this.logUploadInfo.AccessToken = serverDomainResp.AccessToken;
 					PatchUploadInfoResponse uploadInfoResp = await this.GetUploadInfo(this.logUploadInfo);
-					bool flag3 = uploadInfoResp == null || uploadInfoResp.UploadInfoList == null || uploadInfoResp.UploadInfoList.Count != this.logUploadInfo.FileHashList.Count;
-					if (flag3)
+					if (uploadInfoResp == null || uploadInfoResp.UploadInfoList == null || uploadInfoResp.UploadInfoList.Count != this.logUploadInfo.FileHashList.Count)
 					{
-						SystemLogHelper.WriteLogInfo("getup load info failed with resean :" + ((uploadInfoResp != null) ? uploadInfoResp.Reason : null), new string[0]);
+						SystemLogHelper.WriteLogInfo("getup load info failed with resean :" + ((uploadInfoResp != null) ? uploadInfoResp.Reason : null));
 						this.CleanFiles(this.logUploadInfo);
 						result = false;
 					}
@@ -102,7 +98,7 @@ namespace MemoSpace.Core
 				}
 				else
 				{
-					SystemLogHelper.WriteLogInfo("get  server domain failed : " + ((serverDomainResp != null) ? serverDomainResp.Reason : null), new string[0]);
+					SystemLogHelper.WriteLogInfo("get  server domain failed : " + ((serverDomainResp != null) ? serverDomainResp.Reason : null));
 					this.CleanFiles(this.logUploadInfo);
 					result = false;
 				}
@@ -112,15 +108,15 @@ namespace MemoSpace.Core
 
 		private async Task<ServerDomainResponse> GetServerDomain(LogUploadInfo logUploadInfo)
 		{
-			logUploadInfo.RequestUrl = string.Format("{0}{1}?appID={2}", PROTOCOL + SERVERE_DOMAIN, "/v2/getServerDomain", logUploadInfo.AppID);
+			logUploadInfo.RequestUrl = string.Format("{0}{1}?appID={2}", PROTOCOL + SERVERE_DOMAIN, REQ_DOMAIN_URL, logUploadInfo.AppID);
 			string queryString = this.JsonToUrlString(logUploadInfo.GetCommonParam());
-			string authorication = SecretHelper.GetAuthorication(logUploadInfo.AppID, "/v2/getServerDomain", queryString, this.initKey);
+			string authorication = SecretHelper.GetAuthorication(logUploadInfo.AppID, REQ_DOMAIN_URL, queryString, this.initKey);
 			return await this.Request<ServerDomainResponse>(logUploadInfo.RequestUrl, queryString, authorication);
 		}
 
 		private async Task<PatchUploadInfoResponse> GetUploadInfo(LogUploadInfo logUploadInfo)
 		{
-			logUploadInfo.RequestUrl = string.Format("{0}{1}?appID={2}", logUploadInfo.ServerDomain, "/v2/getUploadInfo", logUploadInfo.AppID);
+			logUploadInfo.RequestUrl = string.Format("{0}{1}?appID={2}", logUploadInfo.ServerDomain, REQ_UPLOAD_URL, logUploadInfo.AppID);
 			AesCipher aesCipher = new AesCipher
 			{
 				key = SecretHelper.RandomKey().Substring(0, 16),
@@ -134,11 +130,11 @@ namespace MemoSpace.Core
 			JArray patchArray = new JArray();
 			foreach (PatchUploadInfo patchUploadInfo in logUploadInfo.FileHashList)
 			{
-				JObject temp = new JObject();
-				temp["fileMd5"] = patchUploadInfo.FileMd5;
-				temp["fileSha256"] = patchUploadInfo.FileSha256;
-				temp["fileSize"] = patchUploadInfo.FileSize;
-				patchArray.Add(temp);
+				JObject patch = new JObject();
+				patch["fileMd5"] = patchUploadInfo.FileMd5;
+				patch["fileSha256"] = patchUploadInfo.FileSha256;
+				patch["fileSize"] = patchUploadInfo.FileSize;
+				patchArray.Add(patch);
 			}
 			uploadParam["policy"] = "uploadperiod=2";
 			uploadParam["fileHashList"] = StringHelper.ToJSON(patchArray);
@@ -152,7 +148,7 @@ namespace MemoSpace.Core
 			uploadParam["patchVer"] = logUploadInfo.Policy.PatchVer;
 			string body;
 			string queryString = body = this.JsonToUrlString(uploadParam);
-			string authorication = SecretHelper.GetAuthorication(logUploadInfo.AppID, "/v2/getUploadInfo", body, logUploadInfo.AccessToken);
+			string authorication = SecretHelper.GetAuthorication(logUploadInfo.AppID, REQ_UPLOAD_URL, body, logUploadInfo.AccessToken);
 			return await this.Request<PatchUploadInfoResponse>(logUploadInfo.RequestUrl, queryString, authorication);
 		}
 
@@ -164,24 +160,22 @@ namespace MemoSpace.Core
 				patchUploadInfo.UploadInfoList[i].FilePath = logUploadInfo.FileHashList[i].FilePath;
 				i++;
 			}
-			bool flag = await this.UploadFiles(patchUploadInfo.UploadInfoList);
 			bool result;
-			if (flag)
+			if (await this.UploadFiles(patchUploadInfo.UploadInfoList))
 			{
 				CommonResponse response = await this.NotifyUploadSuccess(logUploadInfo, patchUploadInfo);
-				bool flag2 = response != null && response.ResponseCode == 0;
-				if (!flag2)
+				if (response == null || response.ResponseCode != CODE_SUCCESS)
 				{
-					SystemLogHelper.WriteLogInfo("notify upload success async failed with resean :" + ((response != null) ? response.Reason : null), new string[0]);
+					SystemLogHelper.WriteLogInfo("notify upload success async failed with resean :" + ((response != null) ? response.Reason : null));
 					this.CleanFiles(logUploadInfo);
 					return false;
 				}
-				SystemLogHelper.WriteLogInfo("log upload success", new string[0]);
+				SystemLogHelper.WriteLogInfo("log upload success");
 				result = true;
 			}
 			else
 			{
-				SystemLogHelper.WriteLogInfo("patch upload failed.", new string[0]);
+				SystemLogHelper.WriteLogInfo("patch upload failed.");
 				this.CleanFiles(logUploadInfo);
 				result = false;
 			}
@@ -190,9 +184,8 @@ namespace MemoSpace.Core
 
 		private async Task<bool> UploadFiles(List<PatchUploadInfo> uploadFiles)
 		{
-			bool flag = uploadFiles == null || uploadFiles.Count == 0;
 			bool result;
-			if (flag)
+			if (uploadFiles == null || uploadFiles.Count == 0)
 			{
 				result = false;
 			}
@@ -204,8 +197,7 @@ namespace MemoSpace.Core
 					try
 					{
 						HttpWebRequest request = this.CreateUploadRequest(uploadInfo);
-						bool flag2 = request == null;
-						if (flag2)
+						if (request == null)
 						{
 							return false;
 						}
@@ -216,12 +208,12 @@ namespace MemoSpace.Core
 						using (StreamReader readerFromStream = new StreamReader((await request.GetResponseAsync() as HttpWebResponse).GetResponseStream(), Encoding.UTF8))
 						{
 							string responseFromServer = readerFromStream.ReadToEnd();
-							SystemLogHelper.WriteLogInfo("upload " + uploadInfo.ObjectId + ":" + responseFromServer, new string[0]);
+							SystemLogHelper.WriteLogInfo("upload " + uploadInfo.ObjectId + ":" + responseFromServer);
 						}
 					}
 					catch (Exception ex)
 					{
-						SystemLogHelper.WriteErrorInfo("upload files exception: " + ex.ToString(), new string[0]);
+						SystemLogHelper.WriteErrorInfo("upload files exception: " + ex.ToString());
 						isAllUpload = false;
 						break;
 					}
@@ -234,9 +226,8 @@ namespace MemoSpace.Core
 		private HttpWebRequest CreateUploadRequest(PatchUploadInfo uploadInfo)
 		{
 			HttpWebRequest uploadRequest = null;
-			bool flag = uploadInfo == null;
 			HttpWebRequest result;
-			if (flag)
+			if (uploadInfo == null)
 			{
 				result = uploadRequest;
 			}
@@ -245,18 +236,17 @@ namespace MemoSpace.Core
 				uploadRequest = (WebRequest.Create(uploadInfo.UploadUrl) as HttpWebRequest);
 				uploadRequest.ProtocolVersion = HttpVersion.Version11;
 				uploadRequest.AllowAutoRedirect = false;
-				string certPath = AppDomain.CurrentDomain.BaseDirectory + "/config/cacert_log.pem";
-				bool flag2 = File.Exists(certPath);
-				if (flag2)
+				string certPath = AppDomain.CurrentDomain.BaseDirectory + CERT_PATH;
+				if (File.Exists(certPath))
 				{
 					uploadRequest.ClientCertificates.Add(new X509Certificate(certPath));
 					ServicePointManager.ServerCertificateValidationCallback = ((object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) => LogUploader.ValidateServerCertificate(certificate, sslPolicyErrors, certPath));
 					ServicePointManager.Expect100Continue = true;
 				}
 				uploadRequest.Method = uploadInfo.UploadMethod;
-				uploadRequest.Timeout = 20000;
-				uploadRequest.ReadWriteTimeout = 20000;
-				uploadRequest.ContentLength = (long)uploadInfo.UploadHeaders.ContentLength;
+				uploadRequest.Timeout = TIME_OUT;
+				uploadRequest.ReadWriteTimeout = TIME_OUT;
+				uploadRequest.ContentLength = uploadInfo.UploadHeaders.ContentLength;
 				uploadRequest.ContentType = uploadInfo.UploadHeaders.ContentType;
 				uploadRequest.Host = uploadInfo.UploadHeaders.Host;
 				uploadRequest.UserAgent = uploadInfo.UploadHeaders.UserAgent;
@@ -304,16 +294,15 @@ namespace MemoSpace.Core
 			JObject uploadParam = logUploadInfo.GetCommonParam();
 			uploadParam["fileUniqueFlag"] = patchUploadInfo.FileUniqueFlag;
 			uploadParam["uploadTime"] = patchUploadInfo.CurrentTime;
-			logUploadInfo.RequestUrl = string.Format("{0}{1}?appID={2}", logUploadInfo.ServerDomain, "/v2/notifyUploadSucc", logUploadInfo.AppID);
+			logUploadInfo.RequestUrl = string.Format("{0}{1}?appID={2}", logUploadInfo.ServerDomain, REQ_NOTIFY_URL, logUploadInfo.AppID);
 			string queryString = this.JsonToUrlString(uploadParam);
-			string authorication = SecretHelper.GetAuthorication(logUploadInfo.AppID, "/v2/notifyUploadSucc", queryString, logUploadInfo.AccessToken);
+			string authorication = SecretHelper.GetAuthorication(logUploadInfo.AppID, REQ_NOTIFY_URL, queryString, logUploadInfo.AccessToken);
 			return await this.Request<CommonResponse>(logUploadInfo.RequestUrl, queryString, authorication);
 		}
 
 		private void SplitLogFile(LogUploadInfo logUploadInfo, AesCipher aesCipher)
 		{
-			bool flag = !logUploadInfo.LogFile.Exists;
-			if (!flag)
+			if (logUploadInfo.LogFile.Exists)
 			{
 				try
 				{
@@ -324,12 +313,12 @@ namespace MemoSpace.Core
 					byte[] totalInputBytes = File.ReadAllBytes(logUploadInfo.LogFile.FullName);
 					logUploadInfo.FileHashList = new List<PatchUploadInfo>((int)patchPolicy.PatchNum);
 					int i = 0;
-					while ((long)i < patchPolicy.PatchNum)
+					while (i < patchPolicy.PatchNum)
 					{
-						long patchOffset = (long)i * patchPolicy.PatchSize;
+						long patchOffset = i * patchPolicy.PatchSize;
 						long patchLength = (sourceFile.Length - patchOffset > patchPolicy.PatchSize) ? patchPolicy.PatchSize : (sourceFile.Length - patchOffset);
 						byte[] input = new byte[patchLength];
-						Array.Copy(totalInputBytes, (long)i * patchPolicy.PatchSize, input, 0L, patchLength);
+						Array.Copy(totalInputBytes, i * patchPolicy.PatchSize, input, 0L, patchLength);
 						byte[] encryptBytes = this.EncryptBytes(aesCipher, input);
 						string fileName = string.Format("{0}\\{1}_{2}{3}", new object[]
 						{
@@ -350,25 +339,22 @@ namespace MemoSpace.Core
 				}
 				catch (Exception ex)
 				{
-					SystemLogHelper.WriteErrorInfo("split log file exception: " + ex.ToString(), new string[0]);
+					SystemLogHelper.WriteErrorInfo("split log file exception: " + ex.ToString());
 				}
 			}
 		}
 
 		private void CleanFiles(LogUploadInfo logUploadInfo)
 		{
-			bool flag = logUploadInfo.LogFile != null && logUploadInfo.LogFile.Exists;
-			if (flag)
+			if (logUploadInfo.LogFile != null && logUploadInfo.LogFile.Exists)
 			{
 				logUploadInfo.LogFile.Delete();
 			}
-			bool flag2 = logUploadInfo.FileHashList != null && logUploadInfo.FileHashList.Count > 0;
-			if (flag2)
+			if (logUploadInfo.FileHashList != null && logUploadInfo.FileHashList.Count > 0)
 			{
 				foreach (PatchUploadInfo patchUploadInfo in logUploadInfo.FileHashList)
 				{
-					bool flag3 = File.Exists(patchUploadInfo.FilePath);
-					if (flag3)
+					if (File.Exists(patchUploadInfo.FilePath))
 					{
 						File.Delete(patchUploadInfo.FilePath);
 					}
@@ -379,7 +365,7 @@ namespace MemoSpace.Core
 		private string JsonToUrlString(JObject json)
 		{
 			List<string> parms = new List<string>();
-			foreach (KeyValuePair<string, JToken> keyValue in ((IEnumerable<KeyValuePair<string, JToken>>)json))
+			foreach (KeyValuePair<string, JToken> keyValue in json)
 			{
 				parms.Add(keyValue.Key + "=" + keyValue.Value);
 			}
@@ -393,14 +379,13 @@ namespace MemoSpace.Core
 			{
 				HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
 				request.Method = "POST";
-				request.Timeout = 20000;
-				request.ReadWriteTimeout = 20000;
+				request.Timeout = TIME_OUT;
+				request.ReadWriteTimeout = TIME_OUT;
 				request.ContentType = "application/x-www-form-urlencoded";
 				request.Headers.Add("Charset", "UTF-8");
 				request.Headers.Add("Authorization", authorization);
-				string certPath = AppDomain.CurrentDomain.BaseDirectory + "/config/cacert_log.pem";
-				bool flag = File.Exists(certPath);
-				if (flag)
+				string certPath = AppDomain.CurrentDomain.BaseDirectory + CERT_PATH;
+				if (File.Exists(certPath))
 				{
 					request.ClientCertificates.Add(new X509Certificate(certPath));
 					ServicePointManager.ServerCertificateValidationCallback = ((object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) => LogUploader.ValidateServerCertificate(certificate, sslPolicyErrors, certPath));
@@ -418,7 +403,7 @@ namespace MemoSpace.Core
 			}
 			catch (Exception ex)
 			{
-				SystemLogHelper.WriteErrorInfo("log requst exception: " + ex.ToString(), new string[0]);
+				SystemLogHelper.WriteErrorInfo("log requst exception: " + ex.ToString());
 				result = default(T);
 			}
 			return result;
@@ -426,31 +411,30 @@ namespace MemoSpace.Core
 
 		private byte[] EncryptBytes(AesCipher aesCipher, byte[] input)
 		{
-			aesCipher.task = 1;
+			aesCipher.task = TASK_ENCRYPT;
 			MemoryStream ms = new MemoryStream();
 			int dataLength = input.Length;
-			int dataSize = 1024;
+			int dataSize = AES_DATA_SIZE;
 			for (int len = 0; len < dataLength; len += dataSize)
 			{
-				bool flag = dataLength - len < dataSize;
-				if (flag)
+				if (dataLength - len < dataSize)
 				{
 					dataSize = dataLength - len;
 				}
 				try
 				{
-					aesCipher.input = new byte[1024];
+					aesCipher.input = new byte[AES_DATA_SIZE];
 					Array.Copy(input, len, aesCipher.input, 0, dataSize);
 					aesCipher.dataLen = dataSize;
 					DllHiviewReportImportCore.AesGcm(ref aesCipher);
-					byte[] retBytes = new byte[dataSize + 16];
+					byte[] retBytes = new byte[dataSize + AES_TAG_SIZE];
 					Array.Copy(aesCipher.output, 0, retBytes, 0, aesCipher.outLen);
-					Array.Copy(aesCipher.tag, 0, retBytes, aesCipher.outLen, 16);
+					Array.Copy(aesCipher.tag, 0, retBytes, aesCipher.outLen, AES_TAG_SIZE);
 					ms.Write(retBytes, 0, retBytes.Length);
 				}
 				catch (Exception ex)
 				{
-					SystemLogHelper.WriteErrorInfo("encrypt or decrypt bytes exception:" + ex.ToString(), new string[0]);
+					SystemLogHelper.WriteErrorInfo("encrypt or decrypt bytes exception:" + ex.ToString());
 				}
 			}
 			byte[] ret = ms.ToArray();
