@@ -6,7 +6,7 @@ using Prism.Mvvm;
 
 namespace MemoSpace.ViewModels
 {
-    public class UserInfoModel1 : BindableBase
+    public class BindableUserInfoModel : BindableBase
     {
         private string _account;
         private string _userName;
