@@ -23,7 +23,7 @@ namespace Recreation.Tests
     public class ServiceDatabaseTests
     {
         /// <summary>
-        /// The rows LoadWindowViewModel.GetMenuSQL1 writes into t_menu.
+        /// The rows LoadWindowViewModel.GetTransferMenuSQL writes into t_menu.
         /// </summary>
         private static readonly List<string> MenuRows = new List<string>
         {

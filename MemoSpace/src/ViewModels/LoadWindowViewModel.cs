@@ -835,11 +835,11 @@ namespace MemoSpace.ViewModels
             }
             SystemSetting.FileDefaultPath =
                 Path.Combine(CommonContext.CommonPathItem.DBServicePath, CommonContext.Current.UserInfo.Account, info.DeviceSN);
-            SysInitService.Instance.InitBusinessDB(GetMenuSQL1());
+            SysInitService.Instance.InitBusinessDB(GetTransferMenuSQL());
             CheckDBAvailable(true);
         }
 
-        private static List<string> GetMenuSQL1()
+        private static List<string> GetTransferMenuSQL()
         {
             List<string> dataList = new List<string>();
             dataList.Add($@"INSERT INTO t_menu(id, pid, name, menuType, allowAdd, allowContextMenu, sort) VALUES(

@@ -172,7 +172,7 @@ namespace MemoSpace.ViewModels
         /// GetMenuSQL adds with sort 4 and 15; menu names come from application resources, so they
         /// follow the current language.
         /// </summary>
-        private static List<string> GetMenuSQL1()
+        private static List<string> GetTransferMenuSQL()
         {
             List<string> list = new List<string>();
 
