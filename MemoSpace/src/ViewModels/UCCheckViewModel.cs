@@ -63,7 +63,7 @@ namespace MemoSpace.ViewModels
         /// <summary>
         /// Used as hours: the update timer fires every 24 hours.
         /// </summary>
-        private const int thirtyMinutesNum = 24;
+        private const int UpdateCheckIntervalHours = 24;
         /// <summary>
         /// Cleared by SyncIsStartEvent to stop the 5-second tick from launching the sync helper;
         /// starts true, so the helper is launched by default.
@@ -115,7 +115,7 @@ namespace MemoSpace.ViewModels
             synworkTimer.Start();
             //检查更新定时器
             timer = new DispatcherTimer();
-            timer.Interval = TimeSpan.FromHours(thirtyMinutesNum);
+            timer.Interval = TimeSpan.FromHours(UpdateCheckIntervalHours);
             timer.Tick += disTimer_Tick;
             GetSettingData();
             eventAggregator.GetEvent<StopTimerEvent>().Subscribe(StopCheckTimer);
