@@ -37,7 +37,7 @@ namespace MemoSpace.Views
         /// <summary>
         /// Native handle of this window, zero until SetLoadMainHandle fills it during Loaded.
         /// </summary>
-        nint MainHelper = IntPtr.Zero;
+        nint mainWindowHandle = IntPtr.Zero;
         /// <summary>
         /// 构造方法
         /// </summary>
@@ -124,7 +124,7 @@ namespace MemoSpace.Views
         private void Window_Closing(object sender, CancelEventArgs eventArgs)
         {
             // Hides the window by its stored handle; the window object itself is kept.
-            Win32ApiHelper.HideWindowFun(MainHelper, 0);
+            Win32ApiHelper.HideWindowFun(mainWindowHandle, 0);
 
             // Cancelling here turns every close request, including Alt+F4, into a hide, so the
             // window can be shown again later.
@@ -172,7 +172,7 @@ namespace MemoSpace.Views
         {
             // Hides directly without raising Closing, which gives the same result as a close
             // request.
-            Win32ApiHelper.HideWindowFun(MainHelper, 0);
+            Win32ApiHelper.HideWindowFun(mainWindowHandle, 0);
         }
 
         /// <summary>
@@ -202,19 +202,19 @@ namespace MemoSpace.Views
             // returning.
             Application.Current.Dispatcher.Invoke(() =>
             {
-                MainHelper = new WindowInteropHelper(this).Handle;
+                mainWindowHandle = new WindowInteropHelper(this).Handle;
                 // Fallback when the helper yields no handle: look up a process through
                 // RunningInstance(true) and take a window handle from its id.
-                if (MainHelper == IntPtr.Zero)
+                if (mainWindowHandle == IntPtr.Zero)
                 {
                     Process current = CommonFunHelper.Current.RunningInstance(true);
-                    // If no process is found, MainHelper stays zero and zero is the value reported
+                    // If no process is found, mainWindowHandle stays zero and zero is the value reported
                     // below.
                     if (current != null)
-                        MainHelper = Win32ApiHelper.GetCurrentWindowHandle(Convert.ToUInt32(current.Id));
+                        mainWindowHandle = Win32ApiHelper.GetCurrentWindowHandle(Convert.ToUInt32(current.Id));
                 }
                 // Reports the handle as a 32-bit unsigned value together with true and 2.
-                MainWindow.StatusServiceInstance.UpdateStatus(true, 2, (uint)MainHelper);
+                MainWindow.StatusServiceInstance.UpdateStatus(true, 2, (uint)mainWindowHandle);
             });
         }
 
