@@ -124,7 +124,7 @@ namespace MemoSpace.ViewModels
         {
             if (CommonFunHelper.AppRunType && intPtr != IntPtr.Zero)
             {
-                Win32ApiHelper.HideWindowFun(intPtr, 0);
+                Win32ApiHelper.HideWindowFun(intPtr, Win32ApiHelper.SW_HIDE);
             }
         }
 
@@ -431,7 +431,7 @@ namespace MemoSpace.ViewModels
                 hWnd = Win32ApiHelper.GetCurrentWindowHandle(Convert.ToUInt32(instance.Id));
             else
                 hWnd = new IntPtr(statusEntify.ProHwnd);
-            Win32ApiHelper.ShowAPP(hWnd, 9U);
+            Win32ApiHelper.ShowAPP(hWnd, Win32ApiHelper.SW_RESTORE);
         }
 
         private void OnNavigatedEnableChanged(Tuple<bool, bool> tuple)

@@ -124,7 +124,7 @@ namespace MemoSpace.Views
         private void Window_Closing(object sender, CancelEventArgs eventArgs)
         {
             // Hides the window by its stored handle; the window object itself is kept.
-            Win32ApiHelper.HideWindowFun(mainWindowHandle, 0);
+            Win32ApiHelper.HideWindowFun(mainWindowHandle, Win32ApiHelper.SW_HIDE);
 
             // Cancelling here turns every close request, including Alt+F4, into a hide, so the
             // window can be shown again later.
@@ -172,7 +172,7 @@ namespace MemoSpace.Views
         {
             // Hides directly without raising Closing, which gives the same result as a close
             // request.
-            Win32ApiHelper.HideWindowFun(mainWindowHandle, 0);
+            Win32ApiHelper.HideWindowFun(mainWindowHandle, Win32ApiHelper.SW_HIDE);
         }
 
         /// <summary>

@@ -90,7 +90,7 @@ namespace MemoSpace.ViewModels.Wizard
                 this.EventAggregator.GetEvent<WizardFinishedEvent>().Publish();
                 this.EventAggregator.GetEvent<WizardEnterSyncDiskEvent>().Unsubscribe(this.EnterSyncDisk);
                 var windowInteropHelper = new WindowInteropHelper(Application.Current.MainWindow);
-                Win32ApiHelper.ShowAPP(windowInteropHelper.Handle, 9);
+                Win32ApiHelper.ShowAPP(windowInteropHelper.Handle, Win32ApiHelper.SW_RESTORE);
             }
         }
 
