@@ -372,7 +372,7 @@ namespace MemoSpace.ViewModels
         private void ExitSyncService()
         {
             IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 
-                3u, 0, string.Empty);
+                (uint)Constant.ActionType.ClientExit, (uint)Constant.ModuleName.Normal, string.Empty);
             CommonFunHelper.Current.IsExitAppEvent = true;
         }
 

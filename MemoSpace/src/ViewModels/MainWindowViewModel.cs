@@ -349,7 +349,7 @@ namespace MemoSpace.ViewModels
             MainContext.Current.SetData.SyncIsInit = false;
             this.settingService.UpdateBySyncInitAsync(MainContext.Current.SetData);
             SystemLogHelper.WriteLogInfo("syncdisk close from stop service ipc sync wait");
-            IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 3U, 0U, string.Empty);
+            IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)Constant.ActionType.ClientExit, (uint)Constant.ModuleName.Normal, string.Empty);
         }
 
         private void OnUpdateSyncCacheDataEvent(string newSynPath)
@@ -358,7 +358,7 @@ namespace MemoSpace.ViewModels
             MainContext.Current.EventAggregator.GetEvent<SyncIsStartEvent>().Publish(false);
             CommonFunHelper.Current.IsSyncPathUpdataSyncEvent = true;
             CommonFunHelper.Current.UpdateNewSynPath = newSynPath;
-            IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 3U, 0U, string.Empty);
+            IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)Constant.ActionType.ClientExit, (uint)Constant.ModuleName.Normal, string.Empty);
         }
 
         private void CloseSyncDisk()

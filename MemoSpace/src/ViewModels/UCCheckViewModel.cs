@@ -329,7 +329,7 @@ namespace MemoSpace.ViewModels
         {
             // Sends a request to the sync helper's named pipe; the reply is parsed as a JSON
             // object.
-            string result = IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", 1u, 12u, "1");
+            string result = IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", (uint)PipeRole.UI, 12u, "1");
             SystemLogHelper.WriteLogInfo($@"smart save computer diskspace result:{result}");
             JObject j = JObject.Parse(result);
             if (j != null)

@@ -185,7 +185,7 @@ namespace MemoSpace.ViewModels.ExceptionViews
                 SystemLogHelper.WriteLogInfo("notify syncdisk network offline");
 
                 Task.Factory.StartNew(() => { 
-                    IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 1, (uint)CommandHelper.CommonCmd.NotifyNetworkOffline, string.Empty);
+                    IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI, (uint)CommandHelper.CommonCmd.NotifyNetworkOffline, string.Empty);
                 }); 
 
                 return;
@@ -199,7 +199,7 @@ namespace MemoSpace.ViewModels.ExceptionViews
                 bool isResultSuccess = false;
                 do
                 {
-                    var result = IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 1,
+                    var result = IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI,
                         (uint)CommandHelper.CommonCmd.NotifyNetworkOnlineSync,
                         CommonFunHelper.Current.SetModelToJson(MainContext.Current.SetData.SyncPath));
 

@@ -210,7 +210,7 @@ namespace MemoSpace.ViewModels.OpenSyn
                 if (syncRoot != null && syncRoot.paths.Count > 0)
                 {
                     var data2json = JsonConvert.SerializeObject(syncRoot);
-                    IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 1, 4, data2json);
+                    IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI, 4, data2json);
                 }
             }
         }
@@ -676,7 +676,7 @@ namespace MemoSpace.ViewModels.OpenSyn
         private void SetAgingSwitch()
         {
             Thread.Sleep(3000);
-            string data = Recreation.CommonLibrary.Infrastructure.IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 1, 12, "1");
+            string data = Recreation.CommonLibrary.Infrastructure.IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI, 12, "1");
             if (string.IsNullOrEmpty(data))
             {
                 SystemLogHelper.WriteLogInfo("set aging switch: return data is null");

@@ -86,7 +86,7 @@ namespace MemoSpace.ViewModels.Setting
             Task.Factory.StartNew(() =>
             {
                 string str = JsonConvert.SerializeObject(syncRoot);
-                IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 1, 4, str);
+                IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI, 4, str);
                 MainContext.Current.EventAggregator.GetEvent<SyncDiskDirVisibilityCompletedEvent>().Publish(true);
             });
 

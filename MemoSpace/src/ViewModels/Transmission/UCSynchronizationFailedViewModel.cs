@@ -116,7 +116,7 @@ namespace MemoSpace.ViewModels.Transmission
 
             _ = Task.Factory.StartNew(() =>
             {
-                IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 1u, 8u, model.Id.ToString());
+                IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI, 8u, model.Id.ToString());
             });
         }
 
@@ -124,7 +124,7 @@ namespace MemoSpace.ViewModels.Transmission
         {
             _ = Task.Factory.StartNew(() =>
             {
-                IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 1u, 8u, "-1");
+                IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI, 8u, "-1");
             });
         }
 
@@ -229,7 +229,7 @@ namespace MemoSpace.ViewModels.Transmission
 
             try
             {
-                var ret = IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 1u, 18u, JsonConvert.SerializeObject(condition));
+                var ret = IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI, 18u, JsonConvert.SerializeObject(condition));
                 if (string.IsNullOrEmpty(ret))
                 {
                     return datas;

@@ -153,7 +153,7 @@ namespace MemoSpace.ViewModels.Transmission
             if (obj == null || !(obj is TranSynEntify model)) return;
             Task.Factory.StartNew(() =>
             {
-                IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 1u,
+                IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI,
                     11u, model.Id.ToString());
             });
         }
@@ -274,7 +274,7 @@ namespace MemoSpace.ViewModels.Transmission
             if (condition == null) return result;
             try
             {
-                string resultJson = IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 1u, 
+                string resultJson = IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI, 
                     18u, JsonConvert.SerializeObject(condition));
                 if (string.IsNullOrEmpty(resultJson))
                     return result;
@@ -299,7 +299,7 @@ namespace MemoSpace.ViewModels.Transmission
             int taskCount = 0;
             try
             {
-                string resultJson = IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 1u, 
+                string resultJson = IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI, 
                     16u, ((uint)taskType).ToString());
                 if (!string.IsNullOrEmpty(resultJson))
                 {
@@ -343,7 +343,7 @@ namespace MemoSpace.ViewModels.Transmission
         {
             Task.Factory.StartNew(() =>
             {
-                IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 1u,
+                IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI,
                     5u, "-1");
             });
             rateList.Clear();

@@ -277,7 +277,7 @@ namespace MemoSpace.ViewModels.Transmission
 
             Task.Factory.StartNew(() =>
             {
-                IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", 1u, 5u, "-1");
+                IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", (uint)PipeRole.UI, 5u, "-1");
             });
         }
 
@@ -306,7 +306,7 @@ namespace MemoSpace.ViewModels.Transmission
 
             Task.Factory.StartNew(() =>
             {
-                IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", 1u, 6u, "-1");
+                IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", (uint)PipeRole.UI, 6u, "-1");
             });
         }
 
@@ -335,7 +335,7 @@ namespace MemoSpace.ViewModels.Transmission
 
             Task.Factory.StartNew(() =>
             {
-                IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", 1u, 6u, "-1");
+                IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", (uint)PipeRole.UI, 6u, "-1");
             });
         }
 
@@ -364,7 +364,7 @@ namespace MemoSpace.ViewModels.Transmission
 
             Task.Factory.StartNew(() =>
             {
-                IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", 1u, 6u, "-1");
+                IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", (uint)PipeRole.UI, 6u, "-1");
             });
         }
 
@@ -393,7 +393,7 @@ namespace MemoSpace.ViewModels.Transmission
 
             Task.Factory.StartNew(() =>
             {
-                IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", 1u, 6u, "-1");
+                IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", (uint)PipeRole.UI, 6u, "-1");
             });
         }
 
@@ -629,7 +629,7 @@ namespace MemoSpace.ViewModels.Transmission
             TransferSizeModel transferSize = null;
             try
             {
-                string info = IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", 1u, 19u, ((uint)(int)taskType).ToString());
+                string info = IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", (uint)PipeRole.UI, 19u, ((uint)(int)taskType).ToString());
                 if (!string.IsNullOrEmpty(info))
                 {
                     transferSize = JsonConvert.DeserializeObject<TransferSizeModel>(info);

@@ -113,7 +113,7 @@ namespace MemoSpace.ViewModels.Wizard
         private bool SetSmartDiskSpaceSaving()
         {
             Thread.Sleep(3000);
-            var result = IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 1u, 12u, "1");
+            var result = IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI, 12u, "1");
             if (string.IsNullOrEmpty(result))
             {
                 SystemLogHelper.WriteLogInfo("set smart disk space saving failed, result is empty");
