@@ -28,7 +28,7 @@ namespace MemoSpace.ViewModels.Files
         {
             Files.Clear();
 
-            var datas = await GetDatas(DiskSpaceType.Public, 0, 200); 
+            var datas = await GetDatas(DiskSpaceType.Public, 0, PAGE_SIZE); 
             if (datas!=null && datas.Count>0)
             {
                 Files.AddRange(datas);
@@ -129,17 +129,17 @@ namespace MemoSpace.ViewModels.Files
             var temp = cids;
             do
             {
-                var splitCids = temp.Take(200).ToArray();
+                var splitCids = temp.Take(PAGE_SIZE).ToArray();
                 var task = fileService.RecycleActionAsync(RecycleActionType.DelRecycleBinFile, splitCids, DiskSpaceType.Public);
                 task.Wait();
 
                 if (task.Result != 0) hasError = true;
 
-                temp = temp.Skip(200).ToArray();
+                temp = temp.Skip(PAGE_SIZE).ToArray();
             }
             while (temp.Length != 0);
 
-            b.ReportProgress(100, Tuple.Create(hasError, cids));
+            b.ReportProgress(PERCENT, Tuple.Create(hasError, cids));
         }
 
         protected override void RestoreWorker_DoWork(object sender, DoWorkEventArgs args)
@@ -197,7 +197,7 @@ namespace MemoSpace.ViewModels.Files
             }
             while (successCount < cids.Length);
 
-            b.ReportProgress(100, Tuple.Create(hasError, cids));
+            b.ReportProgress(PERCENT, Tuple.Create(hasError, cids));
         }
 
         protected override void QueryWorker_DoWork(object sender, DoWorkEventArgs args)
@@ -212,10 +212,10 @@ namespace MemoSpace.ViewModels.Files
                 return;
             }
             
-            var task = GetDatas(DiskSpaceType.Public, offset, 200);
+            var task = GetDatas(DiskSpaceType.Public, offset, PAGE_SIZE);
             task.Wait();
 
-            args.Result = Tuple.Create(offset, 200, task.Result);
+            args.Result = Tuple.Create(offset, PAGE_SIZE, task.Result);
         }
     }
 }
