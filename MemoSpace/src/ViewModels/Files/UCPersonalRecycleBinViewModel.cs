@@ -309,7 +309,7 @@ namespace MemoSpace.ViewModels.Files
                 return;
             }
             long[] argus                          = args.Argument as long[];
-            bool result                           = false;
+            bool hasError                         = false;
             long[] fileIds                        = argus;
             do
             {
@@ -318,11 +318,11 @@ namespace MemoSpace.ViewModels.Files
                 task.Wait();
                 if (task.Result!=0)
                 {
-                    result                        = true;
+                    hasError                      = true;
                 }
                 fileIds                           = fileIds.Skip(PAGE_SIZE).ToArray();
             } while (fileIds.Length != 0);
-            worker.ReportProgress(PERCENT, Tuple.Create(result,argus));
+            worker.ReportProgress(PERCENT, Tuple.Create(hasError,argus));
         }
 
         protected void DeleteWorker_ProgressChanged(object sender, ProgressChangedEventArgs args)
@@ -383,7 +383,7 @@ namespace MemoSpace.ViewModels.Files
                 return;
             }
             long[] argus                          = args.Argument as long[];
-            bool result                           = false;
+            bool hasError                         = false;
             int doneNumber                        = 0;
             long[] fileIds                        = argus;
             do
@@ -394,7 +394,7 @@ namespace MemoSpace.ViewModels.Files
                 if (string.IsNullOrEmpty(task.Result))
                 {
                     doneNumber                   += currIds.Length;
-                    result                        = true;
+                    hasError                      = true;
                     SystemLogHelper.WriteLogInfo("personal recyclebin restore progressId is empty");
                 }
                 else
@@ -412,7 +412,7 @@ namespace MemoSpace.ViewModels.Files
                         }
                         if (taskRP.Result.ProFailure>0)
                         {
-                            result                = true;
+                            hasError              = true;
                         }
                         progressCount             = taskRP.Result.ProSuccess + taskRP.Result.ProFailure;
                     }
@@ -423,7 +423,7 @@ namespace MemoSpace.ViewModels.Files
                     break;
                 }
             } while (doneNumber < argus.Length);
-            worker.ReportProgress(PERCENT, Tuple.Create(result, argus));
+            worker.ReportProgress(PERCENT, Tuple.Create(hasError, argus));
         }
 
         protected void RestoreWorker_ProgressChanged(object sender, ProgressChangedEventArgs args)

@@ -118,7 +118,7 @@ namespace MemoSpace.ViewModels.Files
 
         protected override void DeleteWorker_DoWork(object sender, DoWorkEventArgs args)
         {
-            BackgroundWorker b = sender as BackgroundWorker;
+            BackgroundWorker worker = sender as BackgroundWorker;
 
             if (args.Argument == null) return;
 
@@ -139,12 +139,12 @@ namespace MemoSpace.ViewModels.Files
             }
             while (temp.Length != 0);
 
-            b.ReportProgress(PERCENT, Tuple.Create(hasError, cids));
+            worker.ReportProgress(PERCENT, Tuple.Create(hasError, cids));
         }
 
         protected override void RestoreWorker_DoWork(object sender, DoWorkEventArgs args)
         {
-            BackgroundWorker b = sender as BackgroundWorker;
+            BackgroundWorker worker = sender as BackgroundWorker;
 
             if (args.Argument == null) return;
 
@@ -169,8 +169,8 @@ namespace MemoSpace.ViewModels.Files
                 }
                 else
                 {
-                    int id = 0;
-                    while (id < splitCids.Length)
+                    int progressCount = 0;
+                    while (progressCount < splitCids.Length)
                     {
                         Task.Delay(INTERVAL).Wait();
                         var progressTask = fileService.GetRecoverProgess(task.Result, DiskSpaceType.Public);
@@ -185,7 +185,7 @@ namespace MemoSpace.ViewModels.Files
                             hasError = true;
                         }
 
-                        id = progressTask.Result.ProSuccess + progressTask.Result.ProFailure;
+                        progressCount = progressTask.Result.ProSuccess + progressTask.Result.ProFailure;
                     }
                 }
 
@@ -197,7 +197,7 @@ namespace MemoSpace.ViewModels.Files
             }
             while (successCount < cids.Length);
 
-            b.ReportProgress(PERCENT, Tuple.Create(hasError, cids));
+            worker.ReportProgress(PERCENT, Tuple.Create(hasError, cids));
         }
 
         protected override void QueryWorker_DoWork(object sender, DoWorkEventArgs args)
