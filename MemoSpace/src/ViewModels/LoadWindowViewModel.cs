@@ -495,7 +495,7 @@ namespace MemoSpace.ViewModels
                 });
                 return false;
             }
-            else if ((int)requestCode == 80117)
+            else if (requestCode == RequestCode.SVC_CALL_DEV_API_ERR)
             {
                 Application.Current.Dispatcher.Invoke(() =>
                 {

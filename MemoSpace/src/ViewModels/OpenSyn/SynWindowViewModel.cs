@@ -241,7 +241,7 @@ namespace MemoSpace.ViewModels.OpenSyn
             if (this.IsFristIn)
             {
                 
-                MainContext.Current.SetData.SyncIsInit = MainContext.Current.SetData.ThisSyncSteps == 3;
+                MainContext.Current.SetData.SyncIsInit = MainContext.Current.SetData.ThisSyncSteps == thirdStep;
                 SettingServiceInstance.UpdateSetDataAsync(MainContext.Current.SetData);
                 Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
                 Application.Current.MainWindow.Close();

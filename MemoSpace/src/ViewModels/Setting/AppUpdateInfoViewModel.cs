@@ -385,7 +385,7 @@ namespace MemoSpace.ViewModels.Setting
 
             int MamentProcess = 0;
 
-            while (MamentProcess < 100)
+            while (MamentProcess < ComplateStatus)
             {
                 if (isStopWorker || worker.CancellationPending)
                 {
@@ -398,7 +398,7 @@ namespace MemoSpace.ViewModels.Setting
                 d.Refresh();
                 if (isSuccessDownload)
                 {
-                    worker.ReportProgress(100);
+                    worker.ReportProgress(ComplateStatus);
                     break;
                 }
                 //检查文件是否存在
@@ -499,7 +499,7 @@ namespace MemoSpace.ViewModels.Setting
                     return;
                 }
 
-                worker.ReportProgress(100);
+                worker.ReportProgress(ComplateStatus);
             });
         }
         private bool isStopWorker;
