@@ -371,7 +371,7 @@ namespace MemoSpace.ViewModels.Setting
                     softFile.Write(buffer, 0, osize);
                     UpdateSize += osize;
                     repLatestProcess = MamentProcess;
-                    MamentProcess = Convert.ToInt32(Math.Round((float)UpdateSize / (float)TotSize * 100));
+                    MamentProcess = Convert.ToInt32(Math.Round((float)UpdateSize / TotSize * 100));
                     if (MamentProcess != repLatestProcess)
                     {
                         worker.ReportProgress(MamentProcess);

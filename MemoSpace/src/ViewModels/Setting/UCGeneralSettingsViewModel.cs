@@ -280,7 +280,7 @@ namespace MemoSpace.ViewModels.Setting
         private WpfMessageBox MessageShowDialog(string message)
         {
             WpfMessageBox messageBox = new WpfMessageBox(message, Application.Current.Resources["LoadingTip"]?.ToString(), WpfMessageBoxButtonType.Ok);
-            messageBox.OKContentForeground= new SolidColorBrush((Color)Colors.Blue);
+            messageBox.OKContentForeground= new SolidColorBrush(Colors.Blue);
             messageBox.ShowDialog();
             return messageBox;
         }

@@ -629,7 +629,7 @@ namespace MemoSpace.ViewModels.Transmission
             TransferSizeModel transferSize = null;
             try
             {
-                string info = IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", (uint)PipeRole.UI, 19u, ((uint)(int)taskType).ToString());
+                string info = IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", (uint)PipeRole.UI, 19u, ((uint)taskType).ToString());
                 if (!string.IsNullOrEmpty(info))
                 {
                     transferSize = JsonConvert.DeserializeObject<TransferSizeModel>(info);
