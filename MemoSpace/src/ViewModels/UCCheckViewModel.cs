@@ -176,8 +176,6 @@ namespace MemoSpace.ViewModels
         {
             List<string> list = new List<string>();
 
-            StringBuilder stringBuilder = new StringBuilder();
-
             list.Add(@"INSERT INTO t_menu(id, pid, name, menuType, allowAdd, allowContextMenu, sort) VALUES(
                 'e71140aa-3279-41f1-b1e9-fd29c01d3ee8', '', '" + Application.Current.Resources["menu_cs"].ToString() + @"', -3, 'false', 'false', 4)");
             list.Add(@"INSERT INTO t_menu(id, pid, name, menuType, allowAdd, allowContextMenu, sort) VALUES(
@@ -194,7 +192,6 @@ namespace MemoSpace.ViewModels
         {
             List<string> list = new List<string>();
 
-            StringBuilder stringBuilder = new StringBuilder();
             list.Add(@"INSERT INTO t_menu(id, pid, name, menuType, allowAdd, allowContextMenu, sort) VALUES(
                 '21c771c8-68d7-4116-a9dd-15b21e11fae7', '', '" + Application.Current.Resources["menu_tk"].ToString() + @"', -1, 'false', 'false', 1)");
             list.Add(@"INSERT INTO t_menu(id, pid, name, menuType, allowAdd, allowContextMenu, sort) VALUES(

@@ -376,8 +376,7 @@ namespace MemoSpace.ViewModels.OpenSyn
             var tempStr = path.Replace("\\", "").Replace(" ","").Replace(":", "").Replace("(", "").Replace("（", "").Replace(")", "").Replace("）","").Replace("_","").ToArray();
             foreach (var item in tempStr)
             {
-                bool temp = Regex.IsMatch(item.ToString(), @"[^_0-9a-zA-Z\u4e00-\u9fa5]");
-                if (temp)
+                if (Regex.IsMatch(item.ToString(), @"[^_0-9a-zA-Z\u4e00-\u9fa5]"))
                 {
                     MessageShowDialog(Application.Current.Resources["Exception_Path"]?.ToString());
                     return false;

@@ -265,8 +265,7 @@ namespace MemoSpace.ViewModels.Setting
         private bool RegexPath(string path)
         {
             string option = path.Replace("\\", "").Replace(" ", "").Replace(":", "").Replace("(", "").Replace("（", "").Replace(")", "").Replace("）", "").Replace("_","");
-            char[] array = option.ToArray();
-            foreach (char character in array)
+            foreach (char character in option.ToArray())
             {
                 if (Regex.IsMatch(character.ToString(), @"[^_0-9a-zA-Z一-龥]"))
                 {
