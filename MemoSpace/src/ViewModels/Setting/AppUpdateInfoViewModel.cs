@@ -383,9 +383,9 @@ namespace MemoSpace.ViewModels.Setting
                 return;
             }
 
-            int MamentProcess = 0;
+            int progress = 0;
 
-            while (MamentProcess < ComplateStatus)
+            while (progress < ComplateStatus)
             {
                 if (isStopWorker || worker.CancellationPending)
                 {
@@ -406,14 +406,14 @@ namespace MemoSpace.ViewModels.Setting
                 {
                     System.IO.FileInfo fileInfo = new System.IO.FileInfo(saveZipPath);
                     decimal tempDecimal = Math.Round((decimal)fileInfo.Length / lengthSize, 2) * 100;
-                    MamentProcess = (int)Math.Round(tempDecimal) == 100 ? 99 : (int)Math.Round(tempDecimal);
+                    progress = (int)Math.Round(tempDecimal) == 100 ? 99 : (int)Math.Round(tempDecimal);
                 }
                 else
                 {
-                    MamentProcess = 0;
+                    progress = 0;
                 }
 
-                worker.ReportProgress(MamentProcess);
+                worker.ReportProgress(progress);
                 Thread.Sleep(SleepTime);
             }
         }
@@ -518,12 +518,12 @@ namespace MemoSpace.ViewModels.Setting
                 {
                     Directory.CreateDirectory(baseDir);
                 }
-                int tempResult = DllUpdateMemospace.UpgradeDownLoad(UpGradeSDK.Instance.NewAppInfo.DownUrl, baseDir + "\\", UpGradeSDK.Instance.NewAppInfo.VersionName);
-                if (tempResult == Fail)
+                int downloadResult = DllUpdateMemospace.UpgradeDownLoad(UpGradeSDK.Instance.NewAppInfo.DownUrl, baseDir + "\\", UpGradeSDK.Instance.NewAppInfo.VersionName);
+                if (downloadResult == Fail)
                 {
                     return result;
                 }
-                if (tempResult == 0)
+                if (downloadResult == 0)
                 {
                     result = true;
                 }

@@ -22,7 +22,7 @@ namespace MemoSpace.ViewModels.Setting
     {
         #region Member
         private BackgroundWorker worker;
-        private const int N1024 = 1024;
+        private const int BufferSize = 1024;
         private const int N100 = 100;
         /// <summary>
         /// 更新的名称
@@ -348,7 +348,7 @@ namespace MemoSpace.ViewModels.Setting
         {
             string downloadPath = this.UpdateUrl + this.UpdatePath;
             string downFile = SystemHelper.CurrentPersonal + "\\" + System.IO.Path.GetFileName(downloadPath);
-            int MamentProcess = 0;
+            int progress = 0;
             try
             {
                 //用于刷新下载进度
@@ -363,20 +363,20 @@ namespace MemoSpace.ViewModels.Setting
                 WebRequest requestToDownLoad = WebRequest.Create(downloadPath);
                 using HttpWebResponse downloadResponse = (HttpWebResponse)requestToDownLoad.GetResponse();
                 using Stream responseStream = downloadResponse.GetResponseStream();
-                byte[] buffer = new byte[N1024];
-                int osize = responseStream.Read(buffer, 0, buffer.Length);
-                int repLatestProcess = 0;
-                while (osize > 0)
+                byte[] buffer = new byte[BufferSize];
+                int readCount = responseStream.Read(buffer, 0, buffer.Length);
+                int lastProgress = 0;
+                while (readCount > 0)
                 {
-                    softFile.Write(buffer, 0, osize);
-                    UpdateSize += osize;
-                    repLatestProcess = MamentProcess;
-                    MamentProcess = Convert.ToInt32(Math.Round((float)UpdateSize / TotSize * 100));
-                    if (MamentProcess != repLatestProcess)
+                    softFile.Write(buffer, 0, readCount);
+                    UpdateSize += readCount;
+                    lastProgress = progress;
+                    progress = Convert.ToInt32(Math.Round((float)UpdateSize / TotSize * 100));
+                    if (progress != lastProgress)
                     {
-                        worker.ReportProgress(MamentProcess);
+                        worker.ReportProgress(progress);
                     }
-                    osize = responseStream.Read(buffer, 0, buffer.Length);
+                    readCount = responseStream.Read(buffer, 0, buffer.Length);
                 }
                 softFile.Close();
                 responseStream.Close();
@@ -386,7 +386,7 @@ namespace MemoSpace.ViewModels.Setting
             }
             catch (Exception ex)
             {
-                worker.ReportProgress(MamentProcess, MamentProcess + "%," + ex.Message);
+                worker.ReportProgress(progress, progress + "%," + ex.Message);
                 args.Result = false;    //执行后Result返回值作为RunWorkerCompleted中RunWorkerCompletedEventArgs.Result的值
             }
         }

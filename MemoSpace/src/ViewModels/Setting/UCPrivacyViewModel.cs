@@ -148,16 +148,16 @@ namespace MemoSpace.ViewModels.Setting
         {
             Stream stream = response.GetResponseStream();
 
-            byte[] by = new byte[1024];
-            int num = 0;
+            byte[] buffer = new byte[1024];
+            int readCount = 0;
 
-            num = stream.Read(by, 0, by.Length);
-            while (num > 0)
+            readCount = stream.Read(buffer, 0, buffer.Length);
+            while (readCount > 0)
             {
-                fs.Write(by, 0, num);
+                fs.Write(buffer, 0, readCount);
                 try
                 {
-                    num = stream.Read(by, 0, by.Length);
+                    readCount = stream.Read(buffer, 0, buffer.Length);
                 }
                 catch (Exception ex)
                 {
