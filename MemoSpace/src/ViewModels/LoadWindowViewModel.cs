@@ -454,9 +454,9 @@ namespace MemoSpace.ViewModels
                     //如果不在线
                     if (firstInfo.DeviceStatus?.ToUpper() != StringHelper.HdcStatus)
                     {
-                        string str1 = Application.Current.Resources["Exception_DeviceIsOffline"]?.ToString(); ;
-                        string str2 = Application.Current.TryFindResource("HdcNotOnline")?.ToString();
-                        HDCExceptionHandler.ShowDialogWithExit(str1, str2);
+                        string title = Application.Current.Resources["Exception_DeviceIsOffline"]?.ToString(); ;
+                        string content = Application.Current.TryFindResource("HdcNotOnline")?.ToString();
+                        HDCExceptionHandler.ShowDialogWithExit(title, content);
                         return;
                     }
 
@@ -647,9 +647,9 @@ namespace MemoSpace.ViewModels
             //第一种，KCP已连接
             if (KcpServer.Instance.Status == KcpStatus.Connected)
             {
-                var fr = CheckFarNetwork();
+                var isFarOnline = CheckFarNetwork();
                 BIDataCounter.SingleCount(false, "local_detect_duration");
-                if (fr)
+                if (isFarOnline)
                 {
                     OpenMainWindow();
                 }
@@ -678,9 +678,9 @@ namespace MemoSpace.ViewModels
         {
             KcpServer.Instance.OpenSuccessed -= OnKcpSessionOpened;
             KcpServer.Instance.OpenFailed -= OnKcpSessionFailed;
-            var fr = CheckFarNetwork();
+            var isFarOnline = CheckFarNetwork();
             BIDataCounter.SingleCount(false, "local_detect_duration");
-            if (fr)
+            if (isFarOnline)
             {
                 OpenMainWindow();
             }

@@ -162,7 +162,7 @@ namespace MemoSpace.ViewModels
         private void ClearUserCacheDataEvent()
         {
             SystemLogHelper.WriteLogInfo("clear user data begin");
-            ThisSettingServiceEntify tHitInfoPath = this.thisSettingService.GetInfo(CommonContext.Current.UserInfo.Account);
+            ThisSettingServiceEntify thisSettingInfo = this.thisSettingService.GetInfo(CommonContext.Current.UserInfo.Account);
             try
             {
                 var dbPath = Path.Combine(CommonContext.CommonPathItem.DBAppSettingPath, "MemoManage.db");
@@ -177,8 +177,8 @@ namespace MemoSpace.ViewModels
             CommonFunHelper.RemoveCacheData(false);
             try
             {
-                if (!string.IsNullOrEmpty(tHitInfoPath?.FilePath) && Directory.Exists(tHitInfoPath.FilePath))
-                    Directory.Delete(tHitInfoPath.FilePath, true);
+                if (!string.IsNullOrEmpty(thisSettingInfo?.FilePath) && Directory.Exists(thisSettingInfo.FilePath))
+                    Directory.Delete(thisSettingInfo.FilePath, true);
             }
             catch (Exception ex)
             {

@@ -328,12 +328,12 @@ namespace MemoSpace.ViewModels
             // object.
             string result = IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", (uint)PipeRole.UI, 12u, "1");
             SystemLogHelper.WriteLogInfo($@"smart save computer diskspace result:{result}");
-            JObject j = JObject.Parse(result);
-            if (j != null)
+            JObject reply = JObject.Parse(result);
+            if (reply != null)
             {
                 // True only when the reply's code field is the string "0"; a missing code gives
                 // null and so false.
-                return "0".Equals(j.SelectToken("code")?.Value<string>());
+                return "0".Equals(reply.SelectToken("code")?.Value<string>());
             }
             return false;
         }
@@ -350,8 +350,8 @@ namespace MemoSpace.ViewModels
                 {
                     // Matches by process name, so any running MemoSpaceSync process counts as the
                     // helper.
-                    Process[] ps = Process.GetProcessesByName("MemoSpaceSync");
-                    if (ps.Length > 0)
+                    Process[] processes = Process.GetProcessesByName("MemoSpaceSync");
+                    if (processes.Length > 0)
                     {
                         // 存在 
                         return;

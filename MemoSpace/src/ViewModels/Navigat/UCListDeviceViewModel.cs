@@ -100,8 +100,8 @@ namespace MemoSpace.ViewModels.Navigat
                 await Task.Factory.StartNew(() =>
                 {
                     Recreation.EntitiesLibrary.Setting.ThisSettingServiceEntify infos = ThisSettingService.GetInfo(CommonContext.Current.UserInfo.Account, SelectedItemInfo.DeviceSN);
-                    RequestCode msg;
-                    CommonFunHelper.Current.GetHdcs(out msg);
+                    RequestCode requestCode;
+                    CommonFunHelper.Current.GetHdcs(out requestCode);
                     List<HdcDeviceInfo> itemLists = MainContext.Current.HDCConnectInfos.Where(item => item.DeviceStatus.ToUpper() == StringHelper.HdcStatus).ToList();
                     HDCConnectInfos = DataSourceHelper.ConvertCollection(itemLists);
                     foreach (var item in MainContext.Current.HDCConnectInfos)

@@ -103,11 +103,11 @@ namespace MemoSpace.ViewModels.Navigat
             }
             if(SelectedMenu==null)
             {
-                TreeModel many = null;
-                GetMenuByMenuType(MenuCollection, MenuType.DOWNLOAD, ref many);
-                if (many != null)
+                TreeModel downloadMenu = null;
+                GetMenuByMenuType(MenuCollection, MenuType.DOWNLOAD, ref downloadMenu);
+                if (downloadMenu != null)
                 {
-                    SelectedMenu= many;
+                    SelectedMenu= downloadMenu;
                 }
             }
             else
@@ -350,12 +350,12 @@ namespace MemoSpace.ViewModels.Navigat
             }
             else
             {
-                string str = Application.Current.Resources["UpdateAlbumFailed"] as string;
+                string message = Application.Current.Resources["UpdateAlbumFailed"] as string;
                 if (result != null && result.Code == 30111)
                 {
-                    str = Application.Current.Resources["AlbumExist"] as string;
+                    message = Application.Current.Resources["AlbumExist"] as string;
                 }
-                MessageBoxHelper.Show(str);
+                MessageBoxHelper.Show(message);
             }
         }
 

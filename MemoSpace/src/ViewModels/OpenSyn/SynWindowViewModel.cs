@@ -407,11 +407,11 @@ namespace MemoSpace.ViewModels.OpenSyn
 
         private void OkTips(string tips)
         {
-            WpfMessageBox okkkk = new WpfMessageBox(tips)
+            WpfMessageBox messageBox = new WpfMessageBox(tips)
             {
                 OKContentForeground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF254FF7")),
             };
-            okkkk.ShowDialog();
+            messageBox.ShowDialog();
         }
         /// <summary>
         /// 立即开启
@@ -548,8 +548,8 @@ namespace MemoSpace.ViewModels.OpenSyn
         }
         private void OpenSyn()
         {
-            var pnums = Process.GetProcessesByName("MemoSpaceSync");
-            if (pnums.Count()>0)
+            var processes = Process.GetProcessesByName("MemoSpaceSync");
+            if (processes.Count()>0)
             {
                 SystemLogHelper.WriteLogInfo("open syn: count > 0 ,kill sync");
                 SystemHelper.KillPro("MemoSpaceSync", "syn window view():open syn");
@@ -586,15 +586,15 @@ namespace MemoSpace.ViewModels.OpenSyn
                 {
                     return;
                 }
-                var str = await fileService.PostConnectHdcAsync(version[0]);
-                if (!string.IsNullOrEmpty(str?.Sessionid))
+                var response = await fileService.PostConnectHdcAsync(version[0]);
+                if (!string.IsNullOrEmpty(response?.Sessionid))
                 {
                     return;
                 }
                 for (int i = 0; i < 3; i++)
                 {
-                    var str2 = await fileService.PostConnectHdcAsync(version[0]);
-                    if (!string.IsNullOrEmpty(str2?.Sessionid))
+                    var retryResponse = await fileService.PostConnectHdcAsync(version[0]);
+                    if (!string.IsNullOrEmpty(retryResponse?.Sessionid))
                     {
                         return;
                     }

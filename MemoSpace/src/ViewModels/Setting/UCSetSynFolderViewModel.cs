@@ -85,8 +85,8 @@ namespace MemoSpace.ViewModels.Setting
 
             Task.Factory.StartNew(() =>
             {
-                string str = JsonConvert.SerializeObject(syncRoot);
-                IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI, 4, str);
+                string syncRootJson = JsonConvert.SerializeObject(syncRoot);
+                IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI, 4, syncRootJson);
                 MainContext.Current.EventAggregator.GetEvent<SyncDiskDirVisibilityCompletedEvent>().Publish(true);
             });
 

@@ -698,8 +698,8 @@ namespace MemoSpace.ViewModels.Transmission
                     else
                     {
                         this.syncPauseTimer.Stop();
-                        var rval = this.syncPauseTimer.Interval - timeStopped * UPDATE_INTERVAL;
-                        this.syncPauseTimer.Interval = rval < 0 ? 0 : rval;
+                        var remainingInterval = this.syncPauseTimer.Interval - timeStopped * UPDATE_INTERVAL;
+                        this.syncPauseTimer.Interval = remainingInterval < 0 ? 0 : remainingInterval;
                         this.syncPauseTimer.Start();
                         this.timerStopTime = DateTime.Now;
                     }
