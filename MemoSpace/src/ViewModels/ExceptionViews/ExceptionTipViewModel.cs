@@ -211,8 +211,8 @@ namespace MemoSpace.ViewModels.ExceptionViews
 
                     try
                     {
-                        var json = JToken.Parse(result).SelectToken("Code");
-                        isResultSuccess = "0".Equals((string)json);
+                        var codeToken = JToken.Parse(result).SelectToken("Code");
+                        isResultSuccess = "0".Equals((string)codeToken);
                     }
                     catch (Exception)
                     {

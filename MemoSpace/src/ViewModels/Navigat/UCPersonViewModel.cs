@@ -121,8 +121,8 @@ namespace MemoSpace.ViewModels.Navigat
         //设置
         private void Setting()
         {
-            UCSetMain uCSetMoreView = new UCSetMain();
-            uCSetMoreView.ShowDialog();
+            UCSetMain uCSetMain = new UCSetMain();
+            uCSetMain.ShowDialog();
         }
         //帐号中心
         private void AccountCenter()

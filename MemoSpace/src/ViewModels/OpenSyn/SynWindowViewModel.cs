@@ -683,10 +683,10 @@ namespace MemoSpace.ViewModels.OpenSyn
             }
             try
             {
-                var returnstr = JObject.Parse(data);
-                if (returnstr != null)
+                var reply = JObject.Parse(data);
+                if (reply != null)
                 {
-                    if ("0".Equals(returnstr.SelectToken("code")?.Value<string>()))
+                    if ("0".Equals(reply.SelectToken("code")?.Value<string>()))
                     {
                         InitSyncDiskIsOK = true;
                         MainContext.Current.SetData.SyncIsAutoDiskSpace = true;

@@ -167,10 +167,10 @@ namespace MemoSpace.ViewModels.Setting
                 Button btn = (Button)option;
                 if (btn.Parent is DockPanel)
                 {
-                    foreach (Button btn1 in ((DockPanel)btn.Parent).Children)
+                    foreach (Button button in ((DockPanel)btn.Parent).Children)
                     {
-                        btn1.Background =new SolidColorBrush((Color)ColorConverter.ConvertFromString("#12000000"));
-                        btn1.Foreground = Brushes.Black;
+                        button.Background =new SolidColorBrush((Color)ColorConverter.ConvertFromString("#12000000"));
+                        button.Foreground = Brushes.Black;
                     }
                    
                     btn.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF254FF7"));

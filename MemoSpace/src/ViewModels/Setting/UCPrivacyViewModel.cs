@@ -108,8 +108,8 @@ namespace MemoSpace.ViewModels.Setting
             Application.Current.MainWindow.Close();
             MemoSpace.Helpers.TrayHelper.Current.Hide();
             CommonContext.Current.IsUserLogOut = true;
-            LoadMessageBox lm = new LoadMessageBox(Application.Current.FindResource("ExitStopService").ToString());
-            lm.Show();
+            LoadMessageBox loadMessageBox = new LoadMessageBox(Application.Current.FindResource("ExitStopService").ToString());
+            loadMessageBox.Show();
             RevocationAgreement();
             MainContext.Current.EventAggregator.GetEvent<StopServiceEvent>().Publish();
         }

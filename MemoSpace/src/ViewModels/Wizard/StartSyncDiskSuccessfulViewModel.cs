@@ -122,11 +122,11 @@ namespace MemoSpace.ViewModels.Wizard
 
             try
             {
-                JToken jo = JToken.Parse(result);
-                if (jo != null)
+                JToken reply = JToken.Parse(result);
+                if (reply != null)
                 {
                     var code = "0";
-                    if (code.Equals(jo.SelectToken("code")?.Value<string>()))
+                    if (code.Equals(reply.SelectToken("code")?.Value<string>()))
                     {
                         MainContext.Current.SetData.SyncIsAutoDiskSpace = true;
                         this.SettingService.UpdateSetDataAsync(MainContext.Current.SetData);
