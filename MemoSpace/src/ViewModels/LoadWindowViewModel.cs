@@ -454,7 +454,7 @@ namespace MemoSpace.ViewModels
                     //如果不在线
                     if (firstInfo.DeviceStatus?.ToUpper() != StringHelper.HdcStatus)
                     {
-                        string title = Application.Current.Resources["Exception_DeviceIsOffline"]?.ToString(); ;
+                        string title = Application.Current.Resources["Exception_DeviceIsOffline"]?.ToString();
                         string content = Application.Current.TryFindResource("HdcNotOnline")?.ToString();
                         HDCExceptionHandler.ShowDialogWithExit(title, content);
                         return;
