@@ -270,7 +270,7 @@ namespace MemoSpace.ViewModels.Navigat
                     if (model.StatusType == StatusChangedType.All || model.StatusType == StatusChangedType.Visible)
                     {
                         IsSeparateVisible = model.IsVisible;
-                        continue; ;
+                        continue;
                     }
                 }
                 if (model.FunctionType == TopBarFunctionType.SearchBox)
