@@ -372,7 +372,7 @@ namespace MemoSpace.ViewModels
         private void ExitSyncService()
         {
             IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 
-                3u, 0, string.Empty);
+                (uint)Constant.ActionType.ClientExit, (uint)Constant.ModuleName.Normal, string.Empty);
             CommonFunHelper.Current.IsExitAppEvent = true;
         }
 
@@ -454,9 +454,9 @@ namespace MemoSpace.ViewModels
                     //如果不在线
                     if (firstInfo.DeviceStatus?.ToUpper() != StringHelper.HdcStatus)
                     {
-                        string str1 = Application.Current.Resources["Exception_DeviceIsOffline"]?.ToString(); ;
-                        string str2 = Application.Current.TryFindResource("HdcNotOnline")?.ToString();
-                        HDCExceptionHandler.ShowDialogWithExit(str1, str2);
+                        string title = Application.Current.Resources["Exception_DeviceIsOffline"]?.ToString();
+                        string content = Application.Current.TryFindResource("HdcNotOnline")?.ToString();
+                        HDCExceptionHandler.ShowDialogWithExit(title, content);
                         return;
                     }
 
@@ -495,7 +495,7 @@ namespace MemoSpace.ViewModels
                 });
                 return false;
             }
-            else if ((int)requestCode == 80117)
+            else if (requestCode == RequestCode.SVC_CALL_DEV_API_ERR)
             {
                 Application.Current.Dispatcher.Invoke(() =>
                 {
@@ -647,9 +647,9 @@ namespace MemoSpace.ViewModels
             //第一种，KCP已连接
             if (KcpServer.Instance.Status == KcpStatus.Connected)
             {
-                var fr = CheckFarNetwork();
+                var isFarOnline = CheckFarNetwork();
                 BIDataCounter.SingleCount(false, "local_detect_duration");
-                if (fr)
+                if (isFarOnline)
                 {
                     OpenMainWindow();
                 }
@@ -678,9 +678,9 @@ namespace MemoSpace.ViewModels
         {
             KcpServer.Instance.OpenSuccessed -= OnKcpSessionOpened;
             KcpServer.Instance.OpenFailed -= OnKcpSessionFailed;
-            var fr = CheckFarNetwork();
+            var isFarOnline = CheckFarNetwork();
             BIDataCounter.SingleCount(false, "local_detect_duration");
-            if (fr)
+            if (isFarOnline)
             {
                 OpenMainWindow();
             }
@@ -835,11 +835,11 @@ namespace MemoSpace.ViewModels
             }
             SystemSetting.FileDefaultPath =
                 Path.Combine(CommonContext.CommonPathItem.DBServicePath, CommonContext.Current.UserInfo.Account, info.DeviceSN);
-            SysInitService.Instance.InitBusinessDB(GetMenuSQL1());
+            SysInitService.Instance.InitBusinessDB(GetTransferMenuSQL());
             CheckDBAvailable(true);
         }
 
-        private static List<string> GetMenuSQL1()
+        private static List<string> GetTransferMenuSQL()
         {
             List<string> dataList = new List<string>();
             dataList.Add($@"INSERT INTO t_menu(id, pid, name, menuType, allowAdd, allowContextMenu, sort) VALUES(

@@ -124,7 +124,7 @@ namespace MemoSpace.ViewModels
         {
             if (CommonFunHelper.AppRunType && intPtr != IntPtr.Zero)
             {
-                Win32ApiHelper.HideWindowFun(intPtr, 0);
+                Win32ApiHelper.HideWindowFun(intPtr, Win32ApiHelper.SW_HIDE);
             }
         }
 
@@ -162,7 +162,7 @@ namespace MemoSpace.ViewModels
         private void ClearUserCacheDataEvent()
         {
             SystemLogHelper.WriteLogInfo("clear user data begin");
-            ThisSettingServiceEntify tHitInfoPath = this.thisSettingService.GetInfo(CommonContext.Current.UserInfo.Account);
+            ThisSettingServiceEntify thisSettingInfo = this.thisSettingService.GetInfo(CommonContext.Current.UserInfo.Account);
             try
             {
                 var dbPath = Path.Combine(CommonContext.CommonPathItem.DBAppSettingPath, "MemoManage.db");
@@ -177,8 +177,8 @@ namespace MemoSpace.ViewModels
             CommonFunHelper.RemoveCacheData(false);
             try
             {
-                if (!string.IsNullOrEmpty(tHitInfoPath?.FilePath) && Directory.Exists(tHitInfoPath.FilePath))
-                    Directory.Delete(tHitInfoPath.FilePath, true);
+                if (!string.IsNullOrEmpty(thisSettingInfo?.FilePath) && Directory.Exists(thisSettingInfo.FilePath))
+                    Directory.Delete(thisSettingInfo.FilePath, true);
             }
             catch (Exception ex)
             {
@@ -349,7 +349,7 @@ namespace MemoSpace.ViewModels
             MainContext.Current.SetData.SyncIsInit = false;
             this.settingService.UpdateBySyncInitAsync(MainContext.Current.SetData);
             SystemLogHelper.WriteLogInfo("syncdisk close from stop service ipc sync wait");
-            IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 3U, 0U, string.Empty);
+            IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)Constant.ActionType.ClientExit, (uint)Constant.ModuleName.Normal, string.Empty);
         }
 
         private void OnUpdateSyncCacheDataEvent(string newSynPath)
@@ -358,7 +358,7 @@ namespace MemoSpace.ViewModels
             MainContext.Current.EventAggregator.GetEvent<SyncIsStartEvent>().Publish(false);
             CommonFunHelper.Current.IsSyncPathUpdataSyncEvent = true;
             CommonFunHelper.Current.UpdateNewSynPath = newSynPath;
-            IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 3U, 0U, string.Empty);
+            IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)Constant.ActionType.ClientExit, (uint)Constant.ModuleName.Normal, string.Empty);
         }
 
         private void CloseSyncDisk()
@@ -431,7 +431,7 @@ namespace MemoSpace.ViewModels
                 hWnd = Win32ApiHelper.GetCurrentWindowHandle(Convert.ToUInt32(instance.Id));
             else
                 hWnd = new IntPtr(statusEntify.ProHwnd);
-            Win32ApiHelper.ShowAPP(hWnd, 9U);
+            Win32ApiHelper.ShowAPP(hWnd, Win32ApiHelper.SW_RESTORE);
         }
 
         private void OnNavigatedEnableChanged(Tuple<bool, bool> tuple)

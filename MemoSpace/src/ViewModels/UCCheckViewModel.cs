@@ -63,7 +63,7 @@ namespace MemoSpace.ViewModels
         /// <summary>
         /// Used as hours: the update timer fires every 24 hours.
         /// </summary>
-        private const int thirtyMinutesNum = 24;
+        private const int UpdateCheckIntervalHours = 24;
         /// <summary>
         /// Cleared by SyncIsStartEvent to stop the 5-second tick from launching the sync helper;
         /// starts true, so the helper is launched by default.
@@ -115,7 +115,7 @@ namespace MemoSpace.ViewModels
             synworkTimer.Start();
             //检查更新定时器
             timer = new DispatcherTimer();
-            timer.Interval = TimeSpan.FromHours(thirtyMinutesNum);
+            timer.Interval = TimeSpan.FromHours(UpdateCheckIntervalHours);
             timer.Tick += disTimer_Tick;
             GetSettingData();
             eventAggregator.GetEvent<StopTimerEvent>().Subscribe(StopCheckTimer);
@@ -172,11 +172,9 @@ namespace MemoSpace.ViewModels
         /// GetMenuSQL adds with sort 4 and 15; menu names come from application resources, so they
         /// follow the current language.
         /// </summary>
-        private static List<string> GetMenuSQL1()
+        private static List<string> GetTransferMenuSQL()
         {
             List<string> list = new List<string>();
-
-            StringBuilder stringBuilder = new StringBuilder();
 
             list.Add(@"INSERT INTO t_menu(id, pid, name, menuType, allowAdd, allowContextMenu, sort) VALUES(
                 'e71140aa-3279-41f1-b1e9-fd29c01d3ee8', '', '" + Application.Current.Resources["menu_cs"].ToString() + @"', -3, 'false', 'false', 4)");
@@ -194,7 +192,6 @@ namespace MemoSpace.ViewModels
         {
             List<string> list = new List<string>();
 
-            StringBuilder stringBuilder = new StringBuilder();
             list.Add(@"INSERT INTO t_menu(id, pid, name, menuType, allowAdd, allowContextMenu, sort) VALUES(
                 '21c771c8-68d7-4116-a9dd-15b21e11fae7', '', '" + Application.Current.Resources["menu_tk"].ToString() + @"', -1, 'false', 'false', 1)");
             list.Add(@"INSERT INTO t_menu(id, pid, name, menuType, allowAdd, allowContextMenu, sort) VALUES(
@@ -329,14 +326,14 @@ namespace MemoSpace.ViewModels
         {
             // Sends a request to the sync helper's named pipe; the reply is parsed as a JSON
             // object.
-            string result = IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", 1u, 12u, "1");
+            string result = IPCHelper.IPCClientSend(@"\\.\pipe\MemoSpaceSyncPipe", (uint)PipeRole.UI, 12u, "1");
             SystemLogHelper.WriteLogInfo($@"smart save computer diskspace result:{result}");
-            JObject j = JObject.Parse(result);
-            if (j != null)
+            JObject reply = JObject.Parse(result);
+            if (reply != null)
             {
                 // True only when the reply's code field is the string "0"; a missing code gives
                 // null and so false.
-                return "0".Equals(j.SelectToken("code")?.Value<string>());
+                return "0".Equals(reply.SelectToken("code")?.Value<string>());
             }
             return false;
         }
@@ -353,8 +350,8 @@ namespace MemoSpace.ViewModels
                 {
                     // Matches by process name, so any running MemoSpaceSync process counts as the
                     // helper.
-                    Process[] ps = Process.GetProcessesByName("MemoSpaceSync");
-                    if (ps.Length > 0)
+                    Process[] processes = Process.GetProcessesByName("MemoSpaceSync");
+                    if (processes.Length > 0)
                     {
                         // 存在 
                         return;

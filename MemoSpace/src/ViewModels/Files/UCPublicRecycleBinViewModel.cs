@@ -28,7 +28,7 @@ namespace MemoSpace.ViewModels.Files
         {
             Files.Clear();
 
-            var datas = await GetDatas(DiskSpaceType.Public, 0, 200); 
+            var datas = await GetDatas(DiskSpaceType.Public, 0, PAGE_SIZE); 
             if (datas!=null && datas.Count>0)
             {
                 Files.AddRange(datas);
@@ -118,7 +118,7 @@ namespace MemoSpace.ViewModels.Files
 
         protected override void DeleteWorker_DoWork(object sender, DoWorkEventArgs args)
         {
-            BackgroundWorker b = sender as BackgroundWorker;
+            BackgroundWorker worker = sender as BackgroundWorker;
 
             if (args.Argument == null) return;
 
@@ -129,22 +129,22 @@ namespace MemoSpace.ViewModels.Files
             var temp = cids;
             do
             {
-                var splitCids = temp.Take(200).ToArray();
+                var splitCids = temp.Take(PAGE_SIZE).ToArray();
                 var task = fileService.RecycleActionAsync(RecycleActionType.DelRecycleBinFile, splitCids, DiskSpaceType.Public);
                 task.Wait();
 
                 if (task.Result != 0) hasError = true;
 
-                temp = temp.Skip(200).ToArray();
+                temp = temp.Skip(PAGE_SIZE).ToArray();
             }
             while (temp.Length != 0);
 
-            b.ReportProgress(100, Tuple.Create(hasError, cids));
+            worker.ReportProgress(PERCENT, Tuple.Create(hasError, cids));
         }
 
         protected override void RestoreWorker_DoWork(object sender, DoWorkEventArgs args)
         {
-            BackgroundWorker b = sender as BackgroundWorker;
+            BackgroundWorker worker = sender as BackgroundWorker;
 
             if (args.Argument == null) return;
 
@@ -169,8 +169,8 @@ namespace MemoSpace.ViewModels.Files
                 }
                 else
                 {
-                    int id = 0;
-                    while (id < splitCids.Length)
+                    int progressCount = 0;
+                    while (progressCount < splitCids.Length)
                     {
                         Task.Delay(INTERVAL).Wait();
                         var progressTask = fileService.GetRecoverProgess(task.Result, DiskSpaceType.Public);
@@ -185,7 +185,7 @@ namespace MemoSpace.ViewModels.Files
                             hasError = true;
                         }
 
-                        id = progressTask.Result.ProSuccess + progressTask.Result.ProFailure;
+                        progressCount = progressTask.Result.ProSuccess + progressTask.Result.ProFailure;
                     }
                 }
 
@@ -197,7 +197,7 @@ namespace MemoSpace.ViewModels.Files
             }
             while (successCount < cids.Length);
 
-            b.ReportProgress(100, Tuple.Create(hasError, cids));
+            worker.ReportProgress(PERCENT, Tuple.Create(hasError, cids));
         }
 
         protected override void QueryWorker_DoWork(object sender, DoWorkEventArgs args)
@@ -212,10 +212,10 @@ namespace MemoSpace.ViewModels.Files
                 return;
             }
             
-            var task = GetDatas(DiskSpaceType.Public, offset, 200);
+            var task = GetDatas(DiskSpaceType.Public, offset, PAGE_SIZE);
             task.Wait();
 
-            args.Result = Tuple.Create(offset, 200, task.Result);
+            args.Result = Tuple.Create(offset, PAGE_SIZE, task.Result);
         }
     }
 }

@@ -210,7 +210,7 @@ namespace MemoSpace.ViewModels.OpenSyn
                 if (syncRoot != null && syncRoot.paths.Count > 0)
                 {
                     var data2json = JsonConvert.SerializeObject(syncRoot);
-                    IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 1, 4, data2json);
+                    IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI, 4, data2json);
                 }
             }
         }
@@ -241,7 +241,7 @@ namespace MemoSpace.ViewModels.OpenSyn
             if (this.IsFristIn)
             {
                 
-                MainContext.Current.SetData.SyncIsInit = MainContext.Current.SetData.ThisSyncSteps == 3;
+                MainContext.Current.SetData.SyncIsInit = MainContext.Current.SetData.ThisSyncSteps == thirdStep;
                 SettingServiceInstance.UpdateSetDataAsync(MainContext.Current.SetData);
                 Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
                 Application.Current.MainWindow.Close();
@@ -376,8 +376,7 @@ namespace MemoSpace.ViewModels.OpenSyn
             var tempStr = path.Replace("\\", "").Replace(" ","").Replace(":", "").Replace("(", "").Replace("（", "").Replace(")", "").Replace("）","").Replace("_","").ToArray();
             foreach (var item in tempStr)
             {
-                bool temp = Regex.IsMatch(item.ToString(), @"[^_0-9a-zA-Z\u4e00-\u9fa5]");
-                if (temp)
+                if (Regex.IsMatch(item.ToString(), @"[^_0-9a-zA-Z\u4e00-\u9fa5]"))
                 {
                     MessageShowDialog(Application.Current.Resources["Exception_Path"]?.ToString());
                     return false;
@@ -408,11 +407,11 @@ namespace MemoSpace.ViewModels.OpenSyn
 
         private void OkTips(string tips)
         {
-            WpfMessageBox okkkk = new WpfMessageBox(tips)
+            WpfMessageBox messageBox = new WpfMessageBox(tips)
             {
                 OKContentForeground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF254FF7")),
             };
-            okkkk.ShowDialog();
+            messageBox.ShowDialog();
         }
         /// <summary>
         /// 立即开启
@@ -549,8 +548,8 @@ namespace MemoSpace.ViewModels.OpenSyn
         }
         private void OpenSyn()
         {
-            var pnums = Process.GetProcessesByName("MemoSpaceSync");
-            if (pnums.Count()>0)
+            var processes = Process.GetProcessesByName("MemoSpaceSync");
+            if (processes.Count()>0)
             {
                 SystemLogHelper.WriteLogInfo("open syn: count > 0 ,kill sync");
                 SystemHelper.KillPro("MemoSpaceSync", "syn window view():open syn");
@@ -587,15 +586,15 @@ namespace MemoSpace.ViewModels.OpenSyn
                 {
                     return;
                 }
-                var str = await fileService.PostConnectHdcAsync(version[0]);
-                if (!string.IsNullOrEmpty(str?.Sessionid))
+                var response = await fileService.PostConnectHdcAsync(version[0]);
+                if (!string.IsNullOrEmpty(response?.Sessionid))
                 {
                     return;
                 }
                 for (int i = 0; i < 3; i++)
                 {
-                    var str2 = await fileService.PostConnectHdcAsync(version[0]);
-                    if (!string.IsNullOrEmpty(str2?.Sessionid))
+                    var retryResponse = await fileService.PostConnectHdcAsync(version[0]);
+                    if (!string.IsNullOrEmpty(retryResponse?.Sessionid))
                     {
                         return;
                     }
@@ -676,7 +675,7 @@ namespace MemoSpace.ViewModels.OpenSyn
         private void SetAgingSwitch()
         {
             Thread.Sleep(3000);
-            string data = Recreation.CommonLibrary.Infrastructure.IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 1, 12, "1");
+            string data = Recreation.CommonLibrary.Infrastructure.IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI, 12, "1");
             if (string.IsNullOrEmpty(data))
             {
                 SystemLogHelper.WriteLogInfo("set aging switch: return data is null");
@@ -684,10 +683,10 @@ namespace MemoSpace.ViewModels.OpenSyn
             }
             try
             {
-                var returnstr = JObject.Parse(data);
-                if (returnstr != null)
+                var reply = JObject.Parse(data);
+                if (reply != null)
                 {
-                    if ("0".Equals(returnstr.SelectToken("code")?.Value<string>()))
+                    if ("0".Equals(reply.SelectToken("code")?.Value<string>()))
                     {
                         InitSyncDiskIsOK = true;
                         MainContext.Current.SetData.SyncIsAutoDiskSpace = true;

@@ -265,8 +265,7 @@ namespace MemoSpace.ViewModels.Setting
         private bool RegexPath(string path)
         {
             string option = path.Replace("\\", "").Replace(" ", "").Replace(":", "").Replace("(", "").Replace("（", "").Replace(")", "").Replace("）", "").Replace("_","");
-            char[] array = option.ToArray();
-            foreach (char character in array)
+            foreach (char character in option.ToArray())
             {
                 if (Regex.IsMatch(character.ToString(), @"[^_0-9a-zA-Z一-龥]"))
                 {
@@ -280,7 +279,7 @@ namespace MemoSpace.ViewModels.Setting
         private WpfMessageBox MessageShowDialog(string message)
         {
             WpfMessageBox messageBox = new WpfMessageBox(message, Application.Current.Resources["LoadingTip"]?.ToString(), WpfMessageBoxButtonType.Ok);
-            messageBox.OKContentForeground= new SolidColorBrush((Color)Colors.Blue);
+            messageBox.OKContentForeground= new SolidColorBrush(Colors.Blue);
             messageBox.ShowDialog();
             return messageBox;
         }

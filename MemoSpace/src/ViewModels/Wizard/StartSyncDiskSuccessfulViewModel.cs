@@ -90,7 +90,7 @@ namespace MemoSpace.ViewModels.Wizard
                 this.EventAggregator.GetEvent<WizardFinishedEvent>().Publish();
                 this.EventAggregator.GetEvent<WizardEnterSyncDiskEvent>().Unsubscribe(this.EnterSyncDisk);
                 var windowInteropHelper = new WindowInteropHelper(Application.Current.MainWindow);
-                Win32ApiHelper.ShowAPP(windowInteropHelper.Handle, 9);
+                Win32ApiHelper.ShowAPP(windowInteropHelper.Handle, Win32ApiHelper.SW_RESTORE);
             }
         }
 
@@ -113,7 +113,7 @@ namespace MemoSpace.ViewModels.Wizard
         private bool SetSmartDiskSpaceSaving()
         {
             Thread.Sleep(3000);
-            var result = IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", 1u, 12u, "1");
+            var result = IPCHelper.IPCClientSend("\\\\.\\pipe\\MemoSpaceSyncPipe", (uint)PipeRole.UI, 12u, "1");
             if (string.IsNullOrEmpty(result))
             {
                 SystemLogHelper.WriteLogInfo("set smart disk space saving failed, result is empty");
@@ -122,11 +122,11 @@ namespace MemoSpace.ViewModels.Wizard
 
             try
             {
-                JToken jo = JToken.Parse(result);
-                if (jo != null)
+                JToken reply = JToken.Parse(result);
+                if (reply != null)
                 {
                     var code = "0";
-                    if (code.Equals(jo.SelectToken("code")?.Value<string>()))
+                    if (code.Equals(reply.SelectToken("code")?.Value<string>()))
                     {
                         MainContext.Current.SetData.SyncIsAutoDiskSpace = true;
                         this.SettingService.UpdateSetDataAsync(MainContext.Current.SetData);
